@@ -1,0 +1,16 @@
+namespace RennoZa.Common.History
+{
+    /// <summary>
+    /// This is a separate type from RennoZa.Common.Recent.EHistoryTableType, even though names and
+    /// values match.
+    /// </summary>
+    public enum EHistoryTableType
+    {
+        httCurrentHistory = 0,
+        httCurrentVoicemail,
+        httCurrentRecordings,
+        httDifferentRemoteTableForCalls,
+        httDifferentRemoteTableForVoicemails,
+        httOneItemTable
+    }
+}

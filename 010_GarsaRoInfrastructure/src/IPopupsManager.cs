@@ -1,0 +1,13 @@
+namespace GarsaRo.Infrastructure
+{
+    /// <summary>
+    /// Clients register and unregister themselves with the manager.
+    /// </summary>
+    public interface IPopupsManager
+    {
+        void InitializeManager();
+        void registerClient(IPopupsClient client);
+        void unregisterClient(IPopupsClient client);
+        void ShowCloseAppPopup();
+    }
+}
