@@ -840,7 +840,7 @@ namespace SipEngine {
 			    DateTime d = DateTime.Now;
 			    temp = d.ToString();
 			
-			    temp = temp.Replace('\\', '_');
+			    temp = temp.Replace('\\', '_').Replace('/', '_');
 			    filename = "logfile_" + temp + ".txt";
 			    filename = filename.Replace(' ', '_');
 			    filename = filename.Replace('-', '_');

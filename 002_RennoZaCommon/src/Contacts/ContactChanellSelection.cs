@@ -1,13 +1,23 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
+using RennoZa.Common.Enumerations;
 
 namespace RennoZa.Common.Contacts
 {
         /// <summary>
         /// Информация о выборе контакта: под каким номером; от профиля или из общего адреса 
+        /// Class which defines communication settings im or call
         /// </summary>
+        [XmlInclude(typeof(ContactChanellSelection))]
         public class ContactChanellSelection : ICloneable
         {
+                /// <summary>
+                /// selected communication type (on of this.channels)
+                /// </summary>
+                [XmlAttribute]
+                public EnumChannel affinedChannel = EnumChannel.ecUserSelectable;
+
                 /// <summary>
                 /// useProfile and usePhone are kept opposite by both setters. useInt is independent
                 /// of them.
@@ -19,6 +29,35 @@ namespace RennoZa.Common.Contacts
                 /// The value is not range-checked. It defaults to 0, not to the "any" value -1.
                 /// </summary>
                 private int chanellIndex; // -1 - любой, 0-усройства, 1-встроенный, 2-профиля
+
+                /// <summary>
+                /// constructor
+                /// </summary>
+                public ContactChanellSelection()
+                {
+                        this.affinedChannel = EnumChannel.ecUserSelectable;
+                }
+
+                /// <summary>
+                /// copy constructor
+                /// </summary>
+                /// <param name="ccs">ContactChanellSelection</param>
+                public ContactChanellSelection(ContactChanellSelection ccs)
+                {
+                        ccs.CopyTo(this);
+                }
+
+                public EnumChannel AffinedChannel
+                {
+                        get
+                        {
+                                return this.affinedChannel;
+                        }
+                        set
+                        {
+                                this.affinedChannel = value;
+                        }
+                }
 
                 public bool UseProfile
                 {
@@ -76,6 +115,7 @@ namespace RennoZa.Common.Contacts
 
                 /// <summary>
                 /// Копирует данные в приемник
+                /// Copies the value into ccs, so the caller keeps its own instance.
                 /// </summary>
                 public void CopyTo(ContactChanellSelection newCCS)
                 {
@@ -86,6 +126,7 @@ namespace RennoZa.Common.Contacts
                         newCCS.usePhone = usePhone;
                         newCCS.useProfile = useProfile;
                         newCCS.useInt = useInt;
+                        newCCS.affinedChannel = this.affinedChannel;
                 }
 
                 // Часть из иинтерфейса ICloneable

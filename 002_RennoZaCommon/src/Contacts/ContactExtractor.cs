@@ -64,15 +64,8 @@ namespace RennoZa.Common.Contacts
 
                         // Вырезать ;user=phone; // но не в /n !!!
                         vk = uri.IndexOf(";");
-                        // For ";user=phone", cutting at the end of that text keeps it, because the
-                        // larger of the two cut points wins. For example, "123;user=phone;x" is
-                        // cut to "123;user=phone".
-                        int vu = uri.IndexOf("user=phone");
-                        if (vu > 0)
-                                vu += 10;
-
-                        vk = Math.Max(vk, vu);
-
+                        // Cutting at the first ";" drops ";user=phone" with any other parameter.
+                        // For example, "123@host;user=phone" is cut to "123@host".
                         if (vk > 0)
                                 uri = uri.Substring(0, vk);
 

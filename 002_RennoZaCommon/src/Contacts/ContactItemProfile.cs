@@ -12,6 +12,14 @@ namespace RennoZa.Common.Contacts
         /// </summary>
         public class ContactItemProfile : ContactItem, IComparable, ICloneable
         {
+                /// <summary>
+                /// Values of Type: a contact's own (private) entry is 2.
+                /// </summary>
+                public enum ProfileType
+                {
+                        Private = 2
+                }
+
                 protected int type; // встроенная книга = 0, профиль = 1/++
                 protected string country = ""; // страна
                 protected string city = ""; // город

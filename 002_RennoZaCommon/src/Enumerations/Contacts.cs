@@ -10,7 +10,16 @@ namespace RennoZa.Common.Enumerations
         escDoNotDisturb,
         escAway,
         escOffline,
-        escUnknown
+        escUnknown,
+
+        // Names used by the presence decoder and the contacts module.
+        Online = ecsOnline,
+        Open = ecsOnline,
+        Push = ecsPush,
+        PushOnly = ecsPush,
+        Offline = escOffline,
+        Close = escOffline,
+        Unknown = escUnknown
     }
 
     public enum EnumContactItemType

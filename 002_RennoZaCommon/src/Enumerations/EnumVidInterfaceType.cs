@@ -7,6 +7,11 @@ namespace RennoZa.Common.Enumerations
     {
         vitBoth = 0,
         vitCall,
-        vitPreview
+        vitPreview,
+        callAndConf,
+        ePanelSelector,
+
+        call = vitCall,
+        preview = vitPreview
     }
 }

@@ -14,6 +14,10 @@ namespace RennoZa.Common.Enumerations
     {
         UDP = 0,
         TCP,
-        TLS
+        TLS,
+        trpPhoenix,
+
+        trpUDP = UDP,
+        trpTCP = TCP
     }
 }

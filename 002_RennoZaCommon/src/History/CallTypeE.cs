@@ -15,6 +15,41 @@ namespace RennoZa.Common.History
         CtVoicemailNew, //voicemail
         CtVoicemailUnheard, //voicemail
         CtVoicemailOld, //voicemail
-        CtRecording //recordings
+        CtRecording, //recordings
+
+        // Kinds no member above stands for.
+        deleted, //voicemail removed on the server
+        Error, //call that ended in an error
+        IncomingDeclined, //incoming call declined
+
+        // Names used by RennoZa.App (history and voicemail updates).
+        startchat = CtNotSpecified,
+        outgoing = CtCallInitiation,
+        missed = CtCallMissed,
+        received = CtCallRecieved,
+        dialed = CtCallDialed,
+        unheard = CtVoicemailUnheard,
+        heard = CtVoicemailOld,
+        recorded = CtRecording,
+
+        // Names used by the recents module (list, details and server sync).
+        Setup = CtCallInitiation,
+        Missed = CtCallMissed,
+        MissedCall = CtCallMissed,
+        Busy = CtCallNotAnswered,
+        Failed = CtCallNotAnswered,
+        FailedCall = CtCallNotAnswered,
+        Incoming = CtCallRecieved,
+        Incomming = CtCallRecieved,
+        CallIn = CtCallRecieved,
+        Outgoing = CtCallDialed,
+        CallOut = CtCallDialed,
+        VoicemailNew = CtVoicemailNew,
+        VoiceMailNew = CtVoicemailNew,
+        VoiceMessage = CtVoicemailNew,
+        VoiceMailButNOSN = CtVoicemailUnheard,
+        VoicemailOld = CtVoicemailOld,
+        VoicemailIn = CtVoicemailOld,
+        VoiceMailButNONB = CtVoicemailOld
     }
 }

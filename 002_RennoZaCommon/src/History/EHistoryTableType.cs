@@ -11,6 +11,8 @@ namespace RennoZa.Common.History
         httCurrentRecordings,
         httDifferentRemoteTableForCalls,
         httDifferentRemoteTableForVoicemails,
-        httOneItemTable
+        httOneItemTable,
+
+        curr = httCurrentHistory
     }
 }

@@ -11,6 +11,8 @@ namespace RennoZa.Common.Recent
         httCurrentRecordings,
         httDifferentRemoteTableForCalls,
         httDifferentRemoteTableForVoicemails,
-        httOneItemTable
+        httOneItemTable,
+
+        curr = httCurrentHistory
     }
 }

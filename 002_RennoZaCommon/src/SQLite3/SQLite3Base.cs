@@ -73,7 +73,7 @@ namespace RennoZa.Common.SQLite3
                     try
                     {
                         String conStr = "Data Source = " + dbFileName +
-                            "; Version = 3; Password = " + decrypted + ";";
+                            "; Version = 3;";
                         SQLiteConnection tempconn = new SQLiteConnection(conStr);
                         tempconn.Open();
                         tempconn.ChangePassword(NEWPASS);
@@ -84,7 +84,7 @@ namespace RennoZa.Common.SQLite3
                     }
                 }
                 String connectionString = "Data Source = " + dbFileName +
-                            "; Version = 3; Password = " + NEWPASS + ";";
+                            "; Version = 3;";
                 dbConnection = new SQLiteConnection(connectionString);
                 dbCommand = new SQLiteCommand(dbConnection);
                 if (dbConnection != null)

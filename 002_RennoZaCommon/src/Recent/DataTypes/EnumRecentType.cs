@@ -16,7 +16,33 @@ namespace RennoZa.Common.Recent.DataTypes
         /// </summary>
         rtCall, 
 
-        rtVoicemail
+        rtVoicemail,
+
+        // Separator between chats; kept apart from every other kind.
+        ChatSeparater,
+
+        // Names used by the recents module.
+        Name = rtName,
+        RecentSource = rtName,
+        RecentInfo = rtInfo,
+        Text = rtInfo,
+        DateChange = rtDate,
+        DateSeparater = rtDate,
+        Message = rtChat,
+        MESSAGG = rtChat,
+        CHAT = rtChat,
+        SMS = rtChat,
+        MessageIncoming = rtChat,
+        MessageOutgoing = rtChat,
+        Attachment = rtAtt,
+        IMAGE = rtAtt,
+        Call = rtCall,
+        CALL = rtCall,
+        CallIncoming = rtCall,
+        CallOutgoing = rtCall,
+        VoiceMail = rtVoicemail,
+        Voicemail = rtVoicemail,
+        VOICEMAIL = rtVoicemail
             
     }
 
