@@ -1,5 +1,9 @@
 namespace GarsaRo.Infrastructure
 {
+    public interface IPopupsClient
+    {
+    }
+
     /// <summary>
     /// Clients register and unregister themselves with the manager.
     /// </summary>

@@ -12,6 +12,7 @@ namespace GarsaRo.Infrastructure
         void registerUserClient(IUsersClient client);
         void unregisterUserClient(IUsersClient client);
         List<string> getUsers(IUsersClient client);
+        List<string> getUsers();
         void addUser(string user);
         void removeUser(string user);
         void ClearUsers();

@@ -40,7 +40,7 @@ namespace GarsaRo.Infrastructure
         /// Every filter is optional. An omitted one reaches the implementation as null, not as
         /// zero.
         /// </summary>
-        int WebApiGetHistory(Action<WebApiResWrapper<HistoryFullData>> resDelegate, string firstOrLast = null, string id = null, string resource = null, int? from = null, int? to = null, DateTime? modifiedSinceDate = null);
+        int WebApiGetHistory(Action<WebApiResWrapper<HistoryFullData>> resDelegate, string firstOrLast = null, string id = null, string resource = null, int? from = null, int? size = null, DateTime? lastModSince = null);
         int WebApiDeleteHistory(Action<WebApiResWrapper<string>> resDelegate, string entryId);
         /// <summary>
         /// Because of params, callers may pass any number of ids, none included. These ids are int,

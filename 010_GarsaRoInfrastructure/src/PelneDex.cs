@@ -84,4 +84,12 @@ namespace GarsaRo.Infrastructure
       void addSipClient(PelneDexModelClient newClient);
       void removeSipClient(PelneDexModelClient newClient);
     }
+
+   /// <summary>
+   /// Marks a caller of PelneDex's query methods; answers go back only to clients added with
+   /// addSipClient.
+   /// </summary>
+   public interface PelneDexModelClient
+   {
+   }
 }

@@ -203,6 +203,26 @@ namespace GarsaRo.Infrastructure
 		public string p;
     };
 
+    /// <summary>
+    /// Every field defaults to "" rather than null, so serialised data sends empty strings for
+    /// unset values.
+    /// </summary>
+    public class CTpresonalData
+    {
+        public string fn = "";
+        public string ln = "";
+        public string un = "";
+        public string em = "";
+        public string co = "";
+        public string ci = "";
+        public string sx = "";
+        public string tz = "";
+        public string bd = "";
+        public string sp = "";
+        public string pn = "";
+        public string cc = "";
+    }
+
     public class CRoneValue
     {
 		public string d;

@@ -77,6 +77,9 @@ namespace GarsaRo.Modules.Contacts
             Storyboard storyboard = new Storyboard();
             storyboard.Children.Add(duplicatedAnimation);
 
+            Storyboard.SetTargetName(duplicatedAnimation, pnlItems.Name);
+            Storyboard.SetTargetProperty(duplicatedAnimation, new PropertyPath(FrameworkElement.HeightProperty));
+
             storyboard.Begin(this);
         }
 
@@ -95,6 +98,9 @@ namespace GarsaRo.Modules.Contacts
 
             Storyboard storyboard = new Storyboard();
             storyboard.Children.Add(duplicatedAnimation);
+
+            Storyboard.SetTargetName(duplicatedAnimation, pnlItems.Name);
+            Storyboard.SetTargetProperty(duplicatedAnimation, new PropertyPath(FrameworkElement.HeightProperty));
 
             storyboard.Begin(this);
         }

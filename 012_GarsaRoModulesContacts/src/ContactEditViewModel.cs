@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
+using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.Commands;

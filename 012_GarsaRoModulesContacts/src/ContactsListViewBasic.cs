@@ -33,5 +33,15 @@ namespace GarsaRo.Modules.Contacts
             scrollViewer.ScrollToVerticalOffset(scrollViewer.VerticalOffset - e.Delta);
             e.Handled = true;
         }
+
+        /// <summary>
+        /// The list asks for its contacts each time it is shown; the Shell stays hidden until
+        /// sign-in, when the managers have their stores.
+        /// </summary>
+        private void UserControl_IsVisibleChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+                ((IContactListService)DataContext).RequestRefresh();
+        }
     }
 }

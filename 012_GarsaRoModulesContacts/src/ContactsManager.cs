@@ -116,15 +116,14 @@ namespace GarsaRo.Modules.Contacts
         }
 
         /// <summary>
-        /// Any response code other than 200 re-issues the whole request with the stored
-        /// credentials. No counter or delay limits how often this repeats.
+        /// Any response code other than 200 ends this sync; the next refresh of the list asks
+        /// again with the credentials stored by then.
         /// </summary>
         void resWebApiGetLocal(WebApiResWrapper<List<CTcontact>> wpd)
         {
-            //check if unauthorized, need retry if password changed
+            //check if unauthorized, the next refresh retries if password changed
             if (wpd.ResCode != 200)
             {
-                RequestServerContacts();
                 return;
             }
 

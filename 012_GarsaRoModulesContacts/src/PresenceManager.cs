@@ -434,9 +434,8 @@ namespace GarsaRo.Modules.Contacts
             {
                 try
                 {
-                    // TryTake removes an arbitrary element, not necessarily this client. The out
-                    // parameter then points at whatever was removed.
-                    this.clients.TryTake(out client);
+                    // The bag has no keyed removal, so it is rebuilt without this client.
+                    this.clients = new ConcurrentBag<IPresenceClient>(this.clients.Where(c => c != client));
                     CommonLogger.Debug("PresenceManager, registerCLient: client succesfully removed", null);
                 }
                 catch (Exception e)

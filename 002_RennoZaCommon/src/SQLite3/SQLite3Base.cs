@@ -60,13 +60,12 @@ namespace RennoZa.Common.SQLite3
                 {
                     isNewDB = true;
                 }
-                // Every connection opens with this password; an existing file is first switched to
-                // it below.
+                // The served provider cannot encrypt: connections open without a password, and the
+                // re-key below fails and is ignored.
                 String NEWPASS = "DB_PASSWORD_PLACEHOLDER";
 
                 String decrypted = "System.Security.SecureString";
-                // An existing file is opened with the previous password and re-keyed to NEWPASS;
-                // if that fails, for example because it already uses NEWPASS, the error is
+                // An existing file is opened and re-keyed to NEWPASS; if that fails the error is
                 // ignored.
                 if (!isNewDB)
                 {

@@ -1,6 +1,7 @@
 // Stands in for the Prism 4 library (Microsoft.Practices.Prism), which no package registry serves.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 
 namespace Microsoft.Practices.Prism.Regions
 {
@@ -30,7 +31,7 @@ namespace Microsoft.Practices.Prism.Regions
         void Remove(object view);
     }
 
-    public interface IViewsCollection : IEnumerable<object>
+    public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
     {
     }
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Windows;
@@ -35,7 +36,8 @@ namespace Microsoft.Practices.Prism.Regions
 
         public void Remove(object view)
         {
-            mViews.Remove(view);
+            if (mViews.Remove(view))
+                ((ViewsCollection)Views).Raise(NotifyCollectionChangedAction.Remove, view);
             if (ReferenceEquals(view, mActiveView))
             {
                 mActiveView = null;
@@ -84,6 +86,7 @@ namespace Microsoft.Practices.Prism.Regions
         private void Add(object view)
         {
             mViews.Add(view);
+            ((ViewsCollection)Views).Raise(NotifyCollectionChangedAction.Add, view);
             DependencyObject element = view as DependencyObject;
             if (element != null && RegionManager.GetRegionManager(element) == null)
                 RegionManager.SetRegionManager(element, mManager);
@@ -118,6 +121,15 @@ namespace Microsoft.Practices.Prism.Regions
             public ViewsCollection(List<object> views)
             {
                 mViews = views;
+            }
+
+            public event NotifyCollectionChangedEventHandler CollectionChanged;
+
+            public void Raise(NotifyCollectionChangedAction action, object view)
+            {
+                NotifyCollectionChangedEventHandler handler = CollectionChanged;
+                if (handler != null)
+                    handler(this, new NotifyCollectionChangedEventArgs(action, view));
             }
 
             public IEnumerator<object> GetEnumerator()

@@ -1,0 +1,55 @@
+using System;
+using System.Windows.Input;
+using System.Windows.Media;
+
+using Microsoft.Practices.Prism.Commands;
+using Microsoft.Practices.Prism.ViewModel;
+
+namespace GarsaRo.Infrastructure
+{
+    /// <summary>
+    /// One row of a country list. It only reports clicks; the owner decides what a selection
+    /// does.
+    /// </summary>
+    public class CountryViewModel : NotificationObject
+    {
+        private Action<CountryViewModel> mSelectClicked;
+
+        public CountryViewModel()
+        {
+            MainClickCommand = new DelegateCommand<object>(MainClickExecute);
+        }
+
+        public Action<CountryViewModel> SelectClicked
+        {
+            set { mSelectClicked = value; }
+        }
+
+        private string mName;
+        public string Name
+        {
+            get { return mName; }
+            set { mName = value; RaisePropertyChanged(() => this.Name); }
+        }
+
+        private ImageSource mFlag;
+        public ImageSource Flag
+        {
+            get { return mFlag; }
+            set { mFlag = value; RaisePropertyChanged(() => this.Flag); }
+        }
+
+        private string mIso;
+        public string Iso
+        {
+            get { return mIso; }
+            set { mIso = value; RaisePropertyChanged(() => this.Iso); }
+        }
+
+        public ICommand MainClickCommand { get; private set; }
+        private void MainClickExecute(object obj)
+        {
+            if (mSelectClicked != null) mSelectClicked(this);
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System;
+using System.ComponentModel.Composition;
+
+namespace GarsaRo.Infrastructure
+{
+    /// <summary>
+    /// Exports a view as object under its view name, the name regions navigate to.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public class ViewExportAttribute : ExportAttribute, IViewRegionRegistration
+    {
+        public ViewExportAttribute()
+            : base(typeof(object))
+        {
+        }
+
+        public ViewExportAttribute(string viewName)
+            : base(viewName, typeof(object))
+        {
+        }
+
+        public string RegionName { get; set; }
+    }
+
+    /// <summary>
+    /// Exports a shell view as object under its view name.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public class ShellViewExportAttribute : ExportAttribute
+    {
+        public ShellViewExportAttribute(string viewName)
+            : base(viewName, typeof(object))
+        {
+        }
+    }
+}
