@@ -89,6 +89,7 @@ namespace GarsaRo.Modules.WebApi
             request.UserAgent = textAgent;
             HttpWebResponse response = null;
             string sct = "";
+            MemoryStream body = new MemoryStream();
             try
             {
                 using (Stream dataStream = request.GetRequestStream())
@@ -98,6 +99,12 @@ namespace GarsaRo.Modules.WebApi
                     dataStream.Write(byte1, 0, byte1.Length);
                     response = (HttpWebResponse)request.GetResponse();
                     sct = response.ContentType;
+                    // The body is copied and the response closed, so its connection is free for
+                    // the next request.
+                    using (response)
+                    {
+                        response.GetResponseStream().CopyTo(body);
+                    }
                 }
             }
             catch (System.Net.WebException wex)
@@ -109,7 +116,9 @@ namespace GarsaRo.Modules.WebApi
                     HttpWebResponse errorResponse = wex.Response as HttpWebResponse;
                     if (errorResponse != null)
                     {
-                        return (int)errorResponse.StatusCode;
+                        int status = (int)errorResponse.StatusCode;
+                        errorResponse.Close();
+                        return status;
                     }
                     else
                     {
@@ -139,8 +148,9 @@ namespace GarsaRo.Modules.WebApi
                 }
                 catch { }
             }
-            // The stream is handed to processResult unread; the response is not disposed here.
-            resultBody = response.GetResponseStream();
+            // The copied body is handed to processResult unread.
+            body.Position = 0;
+            resultBody = body;
             return 200;
         }
 

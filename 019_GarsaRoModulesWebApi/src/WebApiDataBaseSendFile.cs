@@ -71,6 +71,17 @@ namespace GarsaRo.Modules.WebApi
                 fileData.Close();
             }
 
+            // A failed upload has no Result to read; it is reported as 500, as the other calls
+            // report a failed send.
+            if (e.Error != null)
+            {
+                WebApiResWrapper<U> failed = new WebApiResWrapper<U>();
+                failed.ReqID = reqID;
+                failed.ResCode = resCode = 500;
+                this.innerDelegate(failed);
+                return;
+            }
+
             // The reply is decoded as ASCII, so bytes outside ASCII do not survive into
             // resultString.
             char[] chars = new char[System.Text.Encoding.ASCII.GetCharCount(e.Result, 0, e.Result.Length)];

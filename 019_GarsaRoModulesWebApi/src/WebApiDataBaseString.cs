@@ -134,8 +134,14 @@ namespace GarsaRo.Modules.WebApi
             // response.
             processResponse(response);
 
-            StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8);
-            string sct = reader.ReadToEnd();
+            // Response and reader are closed once read, so the connection is free for the next
+            // request.
+            string sct;
+            using (response)
+            using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+            {
+                sct = reader.ReadToEnd();
+            }
 
             // Unlike the download variant, the result code here comes from the body: an empty body
             // means code 0.

@@ -266,13 +266,13 @@ namespace GarsaRo.Modules.WebApi
             return rNo;
         }
 
-        public int WebApiGetHistory(Action<WebApiResWrapper<HistoryFullData>> resDelegate, string firstOrLast = null, string id = null, string resource = null, int? from = null, int? to = null, DateTime? modifiedSinceDate = null)
+        public int WebApiGetHistory(Action<WebApiResWrapper<HistoryFullData>> resDelegate, string firstOrLast = null, string id = null, string resource = null, int? from = null, int? size = null, DateTime? lastModSince = null)
         {
             int rNo = getReqNo();
 
             WebSynch newHttp = new WebSynch();
             WebApiDataGetHistory newUserData = new WebApiDataGetHistory(
-                WebApiUser, WebApiUser, WebApiPassword, firstOrLast, id, resource, from, to, modifiedSinceDate);
+                WebApiUser, WebApiUser, WebApiPassword, firstOrLast, id, resource, from, size, lastModSince);
             newUserData.setResultData(rNo, resDelegate);
 
             newHttp.addRequest(newUserData);

@@ -4,7 +4,6 @@ namespace RennoZa.CommApp.Video
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
 
-    using RennoZa.App.SipIf;
     using RennoZa.App.DataTypes;
     using RennoZa.CommApp.Video.DataTypes;
     using RennoZa.Common.Logger;

@@ -9,7 +9,6 @@ namespace RennoZa.CommApp.Video
 
     using RennoZa.CommApp.Video.Enumerations;
     using RennoZa.CommApp.Video.DataTypes;
-    using RennoZa.App.SipIf;
     using RennoZa.App;
     using RennoZa.Common.Logger;
 
@@ -51,6 +50,14 @@ namespace RennoZa.CommApp.Video
 
         [DllImport("user32.dll", EntryPoint = "SetWindowLong")]
         private static extern int SetWindowLong32(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
+
+        // A window procedure is pointer-sized: a 64-bit process reads and writes it with the *Ptr
+        // functions, which 32-bit user32 does not export.
+        [DllImport("user32.dll", EntryPoint = "GetWindowLongPtr")]
+        private static extern IntPtr GetWindowLongPtr64(IntPtr hWnd, int nIndex);
+
+        [DllImport("user32.dll", EntryPoint = "SetWindowLongPtr")]
+        private static extern IntPtr SetWindowLongPtr64(IntPtr hWnd, int nIndex, IntPtr dwNewLong);
 
         public bool OwnsVideo = true;
 
@@ -104,13 +111,13 @@ namespace RennoZa.CommApp.Video
         /// <returns></returns>
         private IntPtr ListenWin32WndProc(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
         {
-            // MouseMove..
+            // MouseUp..
             // Raise PanelVideoConf.VideoPanelMouseUp custom ev
-            if (msg == 0x200)
+            if (msg == 0x202)
             {
                 // Copied to a local first, so an unsubscribe between the null check and the call
-                // cannot leave a null handler. This runs for 0x200, on every mouse move over a
-                // video window.
+                // cannot leave a null handler. This runs for 0x202, when the left button is
+                // released over a video window.
                 EventHandler handler = VideoPanelMouseUp;
 
                 if (handler != null)
@@ -179,11 +186,14 @@ namespace RennoZa.CommApp.Video
         {
             // The original procedure is read before it is replaced, so forwarding and restoring
             // both have it.
-            vvd.win32OrigProc = GetWindowLongPtr(vvd.vid, (int)GWL.GWL_WNDPROC);
+            vvd.win32OrigProc = (IntPtr.Size == 8) ? GetWindowLongPtr64(vvd.vid, (int)GWL.GWL_WNDPROC) : GetWindowLongPtr(vvd.vid, (int)GWL.GWL_WNDPROC);
             // Stored in vvd so the delegate stays reachable for as long as its pointer is the
             // window procedure.
             vvd.win32NewProcHandler = new VideoViewData.Win32WndProcHandler(ListenWin32WndProc);
-            SetWindowLong32(vvd.vid, (int)GWL.GWL_WNDPROC, Marshal.GetFunctionPointerForDelegate(vvd.win32NewProcHandler));
+            if (IntPtr.Size == 8)
+                SetWindowLongPtr64(vvd.vid, (int)GWL.GWL_WNDPROC, Marshal.GetFunctionPointerForDelegate(vvd.win32NewProcHandler));
+            else
+                SetWindowLong32(vvd.vid, (int)GWL.GWL_WNDPROC, Marshal.GetFunctionPointerForDelegate(vvd.win32NewProcHandler));
         }
 
         /// <summary>
@@ -197,7 +207,10 @@ namespace RennoZa.CommApp.Video
             if (vvd.win32OrigProc==IntPtr.Zero || vvd.vid==IntPtr.Zero)
                 return;
 
-            SetWindowLong32(vvd.vid, (int)GWL.GWL_WNDPROC, vvd.win32OrigProc);
+            if (IntPtr.Size == 8)
+                SetWindowLongPtr64(vvd.vid, (int)GWL.GWL_WNDPROC, vvd.win32OrigProc);
+            else
+                SetWindowLong32(vvd.vid, (int)GWL.GWL_WNDPROC, vvd.win32OrigProc);
             // The delegate is dropped only after the original procedure is back in place, because
             // the window calls through the pointer until then.
             vvd.win32NewProcHandler = null;
@@ -310,7 +323,11 @@ namespace RennoZa.CommApp.Video
             if (vidList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addVid: Vid Key error - " + newCallID, null);
+                // The replaced entry's hook goes and the new one is hooked, so the hook never
+                // forwards to an entry that holds no original procedure.
+                WinProcListenerRestoreOrig(vidList[newCallID]);
                 vidList[newCallID] = tmpVid;
+                WinProcListenerInject(tmpVid);
                 return;
             }
 
@@ -344,7 +361,11 @@ namespace RennoZa.CommApp.Video
             if (prevList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addPrev: Prev Key error - " + newCallID, null);
+                // The replaced entry's hook goes and the new one is hooked, so the hook never
+                // forwards to an entry that holds no original procedure.
+                WinProcListenerRestoreOrig(prevList[newCallID]);
                 prevList[newCallID] = tmpVid;
+                WinProcListenerInject(tmpVid);
                 return;
             }
 
