@@ -13,7 +13,6 @@ using SipEngine;
 
 using RennoZa.Common;
 using RennoZa.Common.Chat;
-using RennoZa.Common.Utils;
 using RennoZa.Common.Contacts;
 using RennoZa.Common.History;
 using RennoZa.Common.DataTypes;
@@ -33,11 +32,8 @@ using System.Net.Sockets;
 using System.Drawing.Imaging;
 using RennoZa.Common.Enumerations;
 using RennoZa.Common.SQLite3;
-using RennoZa.Common.Xml;
-using RennoZa.App.Notifications;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections;
-using RennoZa.Common.Chat.Base;
 
 
 namespace RennoZa.App
@@ -851,9 +847,9 @@ namespace RennoZa.App
         // on engine threads, on the "endCall thread" and on the queue worker.
         phone.RegisterThread();
 
-        if (callStatePreAction(ref newACI))
+        try
             {
-            try
+            if (callStatePreAction(ref newACI))
                 {
                     // Works on the stored ciTable entry from here on. callStatePreAction has just
                     // copied the new state into it, so the actions and notifications all act on
@@ -862,16 +858,16 @@ namespace RennoZa.App
                     respondToState(ref newACI);
                     callStateNotify(ref newACI);
                     callStatePostAction(ref newACI);
-                    } // try
+                    } // if( callStatePreAction(ref newACI) )
+            } // try
                     catch
                     {
-                    // Any exception in the action or notify chain ends the call. This passes the
+                    // Any exception in the merge, action or notify chain ends the call. This passes the
                     // local object so that EndCall can still act if the entry is already gone from
                     // ciTable.
                     EndCall(newACI.call_id, newACI);
                     } // catch
 
-            } // if( callStatePreAction(ref newACI) )
             // Released on every path, including the catch above. An early return before this line
             // would block all later call events.
             callStateMutex.ReleaseMutex();
@@ -4102,10 +4098,12 @@ public void SendDeleteVoicemail(string mess_id)
         }
     
     /// <summary>
-    /// Only a running screen saver in front of a window other than the main one is closed.
+    /// Only a running screen saver in front of a window other than the main one is closed. The
+    /// user32 calls exist only on Windows, so elsewhere there is nothing to close.
     /// </summary>
     public void KillScreenServerIfActive()
         {
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
         if (GetScreenSaverActive())
             {
 
@@ -6328,8 +6326,8 @@ public void SendDeleteVoicemail(string mess_id)
 
     /// <summary>
     /// Drains the shared call-state queue on one worker thread. Each request runs in turn, and the
-    /// loop spins in 5 ms steps while threadedProcessing is true. Only the default branch and the
-    /// catch clear that flag here, so a handled request waits until something else resets it. When
+    /// loop spins in 5 ms steps while threadedProcessing is true; the flag is cleared once the
+    /// request is handled, or on the default branch or the catch. When
     /// the queue is found empty, the running flag is cleared so that the next enqueue starts a
     /// fresh worker.
     /// </summary>
@@ -6370,6 +6368,7 @@ public void SendDeleteVoicemail(string mess_id)
                 }
 
                 } // switch
+            threadedProcessing = false;
                 
             } catch (System.Exception ex ) {
                 CommonLogger.Warn("MainForm.ICallState, aciThreadWotk() error!", ex);
@@ -6686,7 +6685,7 @@ public void SendDeleteVoicemail(string mess_id)
 
         if (String.IsNullOrEmpty(server))
             {
-            if (userData.Server.Count > 0)
+            if (userData.Server?.Count > 0)
                 {
                 newUri += "@" + userData.Server[0].Server + ">";
                 }

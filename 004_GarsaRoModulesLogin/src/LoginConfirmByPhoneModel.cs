@@ -2,9 +2,7 @@ using System;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 
-using LinphoneInterface;
 using GarsaRo.Infrastructure;
-using LanmeniaCommon;
 
 namespace GarsaRo.Modules.Login
 {

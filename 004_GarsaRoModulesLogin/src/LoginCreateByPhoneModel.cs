@@ -3,9 +3,7 @@ using System.Text.RegularExpressions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 
-using LanmeniaCommon;
 using GarsaRo.Infrastructure;
-using LinphoneInterface;
 
 namespace GarsaRo.Modules.Login
 {

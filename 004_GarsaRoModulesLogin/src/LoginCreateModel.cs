@@ -3,9 +3,6 @@ using System.Text.RegularExpressions;
 using Microsoft.Practices.Prism.ViewModel;
 using Microsoft.Practices.Prism.Commands;
 
-using LanmeniaCommon;
-using LinphoneInterface;
-
 namespace GarsaRo.Modules.Login
 {
     /// <summary>
@@ -127,10 +124,9 @@ namespace GarsaRo.Modules.Login
             // digits, dots and underscores, case ignored: "ab.c_12" passes, "1abcdef" fails.
             UsernameValid = !String.IsNullOrEmpty(mUserName) && mUserName.Length >= 6 && char.IsLetter(mUserName[0]) && mUserName.Length <= 14 && Regex.IsMatch(mUserName, "^[a-z0-9\\._]+$", RegexOptions.IgnoreCase);
             EmailValid = !String.IsNullOrEmpty(mUserEmail) && mUserEmail.Length >= 4 && Regex.IsMatch(mUserEmail, "^[_A-Za-z0-9-\\+]+(\\.[_A-Za-z0-9-]+)*@[A-Za-z0-9-]+(\\.[A-Za-z0-9]+)*(\\.[A-Za-z]{2,})$");
-            // Only a minimum length of six is checked; the two passwords are never compared with
-            // each other.
+            // A password needs six characters, and the repeated one must equal the first.
             PasswordValid = !String.IsNullOrEmpty(mPassword) && mPassword.Length >= 6;
-            Password2Valid = !String.IsNullOrEmpty(mPassword2) && mPassword2.Length >= 6;
+            Password2Valid = !String.IsNullOrEmpty(mPassword2) && mPassword2.Length >= 6 && mPassword2 == mPassword;
             // Create is enabled only when all four checks pass; every setter re-runs this so the
             // flag stays current.
             CreateEnabled = UsernameValid && EmailValid && mPasswordValid && Password2Valid;

@@ -436,7 +436,8 @@ namespace GarsaRo.Modules.Login
                     // Polls every 200 ms until the CountMan setter has filled Countries; without
                     // it, UserName could not map a country code to a selection.
                     while (!mCountriesLoaded) { Thread.Sleep(200); }
-                    string lName = mLoginMan.getAutologin();
+                    // getAutologin gives null when no name is stored; DecomposeUserName needs a string.
+                    string lName = mLoginMan.getAutologin() ?? "";
                     UserName = lName;
                     if (!string.IsNullOrEmpty(lName))
                     {

@@ -6,7 +6,6 @@ using Microsoft.Practices.Prism.Mef;
 
 using System.Windows;
 using Microsoft.Practices.Prism.Events;
-using Common;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism;
 using GarsaRo.Infrastructure;
@@ -120,7 +119,7 @@ namespace GarsaRo.Modules.Login
         //--
         public List<String> getUsers()
         {
-            return mUsersManager.getUsers();
+            return mUsersManager.getUsers(this);
         }
 
         /// <summary>
@@ -503,10 +502,7 @@ namespace GarsaRo.Modules.Login
                                 {
                                     uriQuery.Add("COUNTRYCODE", uriDpicts["COUNTRYCODE"]);
                                 }
-                                // This checks COUNTRYCODE but reads PHONENUMBER, so data with only
-                                // COUNTRYCODE throws KeyNotFoundException inside the dispatcher
-                                // call.
-                                if (uriDpicts.ContainsKey("COUNTRYCODE"))
+                                if (uriDpicts.ContainsKey("PHONENUMBER"))
                                 {
                                     uriQuery.Add("PHONENUMBER", uriDpicts["PHONENUMBER"]);
                                 }
@@ -621,9 +617,7 @@ namespace GarsaRo.Modules.Login
                             {
                                 uriQuery.Add("COUNTRYCODE", uriDpicts["COUNTRYCODE"]);
                             }
-                            // The key checked and the key read differ here too, so a missing
-                            // PHONENUMBER throws.
-                            if (uriDpicts.ContainsKey("COUNTRYCODE"))
+                            if (uriDpicts.ContainsKey("PHONENUMBER"))
                             {
                                 uriQuery.Add("PHONENUMBER", uriDpicts["PHONENUMBER"]);
                             }

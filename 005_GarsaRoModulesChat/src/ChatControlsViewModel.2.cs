@@ -72,6 +72,7 @@ namespace GarsaRo.Modules.Chat
     public enum EChatFunction
     {
         ecfNone,
+        ecfNONE = ecfNone,
         ecfID,
         ecfCONF,
         ecfREAD,

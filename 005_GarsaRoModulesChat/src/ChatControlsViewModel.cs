@@ -390,11 +390,11 @@ namespace GarsaRo.Modules.Chat
         /// </summary>
         public void onRatesNumber(string number, CRnumber data)
         {
-            if(String.IsNullOrEmpty(data.sr.d))
+            if(data.sr == null || String.IsNullOrEmpty(data.sr.d))
             {
                 MessageCost = "Paid SMS";
             }
-            if (IsInt && (number == mAddress))
+            if (IsInt && (number == mAddress) && data.sr != null)
             {
                 MessageCost = data.sr.r+"$";
             }

@@ -280,6 +280,7 @@ namespace GarsaRo.Modules.Chat
                 string lMessId = (string)(result.ReqAtt as Dictionary<string, Object>)["messid"];
                 lCm = SQLite3Chat.getInstance().getMessageWithID(lMessId);
             }
+            if (lCm == null) return;
             lCm.PathThumb = result.ResData;
             
             notifyMessageUpdate(lCm);
@@ -305,6 +306,7 @@ namespace GarsaRo.Modules.Chat
                 string lMessId = (string)(result.ReqAtt as Dictionary<string, Object>)["messid"];
                 lCm = SQLite3Chat.getInstance().getMessageWithID(lMessId);
             }
+            if (lCm == null) return;
 
             lCm.PathFull = result.ResData;
             lCm.Status = "Downloaded";

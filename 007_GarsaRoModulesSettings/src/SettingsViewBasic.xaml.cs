@@ -31,6 +31,9 @@ namespace GarsaRo.Modules.Settings
             PnlButtons.Height = 0.0;
             PnlDelete.Height = 24.0;
             PnlAutologin.Height = 24.0;
+            // The main menu clears the region, which removes this view without OnNavigatedFrom;
+            // the lists are emptied then too, or the next show would list every device twice.
+            this.Unloaded += (s, e) => { if (mViewModel != null) mViewModel.ClearDevsThreaded(); };
           }
 
         [Import]

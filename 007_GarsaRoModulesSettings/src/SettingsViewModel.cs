@@ -157,6 +157,8 @@ namespace GarsaRo.Modules.Settings
         /// </summary>
         public void GetDevsThreaded()
         {
+            // Fetched again on each show: the import may have run before this user signed in.
+            mWebApi.WebApiGetVoicemial(resWebApiGetVoicemail);
             System.Threading.ThreadPool.QueueUserWorkItem((resp) =>
             {
                 getDevs();
@@ -184,13 +186,17 @@ namespace GarsaRo.Modules.Settings
             // every 50 ms, with no timeout, until all three callbacks have run.
             bool audSink = false, audSource = false, vidDev = false;
 
+            // The phone answers only while it holds a client, and removeSipClient drops whichever
+            // it holds, so this view model registers again before asking.
+            mRennoZa.addSipClient(this);
             mRennoZa.getAudioSinkDevs(this, new Action<object>((res) => {
                 // A result that is not a dictionary adds nothing, and that list stays empty.
                 if (res is Dictionary<int, string>)
                 {
-                    // Invoke is synchronous, so the devices are already in the list when the flag
-                    // is set.
-                    mWindModel.MainWindow.Dispatcher.Invoke(new Action<object>((p) =>
+                    // The flag is set on the UI thread once the devices are in the list. BeginInvoke
+                    // does not wait: the phone runs this callback under its reader lock, and the UI
+                    // thread may be waiting for the writer lock in add/removeSipClient.
+                    mWindModel.MainWindow.Dispatcher.BeginInvoke(new Action<object>((p) =>
                     {
                         Dictionary<int, string> devs = (Dictionary<int, string>)res;
                         AVDeviceModel newDev;
@@ -199,16 +205,17 @@ namespace GarsaRo.Modules.Settings
                             newDev = new AVDeviceModel(dev.Key, dev.Value);
                             mSettingsData.AudioSinkDevs.Add(newDev);
                         }
+                        audSink = true;
                     }), new object[] { res });
                 }
-                audSink = true;
+                else audSink = true;
 
             }));
             mRennoZa.getAudioSourceDevs(this, new Action<object>((res) =>
             {
                 if (res is Dictionary<int, string>)
                 {
-                    mWindModel.MainWindow.Dispatcher.Invoke(new Action<object>((p) =>
+                    mWindModel.MainWindow.Dispatcher.BeginInvoke(new Action<object>((p) =>
                     {
                         Dictionary<int, string> devs = (Dictionary<int, string>)res;
                         AVDeviceModel newDev;
@@ -217,15 +224,16 @@ namespace GarsaRo.Modules.Settings
                             newDev = new AVDeviceModel(dev.Key, dev.Value);
                             mSettingsData.AudioSourceDevs.Add(newDev);
                         }
+                        audSource = true;
                     }), new object[] { res });
                 }
-                audSource = true;
+                else audSource = true;
             }));
             mRennoZa.getVideoDevs(this, new Action<object>((res) =>
             {
                 if (res is Dictionary<int, string>)
                 {
-                    mWindModel.MainWindow.Dispatcher.Invoke(new Action<object>((p) =>
+                    mWindModel.MainWindow.Dispatcher.BeginInvoke(new Action<object>((p) =>
                     {
                         Dictionary<int, string> devs = (Dictionary<int, string>)res;
                         AVDeviceModel newDev;
@@ -234,9 +242,10 @@ namespace GarsaRo.Modules.Settings
                             newDev = new AVDeviceModel(dev.Key, dev.Value);
                             mSettingsData.VideoDevs.Add(newDev);
                         }
+                        vidDev = true;
                     }), new object[] { res });
                 }
-                vidDev = true;
+                else vidDev = true;
             }));
 
 

@@ -205,6 +205,11 @@ namespace GarsaRo.Modules.Calls
                     else
                         CallContact = (RennoZa.Common.Contacts.Contact)(mContFinder.getContactBySip(Address, true, call.dispName));
                 }
+                if (mCallContact == null)
+                {
+                    DisplayName = call.dispName;
+                    return;
+                }
                 DisplayName = mCallContact.DisplayName;
                 // The avatar comes from presence data; when there is no status, Avatar and
                 // AvatarVec are left as they were.

@@ -7,6 +7,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Threading;
+using GarsaRo.Infrastructure;
 
 namespace GarsaRo.Modules.Calls
 {
@@ -15,11 +16,18 @@ namespace GarsaRo.Modules.Calls
 	/// </summary>
 	[PartCreationPolicy(CreationPolicy.NonShared)]
 	[Export]
-	public class CallsDataModel : NotificationObject
+	public class CallsDataModel : NotificationObject, ICallsClient
 	{
         private CompositionContainer mCompCont;
         [Import]
         public CompositionContainer CompCont { get { return mCompCont; } set { mCompCont = value; } }
+
+        /// <summary>
+        /// On import the model registers with the calls manager, so its lists follow the calls.
+        /// </summary>
+        private ICallsManager mCallsMan;
+        [Import]
+        public ICallsManager CallsMan { get { return mCallsMan; } set { mCallsMan = value; mCallsMan.registerClient(this); } }
 
         /// <summary>
         /// Ordinary non-thread-safe collection, so UI bindings see changes; the lock below guards
@@ -219,6 +227,32 @@ namespace GarsaRo.Modules.Calls
             }
         }
 
-        
+        #region ICallsClient
+        public void onCallAdded(object cnt)
+        {
+            if (cnt is RennoZa.App.DataTypes.AppCallInfo)
+                addCall(cnt as RennoZa.App.DataTypes.AppCallInfo);
+        }
+        public void onCallUpdate(object cnt)
+        {
+            if (cnt is RennoZa.App.DataTypes.AppCallInfo)
+                updateCall(cnt as RennoZa.App.DataTypes.AppCallInfo);
+        }
+        public void onCallRemoved(object cnt)
+        {
+            if (cnt is RennoZa.App.DataTypes.AppCallInfo)
+                removeCall((cnt as RennoZa.App.DataTypes.AppCallInfo).call_id);
+        }
+        public bool ownsCall(string callID)
+        {
+            return ContainsCall(callID);
+        }
+        public void onVideoAdded(object newVid)
+        {
+        }
+        public void onVideoRemoved(object oldVid)
+        {
+        }
+        #endregion
 	}
 }

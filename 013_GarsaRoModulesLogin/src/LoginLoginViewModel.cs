@@ -34,6 +34,7 @@ namespace GarsaRo.Modules.Login
             LoginCommand = new DelegateCommand<object>(LoginExecute);
             ForgotCommand = new DelegateCommand<object>(ForgotExecute);
             CreateCommand = new DelegateCommand<object>(CreateExecute);
+            CreateByPhoneCommand = new DelegateCommand<object>(CreateByPhoneExecute);
         }
 
 
@@ -72,6 +73,13 @@ namespace GarsaRo.Modules.Login
         {
             // Shows the create-account form in the same region that holds the sign-in form.
             mRegionManager.RequestNavigate("RegionLoginFormBaseView", new Uri("LoginCreateViewBasic", UriKind.Relative));
+        }
+
+        public ICommand CreateByPhoneCommand { get; private set; }
+        private void CreateByPhoneExecute(object obj)
+        {
+            // The phone sign-up form goes to the same region.
+            mRegionManager.RequestNavigate("RegionLoginFormBaseView", new Uri("LoginCreateByPhoneViewBasic", UriKind.Relative));
         }
 
 

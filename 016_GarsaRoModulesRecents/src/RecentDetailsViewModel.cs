@@ -16,8 +16,6 @@ using System.Windows.Data;
 using System.ComponentModel;
 using System.Threading;
 using RennoZa.Common.Contacts;
-using RennoZa.Common.Messaging.Core;
-using RennoZa.Common.Streaming.File.DataTypes;
 
 namespace GarsaRo.Modules.Recents
 {
@@ -436,11 +434,11 @@ namespace GarsaRo.Modules.Recents
         }
         private void RemoveItem(RecentDetailsItemViewData item)
         {
-            if ((item.ItemType == EnumRecentType.CallIncoming) || (item.ItemType == EnumRecentType.CallOutgoing))
+            if ((item.ItemType == EnumRecentType.CallIncoming) || (item.ItemType == EnumRecentType.CallOutgoing) || (item.ItemType == EnumRecentType.Voicemail))
             {
                 mRecentMan.RemoveHistoryCallItem(item.ItemID);
             }
-            if ((item.ItemType == EnumRecentType.MessageIncoming) || (item.ItemType == EnumRecentType.MessageOutgoing))
+            if ((item.ItemType == EnumRecentType.MessageIncoming) || (item.ItemType == EnumRecentType.MessageOutgoing) || (item.ItemType == EnumRecentType.Attachment))
             {
                 mRecentMan.RemoveHistoryMessItem(item.ItemID);
             }

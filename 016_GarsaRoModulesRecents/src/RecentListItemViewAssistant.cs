@@ -11,6 +11,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using GarsaRo.Infrastructure;
 using GarsaRo.Infrastructure.Interfaces;
+using RennoZa.Common.History;
 
 namespace GarsaRo.Modules.Recents
 {
@@ -57,16 +58,19 @@ namespace GarsaRo.Modules.Recents
 
                     System.Drawing.Bitmap icon = null;
                     // An unknown type name leaves icon null, so the box stays empty for that row.
-                    switch (xamlContent)
+                    // The name is parsed back: an aliased call type prints as any of its names.
+                    CallTypeE callType;
+                    Enum.TryParse(xamlContent, out callType);
+                    switch (callType)
                     {
-                        case "CtCallMissed": icon = Recents.Properties.Resources.recents_details_missed_call_big; break;
-                        case "CtCallNotAnswered": icon = Recents.Properties.Resources.recents_details_failed_call_big; break;
-                        case "CtCallRecieved": icon = Recents.Properties.Resources.recents_details_incoming_call_big; break;
-                        case "CtCallDialed": icon = Recents.Properties.Resources.recents_details_outgoing_call_big; break;
-                        case "CtVoicemailNew": icon = Recents.Properties.Resources.recents_details_voicemail_new_big; break;
+                        case CallTypeE.CtCallMissed: icon = Recents.Properties.Resources.recents_details_missed_call_big; break;
+                        case CallTypeE.CtCallNotAnswered: icon = Recents.Properties.Resources.recents_details_failed_call_big; break;
+                        case CallTypeE.CtCallRecieved: icon = Recents.Properties.Resources.recents_details_incoming_call_big; break;
+                        case CallTypeE.CtCallDialed: icon = Recents.Properties.Resources.recents_details_outgoing_call_big; break;
+                        case CallTypeE.CtVoicemailNew: icon = Recents.Properties.Resources.recents_details_voicemail_new_big; break;
                         // New and unheard voicemails share the same icon.
-                        case "CtVoicemailUnheard": icon = Recents.Properties.Resources.recents_details_voicemail_new_big; break;
-                        case "CtVoicemailOld": icon = Recents.Properties.Resources.recents_details_voicemail_old_big; break;
+                        case CallTypeE.CtVoicemailUnheard: icon = Recents.Properties.Resources.recents_details_voicemail_new_big; break;
+                        case CallTypeE.CtVoicemailOld: icon = Recents.Properties.Resources.recents_details_voicemail_old_big; break;
                     }
                     if (icon != null)
                     {

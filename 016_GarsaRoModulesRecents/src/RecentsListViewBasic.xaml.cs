@@ -38,5 +38,14 @@ namespace GarsaRo.Modules.Recents
             scv.ScrollToVerticalOffset(scv.VerticalOffset - e.Delta);
             e.Handled = true;
         }
+
+        /// <summary>
+        /// The list asks for its recents each time it is shown.
+        /// </summary>
+        private void UserControl_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+                ((IRecentListService)DataContext).RequestRefresh();
+        }
     }
 }

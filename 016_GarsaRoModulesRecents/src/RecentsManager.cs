@@ -166,7 +166,7 @@ namespace GarsaRo.Modules.Recents
             // voicemails.
             if ((newRI.ItemType == EnumRecentType.CHAT && newRI.MessStatus == "New")
                 || (newRI.ItemType == EnumRecentType.SMS && newRI.MessStatus == "New")
-                || (newRI.ItemType == EnumRecentType.CALL && (newRI.CallType == CallTypeE.MissedCall || newRI.CallType == CallTypeE.VoicemailNew)))
+                || ((newRI.ItemType == EnumRecentType.CALL || newRI.ItemType == EnumRecentType.VOICEMAIL) && (newRI.CallType == CallTypeE.MissedCall || newRI.CallType == CallTypeE.VoicemailNew)))
             {
                 // Items that came from the server sync are synchronized, so they never flash the
                 // window or play the sound. Only locally arrived events do.
@@ -208,13 +208,19 @@ namespace GarsaRo.Modules.Recents
         public void RequestServerHistory()
         {
             // Runs on a pool thread for the whole app lifetime. NotifyAppClosing clears _keepGoing
-            // and ends the loop.
+            // and ends the loop. Each contact sync asks again: a running loop then syncs once more
+            // rather than being started twice.
+            if (_keepGoing)
+            {
+                SyncOnce();
+                return;
+            }
+            _keepGoing = true;
             ThreadPool.QueueUserWorkItem(resp =>
                 {
                     // Registers for app-state changes so the closing notice can stop this loop.
                     mAppState = mCompCont.GetExportedValue<IAppState>();
                     mAppState.RegisterAppStateClient(this);
-                    _keepGoing = true;
                     while (_keepGoing)
                     {
                         if ((mWebApi != null) && (mRecentsDB != null) && (mChatMan != null) && (mHistMan != null))

@@ -19,7 +19,10 @@ namespace GarsaRo.Modules.User
     [Export(typeof(IUserManager)), PartCreationPolicy(CreationPolicy.Shared)]
     public class UserManager : NotificationObject, IUserManager, IPresenceClient
     {
-        AppCenter appCe;
+        /// <summary>
+        /// Read at each use: PelneDex starts AppCenter, possibly after this manager is composed.
+        /// </summary>
+        AppCenter appCe { get { return AppCenter.Instance; } }
         ApplicationData mAppData;
         private WindowsModel mWindModel;
         PelneDex mRennoZa;
@@ -46,7 +49,6 @@ namespace GarsaRo.Modules.User
         [ImportingConstructor]
         public UserManager()
         {
-            appCe = AppCenter.Instance;
         }
 
         [Import]
@@ -136,13 +138,17 @@ namespace GarsaRo.Modules.User
         private void resWebAPiProfile(WebApiResWrapper<CTpresonalData> resData)
         {
 
-            // The indexer throws if the ID is not in the queue, so each response must match a
-            // request added by RequestUserProfile.
-            IUserClient c = reqQueue[resData.ReqID];
+            IUserClient c;
+            // Each response matches a request added by RequestUserProfile, which holds the lock
+            // until its ID is in the queue.
+            lock (reqQueue)
+            {
+                c = reqQueue[resData.ReqID];
 
-            // The entry is removed before the result code is checked, so a failed request leaves
-            // nothing behind and its client is never called.
-            reqQueue.Remove(resData.ReqID);
+                // The entry is removed before the result code is checked, so a failed request leaves
+                // nothing behind and its client is never called.
+                reqQueue.Remove(resData.ReqID);
+            }
 
             if (resData.ResCode == 200 && resData.ResData != null)
             {
@@ -170,10 +176,13 @@ namespace GarsaRo.Modules.User
             // the callback; later calls get the cached copy on a new thread.
             if (userData == null)
             {
-                Int32 reqID = mWebApi.WebApiProfile(new Action<WebApiResWrapper<CTpresonalData>>(resWebAPiProfile), "");
-                // The ID is added after the call returns; a response that arrives before this line
-                // would not find its client.
-                reqQueue.Add(reqID, client);
+                // The ID is added after the call returns; the lock keeps a fast response waiting
+                // until its client is in the queue.
+                lock (reqQueue)
+                {
+                    Int32 reqID = mWebApi.WebApiProfile(new Action<WebApiResWrapper<CTpresonalData>>(resWebAPiProfile), "");
+                    reqQueue.Add(reqID, client);
+                }
             }
             else
             {
@@ -434,13 +443,15 @@ namespace GarsaRo.Modules.User
 
         private void resWebApiChangePassword(WebApiResWrapper<string> resData)
         {
-            // Unknown request IDs are ignored, so the client is never called for them.
-            if (reqQueue.ContainsKey(resData.ReqID))
+            IUserClient c = null;
+            lock (reqQueue)
             {
-
-                IUserClient c = reqQueue[resData.ReqID];
-
-                reqQueue.Remove(resData.ReqID);
+                if (reqQueue.TryGetValue(resData.ReqID, out c))
+                    reqQueue.Remove(resData.ReqID);
+            }
+            // Unknown request IDs are ignored, so the client is never called for them.
+            if (c != null)
+            {
 
                 // Throws if the request attributes lack "data".
                 object d = ((Dictionary<string, object>)resData.ReqAtt)["data"];
@@ -477,8 +488,11 @@ namespace GarsaRo.Modules.User
 
         public void setUserPassword(IUserClient client, string oldPass, string newPass)
         {
-            Int32 id = mWebApi.WebApiChangePassword(new Action<WebApiResWrapper<string>>(resWebApiChangePassword), oldPass, newPass);
-            reqQueue.Add(id, client);
+            lock (reqQueue)
+            {
+                Int32 id = mWebApi.WebApiChangePassword(new Action<WebApiResWrapper<string>>(resWebApiChangePassword), oldPass, newPass);
+                reqQueue.Add(id, client);
+            }
         }
 
 

@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using AppCenter.Common;
 using Microsoft.Practices.Prism.Commands;
 using System.ComponentModel.Composition.Hosting;
 using System.Collections.ObjectModel;

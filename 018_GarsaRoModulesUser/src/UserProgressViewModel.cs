@@ -6,7 +6,6 @@ using GarsaRo.Infrastructure;
 using System.Windows.Input;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
-using AppCenter.Common;
 using Microsoft.Practices.Prism.Commands;
 using System.ComponentModel.Composition.Hosting;
 using Microsoft.Practices.Prism.Regions;

@@ -631,6 +631,15 @@ namespace GarsaRo
             RegionManager.SetRegionManager(this.CurrentViewContent, regionManager);
             RegionManager.SetRegionName(this.CurrentViewContent, "RegionCurrentView");
 
+            RegionManager.SetRegionManager(this.CurrentViewShadowContent, regionManager);
+            RegionManager.SetRegionName(this.CurrentViewShadowContent, "RegionCurrentViewShadow");
+
+            RegionManager.SetRegionManager(this.CurrentViewSmallShadowContent, regionManager);
+            RegionManager.SetRegionName(this.CurrentViewSmallShadowContent, "RegionCurrentViewSmallShadow");
+
+            RegionManager.SetRegionManager(this.InformationContent, regionManager);
+            RegionManager.SetRegionName(this.InformationContent, "RegionInformation");
+
             // The regions must be named and attached before these navigation requests.
             regionManager.RequestNavigate("RegionFormCaption", new Uri("FormCaptionViewBasic", UriKind.Relative));
             regionManager.RequestNavigate("RegionMainMenu", new Uri("MainMenuViewBasic", UriKind.Relative));

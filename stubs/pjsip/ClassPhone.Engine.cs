@@ -1,9 +1,10 @@
 // Stand-in for the engine half of SipEngine.ClassPhone (the other half is
 // 008_SipEngine/src/ClassPhone.cs): the members RennoZa.App calls, written over the pjsip
 // stand-in (NativeMethods.cs). Calls, registrations and sent requests behave as described there;
-// events the network brings in the real engine (incoming call, MESSAGE, NOTIFY, message waiting,
-// DTMF) come only through the delegate fields and queues (callStateDelegate, mesQueue, notifyQueue,
-// mwiDelegate, onDTMFCallbackDelegate...), raised by whoever stands for the network.
+// events the network brings in the real engine (MESSAGE, NOTIFY, message waiting, DTMF) come only
+// through the delegate fields and queues (mesQueue, notifyQueue, mwiDelegate,
+// onDTMFCallbackDelegate...), raised by whoever stands for the network, who brings an incoming call
+// through IncomingCall.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -379,6 +380,18 @@ namespace SipEngine {
 			    {
 			        callStateDelegate(pci);
 			    }
+			}
+
+			/// <summary>
+			/// Stands for the network: a call from from_uri to the account arrives; it is reported
+			/// (INCOMING, isNew) through callStateDelegate and then answered or ended as any call.
+			/// Returns the call id or -1.
+			/// </summary>
+			public int IncomingCall(string from_uri, int acc_id, bool video) {
+			    int call_id;
+			    CallData data = new CallData();
+			    data.video = video;
+			    return (NativeMethods.pjsua_call_incoming(acc_id, from_uri, video, data, out call_id) == PJ_SUCCESS) ? call_id : -1;
 			}
 
 			public void AnswerCall(int call_id, bool video, bool auto) {

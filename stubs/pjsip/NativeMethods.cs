@@ -4,7 +4,8 @@
 // call placed is answered (180, 200, ACK) with one audio stream; re-INVITEs (hold, unhold, a video
 // offer) are accepted, audio only; a transfer's REFER is accepted and the call then ends; requests
 // sent outside a call (MESSAGE, INFO) and PUBLISH/SUBSCRIBE get 200 OK. Nothing ever comes in
-// unasked (incoming calls, MESSAGE, NOTIFY, DTMF): those are raised through ClassPhone's fields.
+// unasked (MESSAGE, NOTIFY, DTMF): those are raised through ClassPhone's fields; an incoming call
+// is brought by ClassPhone.IncomingCall (pjsua_call_incoming).
 // Sound ports are conference bridge slots only: a WAV player lasts as long as its data while it is
 // connected to a sink, a recorder writes silence for as long as a source is connected to it.
 // Callbacks run one after another on the engine's worker thread.
@@ -549,6 +550,34 @@ namespace SipEngine
                 Step(c, pjsip_inv_state.PJSIP_INV_STATE_CALLING, 0, null);
                 Step(c, pjsip_inv_state.PJSIP_INV_STATE_EARLY, 180, "Ringing");
                 Answered(c);
+            }
+            return PJ_SUCCESS;
+        }
+
+        /** An INVITE from the network: a call to the account arrives and waits here (INCOMING). */
+        public static int pjsua_call_incoming(int acc_id, string from_uri, bool video, object user_data, out int call_id)
+        {
+            call_id = PJSUA_INVALID_ID;
+            lock (lck)
+            {
+                Acc acc = GetAcc(acc_id);
+                int i = Array.IndexOf(calls, null);
+                if (acc == null || String.IsNullOrEmpty(from_uri) || i < 0)
+                {
+                    return (i < 0) ? PJ_ETOOMANY : PJ_EINVAL;
+                }
+                Call c = new Call();
+                c.id = i;
+                c.acc_id = acc_id;
+                c.role = 1;
+                c.local_info = acc.uri;
+                c.remote_info = from_uri;
+                c.call_id = NewCallId();
+                c.video = video;
+                c.user_data = user_data;
+                calls[i] = c;
+                call_id = i;
+                Step(c, pjsip_inv_state.PJSIP_INV_STATE_INCOMING, 0, null);
             }
             return PJ_SUCCESS;
         }

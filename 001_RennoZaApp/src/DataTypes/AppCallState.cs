@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using RennoZa.Common.Helpers;
 using RennoZa.Common.History;
-using RennoZa.Common.System;
 using RennoZa.Common.DataTypes;
-using RennoZa.Common.Configuration;
 using RennoZa.Common;
 using RennoZa.App.Enums;
-using RennoZa.App.Business;
-using RennoZa.Common.Business;
 
 namespace RennoZa.App.DataTypes
 {

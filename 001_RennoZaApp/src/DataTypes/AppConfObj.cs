@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using RennoZa.Common.SQLite3;
-using RennoZa.RestConnector;
-using RennoZa.ApiV1;
 using System.Windows.Forms;
 using RennoZa.Common.Logger;
 using RennoZa.Common;
@@ -226,7 +224,7 @@ namespace RennoZa.App.DataTypes
                 }
                 // Add newWebcamID as possibly Id of rendered provided by eglView.c in pjsip library
                 // which maps capture Id from webcamsList to rendered Id with offset 1
-                if (!vidIdFound && appC.IsVelvaDex)
+                if (!vidIdFound && appC.IsTMeeting)
                 {
                     // Second pass: a rendered-device ID is the capture ID plus 1, so for example
                     // an ID of 3 selects the webcam listed with ID 2.
@@ -245,7 +243,7 @@ namespace RennoZa.App.DataTypes
 			if (appC.Phone != null)
 			{
 				// In VelvaDex mode the engine receives the ID even when not logged in.
-				if (appC.IsVelvaDex || appC.IsLoggedIn)
+				if (appC.IsTMeeting || appC.IsLoggedIn)
 					appC.Phone.SetWebcamID(newWebcamID);
 			}                
 		}
@@ -603,7 +601,7 @@ namespace RennoZa.App.DataTypes
 				aud_codecs_list = param;
 			}
 			else {
-				if (appC.IsVelvaDex)
+				if (appC.IsTMeeting)
 				{
 					aud_codecs_list = "118:GSM;119:PCMU;120:PCMA;122:G722;121:AMR;117:G729;121:G723;121:opus;122:SILK/8000/1;123:SILK/12000/1;124:SILK/16000/1;125:SILK/24000/1";
 				}

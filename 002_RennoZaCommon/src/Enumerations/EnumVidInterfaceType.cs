@@ -8,9 +8,9 @@ namespace RennoZa.Common.Enumerations
         vitBoth = 0,
         vitCall,
         vitPreview,
-        callAndConf,
-        ePanelSelector,
 
+        callAndConf = vitBoth,
+        ePanelSelector = vitBoth,
         call = vitCall,
         preview = vitPreview
     }

@@ -61,7 +61,7 @@ namespace GarsaRo.Modules.Utils
             String macISO = RegionAndLanguageHelper.GetMachineCurrentISO2();
             if (String.IsNullOrEmpty(macISO))
             {
-                RegionInfo ri = new RegionInfo(CultureInfo.CurrentCulture.LCID);
+                RegionInfo ri = RegionInfo.CurrentRegion;
                 // Table keys are upper-case and the dictionaries use the default case-sensitive
                 // comparer. TwoLetterISORegionName returns upper case, but a lower-case code such
                 // as "us" would resolve as unknown.

@@ -40,6 +40,8 @@ namespace GarsaRo.Modules.Utils
         private Dictionary<int, IRatesClient> reqPairs = new Dictionary<int, IRatesClient>();
         private void resWebAPiNumber(WebApiResWrapper<CRnumber> res)
         {
+            // Waits until getRatesNumber has stored the id of a reply that came back at once.
+            lock (reqPairs)
             if (reqPairs.ContainsKey(res.ReqID))
             {
                 IRatesClient cli = reqPairs[res.ReqID];
@@ -74,7 +76,10 @@ namespace GarsaRo.Modules.Utils
 
             // On a cache miss, WebApi must already be imported. A request id repeated while still
             // pending makes Dictionary.Add throw.
-            this.reqPairs.Add(this.mWebApi.WebApiRatesNumber(resWebAPiNumber, number), cli);
+            lock (reqPairs)
+            {
+                this.reqPairs.Add(this.mWebApi.WebApiRatesNumber(resWebAPiNumber, number), cli);
+            }
         }
 
         public void getRatesCountry(IRatesClient cli, string prefix)

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 using System.Windows;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
@@ -5,6 +6,7 @@ using GarsaRo.Infrastructure;
 using RennoZa.Common.Enumerations;
 using RennoZa.Common.Interfaces;
 using RennoZa.App.Interfaces;
+using RennoZa.App.DataTypes;
 using GarsaRo.Infrastructure.Helper;
 using RennoZa.Common.SIPClient;
 using GarsaRo.Infrastructure.Models;
@@ -21,6 +23,25 @@ namespace GarsaRo.Modules.RennoZa.Models
     internal class ViewCallStateShortModel : IViewCallStateShort
     {
         #region IViewCallStateShort
+
+        /// <summary>
+        /// AppCenter calls these on the engine's threads; the calls manager opens and updates the
+        /// call views, so each call is passed on on the UI thread and the engine waits for it.
+        /// </summary>
+        public void CallStateNewCall(AppCallInfo newACI)
+        {
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.callAdd(newACI)));
+        }
+
+        public void CallStateChanged(AppCallInfo newACI)
+        {
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.callUpdate(newACI)));
+        }
+
+        public void CallStateEndCall(AppCallInfo newACI)
+        {
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.callRemove(newACI)));
+        }
 
         /// <summary>
         /// Has no effect on any state when called.

@@ -1,9 +1,12 @@
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using Microsoft.Practices.Prism.MefExtensions.Modularity;
 using GarsaRo.Infrastructure;
 using RennoZa.Common.Enumerations;
 using RennoZa.Common.Interfaces;
 using RennoZa.App.Interfaces;
+using RennoZa.App.DataTypes;
 using System.ComponentModel.Composition;
 using GarsaRo.Infrastructure.Helper;
 using RennoZa.Common.SIPClient;
@@ -36,6 +39,28 @@ namespace GarsaRo.Modules.RennoZa.Models
         /// Always ePanelSelector, whatever the imported managers hold.
         /// </summary>
         public EnumVidInterfaceType InterfaceType { get { return EnumVidInterfaceType.ePanelSelector; } }
+
+        /// <summary>
+        /// The local camera preview window, without a call: the calls manager's clients (profile
+        /// and record views) lay it out as the only window of their panel.
+        /// </summary>
+        public void LocalCameraConnectVideo(IntPtr prevHandle)
+        {
+            ConnectVideoData cvd = new ConnectVideoData();
+            cvd.prevPtr = prevHandle;
+            cvd.vidList = new List<IntPtr>() { prevHandle };
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.videoAdd(cvd)));
+        }
+
+        public void ConnectVideo(ConnectVideoData cvd)
+        {
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.videoAdd(cvd)));
+        }
+
+        public void DisconnectVideo(DisconnectVideoData dcvd)
+        {
+            mWindModel.Application.Dispatcher.Invoke(new Action(() => mCallsMan.videoRemove(dcvd)));
+        }
 
         #endregion        
     }

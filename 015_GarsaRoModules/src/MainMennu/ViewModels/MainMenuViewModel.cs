@@ -405,7 +405,7 @@ namespace GarsaRo.Modules.MainMennu.ViewModels
 
     }
 
-    public void onRecentReady(object cnt)
+    public void onRecentReady(object cnt, bool allData = false)
     {
 
     }

@@ -1,0 +1,16 @@
+namespace RennoZa.App
+{
+    namespace DataTypes
+    {
+        /// <summary>
+        /// Kind of request queued for the call state worker (aciThreadWork).
+        /// </summary>
+        public enum CallStateQueueReq
+        {
+            callUpdate,
+            callChange,
+            vidConnect,
+            vidDisconnect
+        }
+    }
+}

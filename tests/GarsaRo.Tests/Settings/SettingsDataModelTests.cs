@@ -1,0 +1,42 @@
+using GarsaRo.Modules.Settings;
+using Xunit;
+
+namespace GarsaRo.Tests.Settings
+{
+    /// <summary>
+    /// The device selection the settings screen restores from the phone's IDs (007
+    /// SettingsDataModel, filled by SettingsViewModel.getDevs/getCurrentData).
+    /// </summary>
+    public class SettingsDataModelTests
+    {
+        [Fact]
+        public void SelectById_TakesFirstEntryWithThatId_UnknownIdKeepsSelection()
+        {
+            SettingsDataModel data = new SettingsDataModel();
+            data.AudioSourceDevs.Add(new AVDeviceModel(0, "Default"));
+            data.AudioSourceDevs.Add(new AVDeviceModel(3, "Headset"));
+            data.AudioSourceDevs.Add(new AVDeviceModel(3, "Headset copy"));
+
+            data.SelectAudioSourceDev(3);
+            Assert.Equal("Headset", data.AudioSourceDevSelected.DevName);
+
+            data.SelectAudioSourceDev(-1);
+            Assert.Equal("Headset", data.AudioSourceDevSelected.DevName);
+        }
+
+        [Fact]
+        public void NullSelection_KeepsCamera_ButClearsAudioDevice()
+        {
+            SettingsDataModel data = new SettingsDataModel();
+            AVDeviceModel cam = new AVDeviceModel(1, "Camera");
+            data.VideoDevSelected = cam;
+            data.AudioSinkDevSelected = new AVDeviceModel(2, "Speaker");
+
+            data.VideoDevSelected = null;
+            data.AudioSinkDevSelected = null;
+
+            Assert.Same(cam, data.VideoDevSelected);
+            Assert.Null(data.AudioSinkDevSelected);
+        }
+    }
+}
