@@ -293,7 +293,7 @@ namespace GarsaRo.Modules.Login
                     // A country code taken from the name wins over the stored user country; an
                     // international prefix without a known code clears the selection.
                     string lIso = mCountMan.getIsoNo(mCCSString);
-                    List<LoginCountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
+                    List<CountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
                     if (lIsoL.Count > 0)
                     {
                         CountryIso = lIsoL[0].Iso;
@@ -314,7 +314,7 @@ namespace GarsaRo.Modules.Login
                     string lIso = mLoginMan.getUserCountryIso(mUserName);
                     if (!string.IsNullOrEmpty(lIso))
                     {
-                        List<LoginCountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
+                        List<CountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
                         if (lIsoL.Count > 0)
                         {
                             CountryIso = lIsoL[0].Iso;
@@ -397,7 +397,7 @@ namespace GarsaRo.Modules.Login
                 // An empty ISO clears the selection. An ISO missing from Countries also ends with
                 // SelCountry set to null through FirstOrDefault.
                 if (string.IsNullOrEmpty(mCountryIso)) { SelCountry = null; return; }
-                LoginCountryViewModel lFrom = (from d in Countries where d.Iso == mCountryIso select d).FirstOrDefault();
+                CountryViewModel lFrom = (from d in Countries where d.Iso == mCountryIso select d).FirstOrDefault();
                 SelCountry = lFrom;
             }
         }
@@ -499,7 +499,7 @@ namespace GarsaRo.Modules.Login
                     ImageSource lFI =  mCountMan.getFlagIso(v);
                     string lNI =  mCountMan.getNameIso(v);
                     string lCCI = mCountMan.getCCIso(v);
-                    LoginCountryViewModel lVM = new LoginCountryViewModel();
+                    CountryViewModel lVM = new CountryViewModel();
                     lVM.Name = lNI + " (+" + lCCI + ")";
                     lVM.Flag = lFI;
                     lVM.Iso = v;
@@ -507,7 +507,7 @@ namespace GarsaRo.Modules.Login
                     Countries.Add(lVM);
                 }
                 string lCurrIso = mCountMan.CurrISO;
-                List<LoginCountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lCurrIso select vv).ToList();
+                List<CountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lCurrIso select vv).ToList();
                 if (lIsoL.Count > 0)
                 {
                     SelectCountryClicked(lIsoL[0]);
@@ -535,7 +535,7 @@ namespace GarsaRo.Modules.Login
             set { mCountryAcc = value; }
         }
 
-        private void SelectCountryClicked(LoginCountryViewModel country)
+        private void SelectCountryClicked(CountryViewModel country)
         {
             // A null country clears the selection, and the list is closed in either case.
             CountryIso = country == null ? "" : country.Iso;
@@ -543,8 +543,8 @@ namespace GarsaRo.Modules.Login
         }
 
 
-        private ObservableCollection<LoginCountryViewModel> mCountries = new ObservableCollection<LoginCountryViewModel>();
-        public ObservableCollection<LoginCountryViewModel> Countries
+        private ObservableCollection<CountryViewModel> mCountries = new ObservableCollection<CountryViewModel>();
+        public ObservableCollection<CountryViewModel> Countries
         {
             get { return mCountries; }
             set { mCountries = value; }
@@ -556,8 +556,8 @@ namespace GarsaRo.Modules.Login
         /// </summary>
         private bool mSelectCountryManualCall;
 
-        private LoginCountryViewModel mSelCountry;
-        public LoginCountryViewModel SelCountry
+        private CountryViewModel mSelCountry;
+        public CountryViewModel SelCountry
         {
             get
             {
@@ -577,7 +577,7 @@ namespace GarsaRo.Modules.Login
                 // saved password.
                 if (!mSelectCountryManualCall && IntHas)
                 {
-                    List<LoginCountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
+                    List<CountryViewModel> lIsoL = (from vv in Countries where vv.Iso == lIso select vv).ToList();
                     if (lIsoL.Count > 0)
                     {
                         lIso = mCountMan.getCCIso(lIsoL[0].Iso);

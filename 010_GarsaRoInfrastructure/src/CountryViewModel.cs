@@ -8,23 +8,30 @@ using Microsoft.Practices.Prism.ViewModel;
 namespace GarsaRo.Infrastructure
 {
     /// <summary>
-    /// One row of a country list. It only reports clicks; the owner decides what a selection
+    /// One row of the country list. It only reports clicks; the owner decides what a selection
     /// does.
     /// </summary>
     public class CountryViewModel : NotificationObject
     {
         private Action<CountryViewModel> mSelectClicked;
 
+        /* Constructor and destructor */
         public CountryViewModel()
         {
             MainClickCommand = new DelegateCommand<object>(MainClickExecute);
         }
 
+
+        /* Objects */
         public Action<CountryViewModel> SelectClicked
         {
+            // This is write-only. The owning list sets it to its own handler so that a click can
+            // hand back this row.
             set { mSelectClicked = value; }
         }
 
+
+        /* Members */
         private string mName;
         public string Name
         {
@@ -46,10 +53,14 @@ namespace GarsaRo.Infrastructure
             set { mIso = value; RaisePropertyChanged(() => this.Iso); }
         }
 
+
+        /* Commands */
         public ICommand MainClickCommand { get; private set; }
         private void MainClickExecute(object obj)
         {
+            // With no handler set, a click does nothing.
             if (mSelectClicked != null) mSelectClicked(this);
         }
+
     }
 }

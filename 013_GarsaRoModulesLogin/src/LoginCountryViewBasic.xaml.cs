@@ -13,7 +13,7 @@ namespace GarsaRo.Modules.Login
     public partial class LoginCountryViewBasic : UserControl
     {
         /* Private members */
-        private LoginCountryViewModel mViewModel;
+        private CountryViewModel mViewModel;
         private WindowsModel mWindModel;
 
 
@@ -21,7 +21,7 @@ namespace GarsaRo.Modules.Login
         public LoginCountryViewBasic()
         {
             // The markup binds Flag, Name and MainClickCommand, so the DataContext must be a
-            // LoginCountryViewModel.
+            // CountryViewModel.
             InitializeComponent();
         }
     }

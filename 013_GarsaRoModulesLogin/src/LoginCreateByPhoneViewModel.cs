@@ -27,10 +27,10 @@ namespace GarsaRo.Modules.Login
         /* Private members */
         private IRegionManager mRegionManager;
         private LoginCreateByPhoneModel mCreateModel;
-        private ObservableCollection<LoginCountryViewModel> mCountries = new ObservableCollection<LoginCountryViewModel>();
+        private ObservableCollection<CountryViewModel> mCountries = new ObservableCollection<CountryViewModel>();
         private ICountriesManager mCountMan;
         private bool mCountryListVisible;
-        private LoginCountryViewModel mSelCountry;
+        private CountryViewModel mSelCountry;
         private bool mIsThermsVisible;
 
 
@@ -77,7 +77,7 @@ namespace GarsaRo.Modules.Login
                     string name = mCountMan.getNameIso(iso);
                     string cc = mCountMan.getCCIso(iso);
 
-                    LoginCountryViewModel vm = new LoginCountryViewModel();
+                    CountryViewModel vm = new CountryViewModel();
                     // Shows the name with its dialling code, e.g. name "Foo" and code "49" give
                     // "Foo (+49)".
                     vm.Name = name + " (+" + cc + ")";
@@ -91,7 +91,7 @@ namespace GarsaRo.Modules.Login
                 /* Preselect current ISO */
                 string preIso = mCountMan.CurrISO;
                 // Preselects the manager's current ISO; if no row matches, SelCountry stays null.
-                List<LoginCountryViewModel> sel = Countries.Where(vv => vv.Iso == preIso).ToList();
+                List<CountryViewModel> sel = Countries.Where(vv => vv.Iso == preIso).ToList();
                 // Goes through SelectCountryClicked, so the model gets the code and the list
                 // closes just as for a user click.
                 if (sel.Count > 0) this.SelectCountryClicked(sel[0]);
@@ -106,20 +106,20 @@ namespace GarsaRo.Modules.Login
             set { mCountryListVisible = value; RaisePropertyChanged(() => this.CountryListVisible); }
         }
 
-        private void SelectCountryClicked(LoginCountryViewModel country)
+        private void SelectCountryClicked(CountryViewModel country)
         {
             // Picking a row also closes the list.
             SelCountry = country;
             CountryListVisible = false;
         }
 
-        public ObservableCollection<LoginCountryViewModel> Countries
+        public ObservableCollection<CountryViewModel> Countries
         {
             get { return mCountries; }
             set { mCountries = value; }
         }
 
-        public LoginCountryViewModel SelCountry
+        public CountryViewModel SelCountry
         {
             get { return mSelCountry; }
             set 

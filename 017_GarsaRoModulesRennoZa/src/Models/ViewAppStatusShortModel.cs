@@ -62,48 +62,25 @@ namespace GarsaRo.Modules.RennoZa.Models
         #endregion
 
         /// <summary>
-        /// What follows a successful sign-in: the main window in place of the login window, the
-        /// phone settings of a signed-in user, the managers started and the lists refreshed. A
-        /// contract that nothing exports is skipped.
+        /// What follows a successful sign-in: the phone settings of a signed-in user, the managers
+        /// started, then the main window (whose lists refresh when shown) in place of the login
+        /// window.
         /// </summary>
         private void SignedIn()
         {
-            mWindModel.LoginWindow.Hide();
-            ILoginManager loginMan = mCompCont.GetExportedValueOrDefault<ILoginManager>();
-            if (loginMan != null)
-                loginMan.HideProgressView();
-            mWindModel.MainWindow.Show();
-
             mCompCont.GetExportedValue<PelneDex>().SuccessfullLoginPostAction();
 
-            IContactsManager contMan = mCompCont.GetExportedValueOrDefault<IContactsManager>();
-            if (contMan != null)
-                contMan.InitializeManager();
-            IPresenceManager presMan = mCompCont.GetExportedValueOrDefault<IPresenceManager>();
-            if (presMan != null)
-                presMan.InitializeManager();
-            IRecentsManager recMan = mCompCont.GetExportedValueOrDefault<IRecentsManager>();
-            if (recMan != null)
-                recMan.InitializeManager();
-            IChatManager chatMan = mCompCont.GetExportedValueOrDefault<IChatManager>();
-            if (chatMan != null)
-                chatMan.InitializeManager();
-            ICallsManager callsMan = mCompCont.GetExportedValueOrDefault<ICallsManager>();
-            if (callsMan != null)
-                callsMan.InitializeManager();
-            IHistoryManager histMan = mCompCont.GetExportedValueOrDefault<IHistoryManager>();
-            if (histMan != null)
-                histMan.InitializeManager();
-            IUserManager userMan = mCompCont.GetExportedValueOrDefault<IUserManager>();
-            if (userMan != null)
-                userMan.InitializeManager();
+            mCompCont.GetExportedValue<IContactsManager>().InitializeManager();
+            mCompCont.GetExportedValue<IPresenceManager>().InitializeManager();
+            mCompCont.GetExportedValue<IRecentsManager>().InitializeManager();
+            mCompCont.GetExportedValue<IChatManager>().InitializeManager();
+            mCompCont.GetExportedValue<ICallsManager>().InitializeManager();
+            mCompCont.GetExportedValue<IHistoryManager>().InitializeManager();
+            mCompCont.GetExportedValue<IUserManager>().InitializeManager();
 
-            IContactListService contList = mCompCont.GetExportedValueOrDefault<IContactListService>();
-            if (contList != null)
-                contList.RequestRefresh();
-            IRecentListService recList = mCompCont.GetExportedValueOrDefault<IRecentListService>();
-            if (recList != null)
-                recList.RequestRefresh();
+            mWindModel.LoginWindow.Hide();
+            mCompCont.GetExportedValue<ILoginManager>().HideProgressView();
+            mWindModel.MainWindow.Show();
         }
     }
 }
