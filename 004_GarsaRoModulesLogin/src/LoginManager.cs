@@ -119,7 +119,7 @@ namespace GarsaRo.Modules.Login
         //--
         public List<String> getUsers()
         {
-            return mUsersManager.getUsers(this);
+            return mUsersManager.getUsers();
         }
 
         /// <summary>

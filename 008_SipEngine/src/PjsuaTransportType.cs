@@ -68,10 +68,5 @@ namespace SipEngine
                return EnumTransportType.UDP;
          }
       }
-
-      public override string ToString()
-      {
-         return type.ToString();
-      }
    }
 }

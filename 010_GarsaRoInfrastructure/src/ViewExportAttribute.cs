@@ -7,7 +7,7 @@ namespace GarsaRo.Infrastructure
     /// Exports a view as object under its view name, the name regions navigate to.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
-    public class ViewExportAttribute : ExportAttribute, IViewRegionRegistration
+    public class ViewExportAttribute : ExportAttribute
     {
         public ViewExportAttribute()
             : base(typeof(object))
@@ -18,8 +18,6 @@ namespace GarsaRo.Infrastructure
             : base(viewName, typeof(object))
         {
         }
-
-        public string RegionName { get; set; }
     }
 
     /// <summary>

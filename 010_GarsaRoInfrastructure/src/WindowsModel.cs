@@ -70,8 +70,7 @@ namespace GarsaRo.Infrastructure
         /// </summary>
         public void ConnectRegionListeners()
         {
-            INotifyCollectionChanged views = (INotifyCollectionChanged)mRegionManager.Regions["RegionCurrentView"].Views;
-            views.CollectionChanged += CurrentViewChanged;
+            mRegionManager.Regions["RegionCurrentView"].Views.CollectionChanged += CurrentViewChanged;
         }
 
         private void CurrentViewChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -36,8 +36,6 @@ namespace GarsaRo.Modules.Calls
             List<KeyValuePair<string, bool>> states;
             lock (mClients)
             {
-                if (mClients.Contains(client))
-                    return;
                 mClients.Add(client);
                 states = new List<KeyValuePair<string, bool>>(mStates);
             }

@@ -23,7 +23,7 @@ namespace GarsaRo.Modules.Recents
 
         /// <summary>
         /// A new view is created for each request because the part is NonShared. Bindings such as
-        /// CallLog resolve against the DataContext set here.
+        /// RecentData resolve against the DataContext set here.
         /// </summary>
         [Import]
         public RecentListViewModel ViewModel

@@ -142,12 +142,6 @@ namespace WebApiServer
             }
         }
 
-        public List<string> ListAccounts()
-        {
-            lock (mLock)
-                return mAccounts.Values.Select(a => a.Login + " name=" + a.Name + " phone=" + a.Phone + " email=" + a.Email).ToList();
-        }
-
         void Serve(HttpListenerContext ctx)
         {
             Reply r;

@@ -14,7 +14,7 @@ namespace WebApiServer
             ApiServer server = new ApiServer(port);
             server.Start();
             Console.WriteLine("Web API stand-in listening on http://localhost:{0}/ (loopback only)", port);
-            Console.WriteLine("Commands: history <login> <m|c|f|v> <in|out> <remote> [duration or text] | accounts | quit");
+            Console.WriteLine("Commands: history <login> <m|c|f|v> <in|out> <remote> [duration or text] | quit");
 
             // The console is the hook that feeds call and message history (the SIP side is not here).
             string line;
@@ -25,12 +25,7 @@ namespace WebApiServer
                     continue;
                 if (w[0] == "quit")
                     break;
-                if (w[0] == "accounts")
-                {
-                    foreach (string a in server.ListAccounts())
-                        Console.WriteLine(a);
-                }
-                else if (w[0] == "history" && w.Length >= 5)
+                if (w[0] == "history" && w.Length >= 5)
                 {
                     string extra = w.Length > 5 ? w[5] : "";
                     int cd;

@@ -34,7 +34,7 @@ namespace SipEngine
         private const int REGISTRAR_ROUND_TRIP_MS = 100;
 
         private class Job { public long due; public long seq; public Action run; }
-        private class Acc { public string uri, reg_uri, status_text, note; public int expires, status; public bool registered, online, ice; }
+        private class Acc { public string uri, reg_uri, status_text; public int expires, status; public bool registered, online; }
         private class Call
         {
             public int id, acc_id, role, last_status, conf_slot = -1;
@@ -52,7 +52,6 @@ namespace SipEngine
             public long length_ms, pos_ms, started = -1;
             public Job eof;
             public void* eof_data;
-            public pjmedia_wav_player_eof_cb eof_cb;
             public pjmedia_wav_player_eof_cb2 eof_cb2;
         }
         private class Recorder { public int id, slot; public string file; public long recorded_ms, started = -1; }
@@ -63,7 +62,6 @@ namespace SipEngine
         private static long jobSeq;
         private static Thread worker;
         private static bool created;
-        private static int logLevel;
         private static pjsua_callback cb;
         private static pjsip_module_on_tx_request txRequestCb;
         private static pjsip_evsub_on_rx_notify rxNotifyCb;
@@ -80,7 +78,6 @@ namespace SipEngine
         private static readonly string[] audDevs = { "Default sound device" };
         private static readonly string[] vidDevs = { "Default camera" };
         private static int captureDev = -1, playbackDev = -2, previewDev = PJSUA_INVALID_ID;
-        [ThreadStatic] private static bool threadRegistered;
 
         #region pjlib: memory, log, threads, timers
 
@@ -96,12 +93,10 @@ namespace SipEngine
 
         public static void pj_log_set_level(int level)
         {
-            logLevel = level;
         }
 
         public static int pj_thread_register()
         {
-            threadRegistered = true;
             return PJ_SUCCESS;
         }
 
@@ -180,7 +175,6 @@ namespace SipEngine
                     return PJ_EINVALIDOP;
                 }
                 cb = callbacks;
-                logLevel = log_level;
             }
             return PJ_SUCCESS;
         }
@@ -330,7 +324,6 @@ namespace SipEngine
                 acc.uri = id;
                 acc.reg_uri = reg_uri;
                 acc.expires = (expires > 0) ? expires : 300;
-                acc.ice = (cfg->ice_cfg_use != 0 && cfg->enable_ice != 0);
                 accs[i] = acc;
                 if (defaultAcc == PJSUA_INVALID_ID)
                 {
@@ -424,10 +417,6 @@ namespace SipEngine
                     return PJ_EINVAL;
                 }
                 acc.online = (is_online != 0);
-                if (note != null)
-                {
-                    acc.note = note;
-                }
             }
             return PJ_SUCCESS;
         }
@@ -1109,7 +1098,7 @@ namespace SipEngine
             }
         }
 
-        /** End of file: the callbacks run, then a player still connected plays again from the start. */
+        /** End of file: the callback runs, then a player still connected plays again from the start. */
         private static void PlayerEof(Player p)
         {
             lock (lck)
@@ -1121,10 +1110,6 @@ namespace SipEngine
                 }
                 p.pos_ms = 0;
                 p.started = -1;
-            }
-            if (p.eof_cb != null)
-            {
-                p.eof_cb(null, p.eof_data);
             }
             if (p.eof_cb2 != null)
             {
@@ -1202,21 +1187,6 @@ namespace SipEngine
                 p.length_ms = dataLen * 1000 / byteRate;
                 players[p.id] = p;
                 player_id = p.id;
-            }
-            return PJ_SUCCESS;
-        }
-
-        public static int pjsua_player_set_eof_cb(int player_id, void* user_data, pjmedia_wav_player_eof_cb callback)
-        {
-            lock (lck)
-            {
-                Player p;
-                if (!players.TryGetValue(player_id, out p))
-                {
-                    return PJ_EINVAL;
-                }
-                p.eof_data = user_data;
-                p.eof_cb = callback;
             }
             return PJ_SUCCESS;
         }

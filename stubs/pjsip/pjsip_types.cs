@@ -258,7 +258,6 @@ public delegate void pjsua_on_request_status(int acc_id, string to, string metho
 public unsafe delegate int pjsip_module_on_tx_request(pjsip_tx_data* tdata);
 public unsafe delegate void pjsip_evsub_on_rx_notify(pjsip_evsub* sub, pjsip_rx_data* rdata, int* p_st_code, pj_str_t** p_st_text, pjsip_hdr* res_hdr, pjsip_msg_body** p_body);
 public unsafe delegate void pj_timer_heap_callback(pj_timer_heap_t* timer_heap, pj_timer_entry* entry);
-public unsafe delegate int pjmedia_wav_player_eof_cb(pjmedia_port* port, void* usr_data);
 public unsafe delegate void pjmedia_wav_player_eof_cb2(pjmedia_port* port, void* usr_data);
 
 /** pjsua_callback: the application's handlers, given to pjsua_init. */

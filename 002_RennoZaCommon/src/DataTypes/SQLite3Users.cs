@@ -76,8 +76,6 @@ namespace RennoZa.Common.DataTypes
         {
             if (newUserData != null)
                 userData = newUserData;
-            if (userData == null)
-                return;
 
             string data;
             using (StringWriter writer = new StringWriter())

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Data;
 
@@ -25,18 +24,16 @@ namespace RennoZa.Common.SQLite3
                 foreach (DataRow row in dt.Rows)
                 {
                     List<string> cols = new List<string>();
-                    List<string> parNames = new List<string>();
                     Dictionary<string, string> pars = new Dictionary<string, string>();
                     foreach (DataColumn col in dt.Columns)
                     {
                         if (row.IsNull(col))
                             continue;
                         cols.Add(col.ColumnName);
-                        parNames.Add("@p" + pars.Count);
                         pars.Add("@p" + pars.Count, row[col].ToString());
                     }
-                    target.executeCommand("insert into " + table + " (" + String.Join(", ", cols) + ") values ("
-                        + String.Join(", ", parNames) + ");", pars);
+                    target.executeCommand("insert into " + table + " (" + SQLite3Base.combineStringsComma(cols) + ") values ("
+                        + SQLite3Base.combineStringsComma(new List<string>(pars.Keys)) + ");", pars);
                 }
                 target.Commit();
             }

@@ -323,11 +323,7 @@ namespace RennoZa.CommApp.Video
             if (vidList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addVid: Vid Key error - " + newCallID, null);
-                // The replaced entry's hook goes and the new one is hooked, so the hook never
-                // forwards to an entry that holds no original procedure.
-                WinProcListenerRestoreOrig(vidList[newCallID]);
                 vidList[newCallID] = tmpVid;
-                WinProcListenerInject(tmpVid);
                 return;
             }
 
@@ -361,11 +357,7 @@ namespace RennoZa.CommApp.Video
             if (prevList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addPrev: Prev Key error - " + newCallID, null);
-                // The replaced entry's hook goes and the new one is hooked, so the hook never
-                // forwards to an entry that holds no original procedure.
-                WinProcListenerRestoreOrig(prevList[newCallID]);
                 prevList[newCallID] = tmpVid;
-                WinProcListenerInject(tmpVid);
                 return;
             }
 

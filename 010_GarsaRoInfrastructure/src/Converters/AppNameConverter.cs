@@ -5,17 +5,13 @@ using System.Windows.Data;
 namespace GarsaRo.Infrastructure.Converters
 {
     /// <summary>
-    /// Gives the short application name from the ApplicationNameShort resource; when that
-    /// resource is missing or empty, from APPLICATION_NAME_SHORT of the configuration.
+    /// Gives the short application name from the ApplicationNameShort resource as it is.
     /// </summary>
     public class AppNameConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            string name = value as string;
-            if (String.IsNullOrEmpty(name))
-                name = ConfigurationData.APPLICATION_NAME_SHORT;
-            return name;
+            return value;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

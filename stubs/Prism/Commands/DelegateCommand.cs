@@ -13,8 +13,6 @@ namespace Microsoft.Practices.Prism.Commands
 
         public DelegateCommand(Action<T> executeMethod)
         {
-            if (executeMethod == null)
-                throw new ArgumentNullException("executeMethod");
             mExecute = executeMethod;
         }
 

@@ -39,18 +39,15 @@ namespace Microsoft.Practices.Prism.Regions
     }
 
     /// <summary>
-    /// Result = true on success, false on failure; Error holds the exception that made it fail
-    /// (null when the region does not exist).
+    /// Error holds the exception that made the navigation fail (null on success and when the
+    /// region does not exist).
     /// </summary>
     public class NavigationResult
     {
-        internal NavigationResult(bool result, Exception error)
+        internal NavigationResult(Exception error)
         {
-            Result = result;
             Error = error;
         }
-
-        public bool? Result { get; private set; }
 
         public Exception Error { get; private set; }
     }

@@ -63,23 +63,18 @@ namespace Microsoft.Practices.Prism.Regions
                 object view = mViews.FirstOrDefault(v => v.GetType().Name == viewName && IsNavigationTarget(v, context));
                 if (view == null)
                 {
-                    if (container == null)
-                        throw new InvalidOperationException("The region manager has no container to create '" + viewName + "' from.");
-                    List<Lazy<object, object>> exports = container.GetExports(typeof(object), null, viewName).ToList();
-                    if (exports.Count == 0)
-                        throw new InvalidOperationException("No view is exported under the name '" + viewName + "'.");
-                    view = exports.Single().Value;
+                    view = container.GetExports(typeof(object), null, viewName).Single().Value;
                     Add(view);
                 }
 
                 mActiveView = view;
                 Host.Content = view;
                 Notify(view, aware => aware.OnNavigatedTo(context));
-                return new NavigationResult(true, null);
+                return new NavigationResult(null);
             }
             catch (Exception ex)
             {
-                return new NavigationResult(false, ex);
+                return new NavigationResult(ex);
             }
         }
 

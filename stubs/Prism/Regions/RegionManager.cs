@@ -106,15 +106,15 @@ namespace Microsoft.Practices.Prism.Regions
         }
 
         /// <summary>
-        /// Navigates synchronously: the callback runs before this returns. An unknown region
-        /// reports Result false; a failure inside the region reports its exception in Error.
+        /// Navigates synchronously: the callback runs before this returns. A failure inside the
+        /// region reports its exception in Error.
         /// </summary>
         public void RequestNavigate(string regionName, Uri source, Action<NavigationResult> navigationCallback)
         {
             Region region = mRegions.Find(regionName);
             if (region == null)
             {
-                navigationCallback(new NavigationResult(false, null));
+                navigationCallback(new NavigationResult(null));
                 return;
             }
             navigationCallback(region.Navigate(source, Container));

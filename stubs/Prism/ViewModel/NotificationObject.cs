@@ -15,11 +15,7 @@ namespace Microsoft.Practices.Prism.ViewModel
 
         protected void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
         {
-            if (propertyExpression == null)
-                throw new ArgumentNullException("propertyExpression");
-            MemberExpression member = propertyExpression.Body as MemberExpression;
-            if (member == null)
-                throw new ArgumentException("The expression is not a member access expression.", "propertyExpression");
+            MemberExpression member = (MemberExpression)propertyExpression.Body;
 
             PropertyChangedEventHandler handler = PropertyChanged;
             if (handler != null)

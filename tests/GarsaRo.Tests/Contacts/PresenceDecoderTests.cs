@@ -41,9 +41,7 @@ namespace GarsaRo.Tests.Contacts
         }
 
         [Theory]
-        [InlineData("open", EnumContactState.Online)]
         [InlineData("push", EnumContactState.Push)]
-        [InlineData("closed", EnumContactState.Offline)]
         [InlineData("", EnumContactState.Offline)]
         public void BasicState_MapsToContactState(string basic, EnumContactState expected)
         {

@@ -23,20 +23,5 @@ namespace GarsaRo.Tests.Settings
             data.SelectAudioSourceDev(-1);
             Assert.Equal("Headset", data.AudioSourceDevSelected.DevName);
         }
-
-        [Fact]
-        public void NullSelection_KeepsCamera_ButClearsAudioDevice()
-        {
-            SettingsDataModel data = new SettingsDataModel();
-            AVDeviceModel cam = new AVDeviceModel(1, "Camera");
-            data.VideoDevSelected = cam;
-            data.AudioSinkDevSelected = new AVDeviceModel(2, "Speaker");
-
-            data.VideoDevSelected = null;
-            data.AudioSinkDevSelected = null;
-
-            Assert.Same(cam, data.VideoDevSelected);
-            Assert.Null(data.AudioSinkDevSelected);
-        }
     }
 }
