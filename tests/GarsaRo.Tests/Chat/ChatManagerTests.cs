@@ -174,11 +174,7 @@ namespace GarsaRo.Tests.Chat
         [Fact]
         public void File_UploadSendsAttachmentMarker_DownloadFetchesTheSameBytes()
         {
-            string name = "kim" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Assert.Equal(201, Wait<int>(cb => mFx.Api.WebApiRegister(cb, name, "pw-1", name + "@example.com")).ResCode);
-            CTauthorize me = Wait<CTauthorize>(cb => mFx.Api.WebApiAuthorize(cb, "", name, "pw-1")).ResData;
-            mFx.Api.WebApiUser = me.l;
-            mFx.Api.WebApiPassword = me.p;
+            CTauthorize me = mFx.SignUp("kim" + Guid.NewGuid().ToString("N").Substring(0, 8));
             string file = Path.Combine(mDir, "note.mp3");
             File.WriteAllBytes(file, new byte[] { 7, 8, 9, 10 });
 
@@ -197,15 +193,6 @@ namespace GarsaRo.Tests.Chat
             Assert.Equal("Downloading", mSeen.Last().Status);
             ChatMessage done = Seen(m => m.Status == "Downloaded");
             Assert.Equal(new byte[] { 7, 8, 9, 10 }, File.ReadAllBytes(done.PathFull));
-        }
-
-        private static WebApiResWrapper<T> Wait<T>(Func<Action<WebApiResWrapper<T>>, int> call)
-        {
-            WebApiResWrapper<T> res = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            call(r => { res = r; done.Set(); });
-            Assert.True(done.Wait(20000), "no callback");
-            return res;
         }
     }
 }

@@ -52,21 +52,8 @@ namespace GarsaRo.Tests.Utils
             // Rates are asked for the signed-in account.
             if (string.IsNullOrEmpty(fx.Api.WebApiUser))
             {
-                string name = "rita" + Guid.NewGuid().ToString("N").Substring(0, 8);
-                Assert.Equal(201, Wait<int>(cb => fx.Api.WebApiRegister(cb, name, "pw-1", name + "@example.com")).ResCode);
-                CTauthorize sip = Wait<CTauthorize>(cb => fx.Api.WebApiAuthorize(cb, "", name, "pw-1")).ResData;
-                fx.Api.WebApiUser = sip.l;
-                fx.Api.WebApiPassword = sip.p;
+                fx.SignUp("rita" + Guid.NewGuid().ToString("N").Substring(0, 8));
             }
-        }
-
-        static WebApiResWrapper<T> Wait<T>(Func<Action<WebApiResWrapper<T>>, int> call)
-        {
-            WebApiResWrapper<T> res = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            call(r => { res = r; done.Set(); });
-            Assert.True(done.Wait(20000), "no callback");
-            return res;
         }
 
         int RateRequests()

@@ -41,6 +41,25 @@ namespace GarsaRo.Tests.WebApi
             WebApiDataBase.SERVER = "http://localhost:" + port + "/";
         }
 
+        public static WebApiResWrapper<T> Wait<T>(Func<Action<WebApiResWrapper<T>>, int> call)
+        {
+            WebApiResWrapper<T> res = null;
+            ManualResetEventSlim done = new ManualResetEventSlim();
+            call(r => { res = r; done.Set(); });
+            Assert.True(done.Wait(20000), "no callback");
+            return res;
+        }
+
+        /// <summary>Registers the name and signs the web API in as that account.</summary>
+        public CTauthorize SignUp(string name, string password = "pw-1")
+        {
+            Assert.Equal(201, Wait<int>(cb => Api.WebApiRegister(cb, name, password, name + "@example.com")).ResCode);
+            CTauthorize sip = Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, "", name, password)).ResData;
+            Api.WebApiUser = sip.l;
+            Api.WebApiPassword = sip.p;
+            return sip;
+        }
+
         public void Dispose()
         {
             Server.Stop();
@@ -59,15 +78,6 @@ namespace GarsaRo.Tests.WebApi
             Api = fx.Api;
         }
 
-        static WebApiResWrapper<T> Wait<T>(Func<Action<WebApiResWrapper<T>>, int> call)
-        {
-            WebApiResWrapper<T> res = null;
-            ManualResetEventSlim done = new ManualResetEventSlim();
-            call(r => { res = r; done.Set(); });
-            Assert.True(done.Wait(20000), "no callback");
-            return res;
-        }
-
         static string Unique(string name)
         {
             return name + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -75,24 +85,15 @@ namespace GarsaRo.Tests.WebApi
 
         int Register(string name, string password)
         {
-            return Wait<int>(cb => Api.WebApiRegister(cb, name, password, name + "@example.com")).ResCode;
+            return WebApiFixture.Wait<int>(cb => Api.WebApiRegister(cb, name, password, name + "@example.com")).ResCode;
         }
 
         WebApiResWrapper<CTauthorize> Authorize(string name, string password)
         {
-            return Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, "", name, password));
+            return WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, "", name, password));
         }
 
         /// <summary>Registers by name, signs in, and makes the account the client's current one.</summary>
-        CTauthorize SignUp(string name, string password = "pw-1")
-        {
-            Assert.Equal(201, Register(name, password));
-            CTauthorize sip = Authorize(name, password).ResData;
-            Api.WebApiUser = sip.l;
-            Api.WebApiPassword = sip.p;
-            return sip;
-        }
-
         [Fact]
         public void SignIn_AuthorizeHelloBalancing_GiveSipCredentialsAndRegistrar()
         {
@@ -104,9 +105,9 @@ namespace GarsaRo.Tests.WebApi
             string l = first.ResData.l, p = first.ResData.p;
             Api.WebApiUser = l;
             Api.WebApiPassword = p;
-            Assert.Equal(200, Wait<HData>(cb => Api.WebApiHello(cb, l)).ResCode);
-            WebApiResWrapper<BServers> servers = Wait<BServers>(cb => Api.WebApiBalancing(cb, l, l, p));
-            WebApiResWrapper<CTauthorize> final = Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, l, name, "pw-1"));
+            Assert.Equal(200, WebApiFixture.Wait<HData>(cb => Api.WebApiHello(cb, l)).ResCode);
+            WebApiResWrapper<BServers> servers = WebApiFixture.Wait<BServers>(cb => Api.WebApiBalancing(cb, l, l, p));
+            WebApiResWrapper<CTauthorize> final = WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, l, name, "pw-1"));
 
             Assert.Equal(200, servers.ResCode);
             Assert.Equal(new[] { "", "int" }, servers.ResData.servers.Select(s => s.prefix));
@@ -133,10 +134,10 @@ namespace GarsaRo.Tests.WebApi
         {
             string number = "7700" + new System.Random().Next(100000, 999999);
 
-            WebApiResWrapper<CTauthorize> sent = Wait<CTauthorize>(cb => Api.WebApiRegisterByPhone(cb, "44", number, "", false));
+            WebApiResWrapper<CTauthorize> sent = WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiRegisterByPhone(cb, "44", number, "", false));
             string code = Regex.Match(mFx.Log.ToString(), @"SMS code for \+44" + number + @": (\d+)").Groups[1].Value;
-            int wrong = Wait<CTauthorize>(cb => Api.WebApiConfirmByPhone(cb, "44", number, "0000", "")).ResCode;
-            WebApiResWrapper<CTauthorize> confirmed = Wait<CTauthorize>(cb => Api.WebApiConfirmByPhone(cb, "44", number, code, ""));
+            int wrong = WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiConfirmByPhone(cb, "44", number, "0000", "")).ResCode;
+            WebApiResWrapper<CTauthorize> confirmed = WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiConfirmByPhone(cb, "44", number, code, ""));
 
             Assert.Equal(201, sent.ResCode);
             Assert.Equal(405, wrong);
@@ -148,8 +149,8 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void Contacts_AddGetSetDelete()
         {
-            CTauthorize bob = SignUp(Unique("bob"));
-            SignUp(Unique("ann"));
+            CTauthorize bob = mFx.SignUp(Unique("bob"));
+            mFx.SignUp(Unique("ann"));
             CTcontactAdd add = new CTcontactAdd
             {
                 firstName = "Bob", lastName = "Stone",
@@ -160,13 +161,13 @@ namespace GarsaRo.Tests.WebApi
                 }
             };
 
-            WebApiResWrapper<CTcontact> added = Wait<CTcontact>(cb => Api.WebApiAddLocal(cb, add));
+            WebApiResWrapper<CTcontact> added = WebApiFixture.Wait<CTcontact>(cb => Api.WebApiAddLocal(cb, add));
             int id = added.ResData.id;
-            WebApiResWrapper<List<CTcontact>> listed = Wait<List<CTcontact>>(cb => Api.WebApiGetLocal(cb, Api.WebApiUser, Api.WebApiUser, Api.WebApiPassword));
+            WebApiResWrapper<List<CTcontact>> listed = WebApiFixture.Wait<List<CTcontact>>(cb => Api.WebApiGetLocal(cb, Api.WebApiUser, Api.WebApiUser, Api.WebApiPassword));
             CTcontactChange change = new CTcontactChange { id = id, firstName = "Robert", lastName = "Stone", items = add.items };
-            WebApiResWrapper<CTcontact> changed = Wait<CTcontact>(cb => Api.WebApiSetLocal(cb, change));
-            int deleted = Wait<int>(cb => Api.WebApiDelLocal(cb, new CTcontactDelete { id = id })).ResCode;
-            WebApiResWrapper<List<CTcontact>> after = Wait<List<CTcontact>>(cb => Api.WebApiGetLocal(cb, Api.WebApiUser, Api.WebApiUser, Api.WebApiPassword));
+            WebApiResWrapper<CTcontact> changed = WebApiFixture.Wait<CTcontact>(cb => Api.WebApiSetLocal(cb, change));
+            int deleted = WebApiFixture.Wait<int>(cb => Api.WebApiDelLocal(cb, new CTcontactDelete { id = id })).ResCode;
+            WebApiResWrapper<List<CTcontact>> after = WebApiFixture.Wait<List<CTcontact>>(cb => Api.WebApiGetLocal(cb, Api.WebApiUser, Api.WebApiUser, Api.WebApiPassword));
 
             Assert.Equal(200, added.ResCode);
             Assert.Equal(bob.l, added.ResData.items[0].login);
@@ -182,9 +183,9 @@ namespace GarsaRo.Tests.WebApi
         public void Search_ByName_FindsTheAccount()
         {
             string name = Unique("carol");
-            CTauthorize carol = SignUp(name);
+            CTauthorize carol = mFx.SignUp(name);
 
-            WebApiResWrapper<List<CTsearch>> found = Wait<List<CTsearch>>(cb => Api.WebApiSearch(cb, "un", name));
+            WebApiResWrapper<List<CTsearch>> found = WebApiFixture.Wait<List<CTsearch>>(cb => Api.WebApiSearch(cb, "un", name));
 
             Assert.Equal(200, found.ResCode);
             Assert.Equal(carol.l, Assert.Single(found.ResData).l);
@@ -194,11 +195,11 @@ namespace GarsaRo.Tests.WebApi
         public void Profile_SetThenGet()
         {
             string name = Unique("dora");
-            SignUp(name);
+            mFx.SignUp(name);
             CTpresonalData data = new CTpresonalData { fn = "Dora", ln = "Lee", em = "dora@example.com", co = "GB", ci = "Leeds", sx = "f", tz = "+1", bd = "1985-03-07", sp = "hi" };
 
-            int set = Wait<string>(cb => Api.WebApiPersonalData(cb, data)).ResCode;
-            WebApiResWrapper<CTpresonalData> got = Wait<CTpresonalData>(cb => Api.WebApiProfile(cb));
+            int set = WebApiFixture.Wait<string>(cb => Api.WebApiPersonalData(cb, data)).ResCode;
+            WebApiResWrapper<CTpresonalData> got = WebApiFixture.Wait<CTpresonalData>(cb => Api.WebApiProfile(cb));
 
             Assert.Equal(200, set);
             Assert.Equal(200, got.ResCode);
@@ -209,9 +210,9 @@ namespace GarsaRo.Tests.WebApi
         public void ChangePassword_OldPasswordNoLongerSignsIn()
         {
             string name = Unique("eve");
-            SignUp(name, "old-pw");
+            mFx.SignUp(name, "old-pw");
 
-            int changed = Wait<string>(cb => Api.WebApiChangePassword(cb, "old-pw", "new-pw")).ResCode;
+            int changed = WebApiFixture.Wait<string>(cb => Api.WebApiChangePassword(cb, "old-pw", "new-pw")).ResCode;
 
             Assert.Equal(200, changed);
             Assert.Equal(401, Authorize(name, "old-pw").ResCode);
@@ -221,15 +222,15 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void Avatar_SetGetDelete()
         {
-            CTauthorize me = SignUp(Unique("fay"));
+            CTauthorize me = mFx.SignUp(Unique("fay"));
             string file = Path.Combine(mFx.TempDir, "avatar.jpg");
             using (Bitmap bmp = new Bitmap(8, 6))
                 bmp.Save(file, ImageFormat.Jpeg);
 
-            WebApiResWrapper<string> set = Wait<string>(cb => Api.WebApiSetAvatar(cb, file));
-            WebApiResWrapper<Bitmap> got = Wait<Bitmap>(cb => Api.WebApiGetAvatar(cb, me.l, DateTime.Now));
-            int deleted = Wait<string>(cb => Api.WebApiDelAvatar(cb)).ResCode;
-            int gone = Wait<Bitmap>(cb => Api.WebApiGetAvatar(cb, me.l, DateTime.Now)).ResCode;
+            WebApiResWrapper<string> set = WebApiFixture.Wait<string>(cb => Api.WebApiSetAvatar(cb, file));
+            WebApiResWrapper<Bitmap> got = WebApiFixture.Wait<Bitmap>(cb => Api.WebApiGetAvatar(cb, me.l, DateTime.Now));
+            int deleted = WebApiFixture.Wait<string>(cb => Api.WebApiDelAvatar(cb)).ResCode;
+            int gone = WebApiFixture.Wait<Bitmap>(cb => Api.WebApiGetAvatar(cb, me.l, DateTime.Now)).ResCode;
 
             Assert.Equal(200, set.ResCode);
             Assert.Equal(200, got.ResCode);
@@ -241,16 +242,16 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void File_UploadThenDownload_SameBytes()
         {
-            CTauthorize bob = SignUp(Unique("gus"));
-            SignUp(Unique("hal"));
+            CTauthorize bob = mFx.SignUp(Unique("gus"));
+            mFx.SignUp(Unique("hal"));
             byte[] data = new byte[5000];
             new System.Random(7).NextBytes(data);
             string file = Path.Combine(mFx.TempDir, "note.bin");
             File.WriteAllBytes(file, data);
             string target = Path.Combine(mFx.TempDir, "note-down.bin");
 
-            WebApiResWrapper<string> up = Wait<string>(cb => Api.WebApiSendFile(cb, bob.l, file, null));
-            WebApiResWrapper<string> down = Wait<string>(cb => Api.WebApiDownloadFile(cb, "m1", up.ResData, target));
+            WebApiResWrapper<string> up = WebApiFixture.Wait<string>(cb => Api.WebApiSendFile(cb, bob.l, file, null));
+            WebApiResWrapper<string> down = WebApiFixture.Wait<string>(cb => Api.WebApiDownloadFile(cb, "m1", up.ResData, target));
 
             Assert.Equal(200, up.ResCode);
             Assert.Equal(200, down.ResCode);
@@ -260,7 +261,7 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void File_UploadThatFails_IsReportedToTheCaller()
         {
-            SignUp(Unique("ned"));
+            mFx.SignUp(Unique("ned"));
             string file = Path.Combine(mFx.TempDir, "lost.bin");
             File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -273,7 +274,7 @@ namespace GarsaRo.Tests.WebApi
             WebApiResWrapper<string> up;
             try
             {
-                up = Wait<string>(cb => Api.WebApiSendFile(cb, "100001", file, null));
+                up = WebApiFixture.Wait<string>(cb => Api.WebApiSendFile(cb, "100001", file, null));
             }
             finally
             {
@@ -286,18 +287,18 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void History_ListPagesDeleteAndSetAsRead()
         {
-            CTauthorize me = SignUp(Unique("ida"));
+            CTauthorize me = mFx.SignUp(Unique("ida"));
             int call = mFx.Server.AddHistory(me.l, "c", "in", "100200", "", 61);
             int msg1 = mFx.Server.AddHistory(me.l, "m", "in", "100200", "hello", 0);
             int msg2 = mFx.Server.AddHistory(me.l, "m", "out", "100200", "bye", 0);
 
             // As RecentsManager asks: first only the record count, then a page.
-            WebApiResWrapper<HistoryFullData> count = Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 0, lastModSince: new DateTime(1900, 1, 1, 1, 1, 1)));
-            WebApiResWrapper<HistoryFullData> page = Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: new DateTime(1900, 1, 1, 1, 1, 1)));
-            int read = Wait<string>(cb => Api.WebApiSetAsRead(cb, msg1)).ResCode;
-            int deleted = Wait<string>(cb => Api.WebApiDeleteHistory(cb, call.ToString())).ResCode;
-            WebApiResWrapper<HistoryFullData> after = Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: null));
-            int unchanged = Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: DateTime.Now.AddHours(1))).ResCode;
+            WebApiResWrapper<HistoryFullData> count = WebApiFixture.Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 0, lastModSince: new DateTime(1900, 1, 1, 1, 1, 1)));
+            WebApiResWrapper<HistoryFullData> page = WebApiFixture.Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: new DateTime(1900, 1, 1, 1, 1, 1)));
+            int read = WebApiFixture.Wait<string>(cb => Api.WebApiSetAsRead(cb, msg1)).ResCode;
+            int deleted = WebApiFixture.Wait<string>(cb => Api.WebApiDeleteHistory(cb, call.ToString())).ResCode;
+            WebApiResWrapper<HistoryFullData> after = WebApiFixture.Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: null));
+            int unchanged = WebApiFixture.Wait<HistoryFullData>(cb => Api.WebApiGetHistory(cb, from: 0, size: 99, lastModSince: DateTime.Now.AddHours(1))).ResCode;
 
             Assert.Equal(3, count.ResData.RecSize);
             Assert.Single(count.ResData.Data);
@@ -313,11 +314,11 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void Voicemail_SetThenGet()
         {
-            SignUp(Unique("jon"));
+            mFx.SignUp(Unique("jon"));
 
-            WebApiResWrapper<VMdata> before = Wait<VMdata>(cb => Api.WebApiGetVoicemial(cb));
-            int set = Wait<string>(cb => Api.WebApiSetVoicemial(cb, false, "vm@example.com")).ResCode;
-            WebApiResWrapper<VMdata> after = Wait<VMdata>(cb => Api.WebApiGetVoicemial(cb));
+            WebApiResWrapper<VMdata> before = WebApiFixture.Wait<VMdata>(cb => Api.WebApiGetVoicemial(cb));
+            int set = WebApiFixture.Wait<string>(cb => Api.WebApiSetVoicemial(cb, false, "vm@example.com")).ResCode;
+            WebApiResWrapper<VMdata> after = WebApiFixture.Wait<VMdata>(cb => Api.WebApiGetVoicemial(cb));
 
             Assert.Equal(0, before.ResData.vm);
             Assert.Equal(200, set);
@@ -328,9 +329,9 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void Rates_ByNumber_GiveCallAndSmsRate()
         {
-            SignUp(Unique("kim"));
+            mFx.SignUp(Unique("kim"));
 
-            WebApiResWrapper<CRnumber> rate = Wait<CRnumber>(cb => Api.WebApiRatesNumber(cb, "447700900123"));
+            WebApiResWrapper<CRnumber> rate = WebApiFixture.Wait<CRnumber>(cb => Api.WebApiRatesNumber(cb, "447700900123"));
 
             Assert.Equal(200, rate.ResCode);
             Assert.Equal("United Kingdom mobile", rate.ResData.cr.d);
@@ -341,10 +342,10 @@ namespace GarsaRo.Tests.WebApi
         [Fact]
         public void Balance_UnpaidAccount_HasZeroAndNoPlans()
         {
-            CTauthorize me = SignUp(Unique("lou"));
+            CTauthorize me = mFx.SignUp(Unique("lou"));
 
-            WebApiResWrapper<CBalance> balance = Wait<CBalance>(cb => Api.WebApiBalance(cb, me.l, me.l, me.p));
-            WebApiResWrapper<List<WAPlansOne>> plans = Wait<List<WAPlansOne>>(cb => Api.WebApiGetPlans(cb, me.l, me.l, me.p));
+            WebApiResWrapper<CBalance> balance = WebApiFixture.Wait<CBalance>(cb => Api.WebApiBalance(cb, me.l, me.l, me.p));
+            WebApiResWrapper<List<WAPlansOne>> plans = WebApiFixture.Wait<List<WAPlansOne>>(cb => Api.WebApiGetPlans(cb, me.l, me.l, me.p));
 
             Assert.Equal(200, balance.ResCode);
             Assert.Equal(0.0, balance.ResData.bv);
@@ -356,7 +357,7 @@ namespace GarsaRo.Tests.WebApi
         public void Errors_WrongPasswordUnknownAccountAndTakenName_HaveTheirOwnCodes()
         {
             string name = Unique("max");
-            SignUp(name, "right");
+            mFx.SignUp(name, "right");
 
             Assert.Equal(401, Authorize(name, "wrong").ResCode);
             Assert.Equal(406, Authorize(Unique("nobody"), "right").ResCode);
