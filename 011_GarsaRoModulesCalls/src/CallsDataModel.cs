@@ -93,6 +93,27 @@ namespace GarsaRo.Modules.Calls
                 mLastCalls = value;
             }
         }
+        /// <summary>
+        /// Set by the calls view with the panel it hosts: a PanelVideoConf docked in it shows each
+        /// call's video and the local preview.
+        /// </summary>
+        private System.Windows.Forms.Panel mPnlVideo;
+        private RennoZa.CommApp.Video.PanelVideoConf mPnlOV;
+        public System.Windows.Forms.Panel PnlVideo
+        {
+            get { return mPnlVideo; }
+            set
+            {
+                mPnlVideo = value;
+                mPnlOV = new RennoZa.CommApp.Video.PanelVideoConf();
+                mPnlVideo.Controls.Add(mPnlOV);
+                mPnlOV.Dock = System.Windows.Forms.DockStyle.Fill;
+            }
+        }
+        public void ResizeVideo()
+        {
+            mPnlOV.resizeVid();
+        }
         
         public CallsDataModel()
 		{
@@ -247,11 +268,24 @@ namespace GarsaRo.Modules.Calls
         {
             return ContainsCall(callID);
         }
+        /// <summary>
+        /// Video events come on the UI thread (017 ViewConnectVideoShortModel). The local camera
+        /// alone, shown by the profile and record views, comes without a call and is not shown here.
+        /// </summary>
         public void onVideoAdded(object newVid)
         {
+            RennoZa.App.DataTypes.ConnectVideoData theVid = newVid as RennoZa.App.DataTypes.ConnectVideoData;
+            if (theVid.callInfo == null)
+                return;
+            mPnlOV.addVid(theVid.callInfo.call_id, theVid.vidPtr, theVid.vidList);
+            mPnlOV.addPrev(theVid.callInfo.call_id, theVid.prevPtr, theVid.vidList);
+            mPnlOV.resizeVid();
         }
         public void onVideoRemoved(object oldVid)
         {
+            RennoZa.App.DataTypes.DisconnectVideoData theVid = oldVid as RennoZa.App.DataTypes.DisconnectVideoData;
+            mPnlOV.removeVid(theVid.call_id, theVid.vidList);
+            mPnlOV.removePrev(theVid.call_id, theVid.vidList);
         }
         #endregion
 	}

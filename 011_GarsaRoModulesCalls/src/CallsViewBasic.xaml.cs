@@ -12,7 +12,7 @@ namespace GarsaRo.Modules.Calls
     /// </summary>
     [ViewExport("CallsViewBasic")]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public partial class CallsViewBasic : UserControl
+    public partial class CallsViewBasic : UserControl, PelneDexModelClient
     {
         private PelneDex mRennoZa;
         private ICurrentViewNotifier mCurrNoti;
@@ -27,7 +27,7 @@ namespace GarsaRo.Modules.Calls
         public CallsDataModel ViewModel
         {
             get { return this.DataContext as CallsDataModel; }
-            set { this.DataContext = value; }
+            set { this.DataContext = value; value.PnlVideo = pnlVideo; }
         }
 
         [Import]
@@ -88,6 +88,58 @@ namespace GarsaRo.Modules.Calls
         private void Unmute_Click(object sender, RoutedEventArgs e)
         {
             mRennoZa.SetCallMicLevel(CallID(sender), 100);
+        }
+
+        private void AnswerVideo_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.AnswerCallVideo(CallID(sender));
+        }
+
+        private void VideoStart_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.CallVideoStart(CallID(sender));
+        }
+
+        private void VideoStop_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.CallVideoStop(CallID(sender));
+        }
+
+        /// <summary>
+        /// The slider sets the call's volume level, from 0 to 100 like the microphone level above.
+        /// </summary>
+        private void Vol_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            mRennoZa.SetCallVolLevel(CallID(sender), (int)e.NewValue);
+        }
+
+        /// <summary>
+        /// The recording's file path, which the callback gets, is not shown in this view.
+        /// </summary>
+        private void RecordAudio_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.StartCallAudioRecording(this, CallID(sender), path => { });
+        }
+
+        private void RecordVideo_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.StartCallVideoRecording(this, CallID(sender), path => { });
+        }
+
+        private void RecordStop_Click(object sender, RoutedEventArgs e)
+        {
+            mRennoZa.StopCallRecording(CallID(sender));
+        }
+
+        /// <summary>
+        /// The panel is built in InitializeComponent, so SizeChanged can fire before MEF sets the
+        /// model (as in 016's record views).
+        /// </summary>
+        private void pnlVideo_SizeChanged(object sender, System.EventArgs e)
+        {
+            if (ViewModel == null)
+                return;
+            ViewModel.ResizeVideo();
         }
     }
 }

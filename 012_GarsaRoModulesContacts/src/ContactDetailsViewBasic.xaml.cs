@@ -223,6 +223,18 @@ namespace GarsaRo.Modules.Contacts
             comboBoxItems.IsDropDownOpen = false;
         }
 
+        /// <summary>
+        /// The combo's template wraps each item in a Border, since the XAML compiler connects no
+        /// handler set on the item itself. The Border is loaded again each time the drop-down
+        /// opens, so the handler is taken off before it is added, leaving one per item.
+        /// </summary>
+        private void ContactDetailsItem_Loaded(object sender, RoutedEventArgs e)
+        {
+            ContactDetailsItemViewBasic item = (ContactDetailsItemViewBasic)((Border)sender).Child;
+            item.OnClick -= Button_ItemClick;
+            item.OnClick += Button_ItemClick;
+        }
+
 
     }
 }

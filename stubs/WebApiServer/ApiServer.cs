@@ -69,6 +69,7 @@ namespace WebApiServer
             public string Range;
         }
 
+        static readonly string[] Pages = { "app", "eula", "forgot-password", "invite", "topup" };
         static readonly string[] ProfileKeys = { "fn", "ln", "co", "ci", "sx", "tz", "bd", "sp" };
         readonly object mLock = new object();
         readonly Dictionary<string, Account> mAccounts = new Dictionary<string, Account>();
@@ -217,6 +218,9 @@ namespace WebApiServer
                     return HistoryCall(sip, f, req);
                 return ChangePassword(sip, f);
             }
+            // The pages the LINK_* addresses of 010 open in the browser.
+            if (req.HttpMethod == "GET" && Pages.Contains(name))
+                return new Reply { Type = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body><h1>" + name + "</h1></body></html>") };
             if (!shared)
                 return Code(423);
 
@@ -491,8 +495,9 @@ namespace WebApiServer
                 int type = it.Value<int?>("type") ?? 0;
                 string value = it.Value<string>("value") ?? "";
                 string cc = it.Value<string>("countryCode") ?? "";
-                // A SIP item names its account; a phone item is linked to the account holding that number.
-                Account who = type == 1 ? FindByPhone(cc + Digits(value)) ?? FindByPhone(value) : Find(value);
+                // A SIP item names its account by SIP login or, as a search result is added, by user
+                // name; a phone item is linked to the account holding that number.
+                Account who = type == 1 ? FindByPhone(cc + Digits(value)) ?? FindByPhone(value) : Find(value) ?? FindByName(value);
                 items.Add(new JObject
                 {
                     ["type"] = type, ["label"] = it.Value<string>("label") ?? "", ["value"] = value, ["countryCode"] = cc,

@@ -47,11 +47,13 @@ namespace GarsaRo.Modules.RennoZa.Models
         }
 
         /// <summary>
-        /// The login window is only hidden while signed in, so it is shown again as it was.
+        /// The login window is only hidden while signed in, so it is shown again as it was. The
+        /// lists are reset on this worker first (the contacts reset waits for the UI thread).
         /// </summary>
         public void AppStatusLoggedOut()
         {
             mSignedIn = false;
+            mCompCont.GetExportedValue<IResetManager>().RequestReset();
             mWindModel.Application.Dispatcher.Invoke(new Action(() =>
             {
                 mWindModel.MainWindow.Hide();

@@ -93,7 +93,6 @@ namespace GarsaRo.Tests.WebApi
             return WebApiFixture.Wait<CTauthorize>(cb => Api.WebApiAuthorize(cb, "", name, password));
         }
 
-        /// <summary>Registers by name, signs in, and makes the account the client's current one.</summary>
         [Fact]
         public void SignIn_AuthorizeHelloBalancing_GiveSipCredentialsAndRegistrar()
         {
@@ -180,15 +179,35 @@ namespace GarsaRo.Tests.WebApi
         }
 
         [Fact]
-        public void Search_ByName_FindsTheAccount()
+        public void Search_ByName_FindsTheAccount_AddedByItsUserNameWithItsSipLogin()
         {
             string name = Unique("carol");
             CTauthorize carol = mFx.SignUp(name);
+            mFx.SignUp(Unique("dave"));
 
             WebApiResWrapper<List<CTsearch>> found = WebApiFixture.Wait<List<CTsearch>>(cb => Api.WebApiSearch(cb, "un", name));
+            CTsearch hit = Assert.Single(found.ResData);
+            // As ContactsSearchViewModel adds a result with a user name and no phone number.
+            CTcontactAdd add = new CTcontactAdd
+            {
+                firstName = hit.un, lastName = "",
+                items = new List<CTitemShort> { new CTitemShort { type = 0, label = "1:Sip", value = hit.un, countryCode = "" } }
+            };
+            WebApiResWrapper<CTcontact> added = WebApiFixture.Wait<CTcontact>(cb => Api.WebApiAddLocal(cb, add));
 
             Assert.Equal(200, found.ResCode);
-            Assert.Equal(carol.l, Assert.Single(found.ResData).l);
+            Assert.Equal(carol.l, hit.l);
+            Assert.Equal(carol.l, added.ResData.items[0].login);
+        }
+
+        [Fact]
+        public void Pages_TheLinksOpen_AreHtmlPagesThatNameThem()
+        {
+            string path = new Uri(ConfigurationData.LINK_FORGOT_PASSWORD).AbsolutePath;
+
+            string page = new WebClient().DownloadString(WebApiDataBase.SERVER.TrimEnd('/') + path);
+
+            Assert.Contains("<h1>forgot-password</h1>", page);
         }
 
         [Fact]
