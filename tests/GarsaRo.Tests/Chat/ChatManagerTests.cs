@@ -190,7 +190,7 @@ namespace GarsaRo.Tests.Chat
             got.AttType = "2:.mp3";
             SQLite3Chat.getInstance().updateChatItem(got);
             mChat.downloadAttachment(got.Id);
-            Assert.Equal("Downloading", mSeen.Last().Status);
+            Assert.Equal(got.Id, Seen(m => m.Status == "Downloading").Id);
             ChatMessage done = Seen(m => m.Status == "Downloaded");
             Assert.Equal(new byte[] { 7, 8, 9, 10 }, File.ReadAllBytes(done.PathFull));
         }
