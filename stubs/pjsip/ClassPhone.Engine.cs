@@ -581,24 +581,15 @@ namespace SipEngine {
 
 			/** Joins the call's audio with every other call of the list, both ways. */
 			public bool ConnectToConf(List<int> calls, int call_id, bool audioOnly) {
-			    int port = NativeMethods.pjsua_call_get_conf_port(call_id);
-			    if (port < 0)
-			    {
-			        return false;
-			    }
-			    foreach (int other in calls)
-			    {
-			        int otherPort = NativeMethods.pjsua_call_get_conf_port(other);
-			        if (other != call_id && otherPort >= 0)
-			        {
-			            NativeMethods.pjsua_conf_connect(port, otherPort);
-			            NativeMethods.pjsua_conf_connect(otherPort, port);
-			        }
-			    }
-			    return true;
+			    return LinkWithCalls(calls, call_id, NativeMethods.pjsua_conf_connect);
 			}
 
 			public bool DisconnectFromConf(List<int> calls, int call_id) {
+			    return LinkWithCalls(calls, call_id, NativeMethods.pjsua_conf_disconnect);
+			}
+
+			/** Applies the bridge operation between the call and every other call of the list, both ways. */
+			private static bool LinkWithCalls(List<int> calls, int call_id, Func<int, int, int> link) {
 			    int port = NativeMethods.pjsua_call_get_conf_port(call_id);
 			    if (port < 0)
 			    {
@@ -609,8 +600,8 @@ namespace SipEngine {
 			        int otherPort = NativeMethods.pjsua_call_get_conf_port(other);
 			        if (other != call_id && otherPort >= 0)
 			        {
-			            NativeMethods.pjsua_conf_disconnect(port, otherPort);
-			            NativeMethods.pjsua_conf_disconnect(otherPort, port);
+			            link(port, otherPort);
+			            link(otherPort, port);
 			        }
 			    }
 			    return true;

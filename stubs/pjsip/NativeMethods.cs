@@ -1027,20 +1027,16 @@ namespace SipEngine
         /** Level of the signal the bridge takes from the slot (1 = unchanged, 0 = muted). */
         public static int pjsua_conf_adjust_rx_level(int slot, float level)
         {
-            lock (lck)
-            {
-                Port port;
-                if (!ports.TryGetValue(slot, out port))
-                {
-                    return PJ_EINVAL;
-                }
-                port.rx_level = level;
-            }
-            return PJ_SUCCESS;
+            return AdjustPort(slot, port => port.rx_level = level);
         }
 
         /** Level of the signal the bridge gives to the slot. */
         public static int pjsua_conf_adjust_tx_level(int slot, float level)
+        {
+            return AdjustPort(slot, port => port.tx_level = level);
+        }
+
+        private static int AdjustPort(int slot, Action<Port> adjust)
         {
             lock (lck)
             {
@@ -1049,7 +1045,7 @@ namespace SipEngine
                 {
                     return PJ_EINVAL;
                 }
-                port.tx_level = level;
+                adjust(port);
             }
             return PJ_SUCCESS;
         }
