@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using GarsaRo.Infrastructure;
 using GarsaRo.Modules.Utils;
-using GarsaRo.Modules.WebApi;
 using GarsaRo.Tests.WebApi;
 using Xunit;
 
@@ -94,22 +91,11 @@ namespace GarsaRo.Tests.Utils
         public void RatesOfNumber_FailedRequest_NoCallbackAndNothingCached()
         {
             Client failed = new Client(), later = new Client();
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string nobody = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            string server = WebApiDataBase.SERVER;
-
-            WebApiDataBase.SERVER = nobody;
-            try
+            WebApiFixture.WithServerDown(() =>
             {
                 mRates.getRatesNumber(failed, "4930123");
                 Assert.False(failed.Got.Wait(3000));
-            }
-            finally
-            {
-                WebApiDataBase.SERVER = server;
-            }
+            });
             int requests = RateRequests();
             mRates.getRatesNumber(later, "4930123");
 

@@ -27,10 +27,7 @@ namespace GarsaRo.Tests.WebApi
 
         public WebApiFixture()
         {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = FreePort();
             Server = new ApiServer(port) { Log = TextWriter.Synchronized(Log) };
             Server.Start();
             Directory.CreateDirectory(TempDir);
@@ -39,6 +36,31 @@ namespace GarsaRo.Tests.WebApi
             Api = new WebApiModel(null);
             // WEBAPI_SERVER (010) names the default port; the static the model filled is pointed at this one.
             WebApiDataBase.SERVER = "http://localhost:" + port + "/";
+        }
+
+        /// <summary>A loopback port nothing listens on.</summary>
+        public static int FreePort()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>Runs the call with the client's static server address pointed at a closed port.</summary>
+        public static void WithServerDown(Action call)
+        {
+            string server = WebApiDataBase.SERVER;
+            WebApiDataBase.SERVER = "http://localhost:" + FreePort() + "/";
+            try
+            {
+                call();
+            }
+            finally
+            {
+                WebApiDataBase.SERVER = server;
+            }
         }
 
         public static WebApiResWrapper<T> Wait<T>(Func<Action<WebApiResWrapper<T>>, int> call)
@@ -283,22 +305,8 @@ namespace GarsaRo.Tests.WebApi
             mFx.SignUp(Unique("ned"));
             string file = Path.Combine(mFx.TempDir, "lost.bin");
             File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string nobody = "http://localhost:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            string server = WebApiDataBase.SERVER;
-
-            WebApiDataBase.SERVER = nobody;
-            WebApiResWrapper<string> up;
-            try
-            {
-                up = WebApiFixture.Wait<string>(cb => Api.WebApiSendFile(cb, "100001", file, null));
-            }
-            finally
-            {
-                WebApiDataBase.SERVER = server;
-            }
+            WebApiResWrapper<string> up = null;
+            WebApiFixture.WithServerDown(() => up = WebApiFixture.Wait<string>(cb => Api.WebApiSendFile(cb, "100001", file, null)));
 
             Assert.Equal(500, up.ResCode);
         }
