@@ -232,7 +232,7 @@ namespace RennoZa.App
             // Find device
             foreach(AudioDevice d in tmpArr)
             {
-                if(d.Equals(iFace))
+                if(null != d.Interface && d.Equals(iFace))
                     return d;
             }
 
