@@ -140,10 +140,10 @@ namespace RennoZa.App.DataTypes
             newACI.call_id = oldPCI.call_id;
 
             // The display name is the text between the first two double quotes. The second search
-            // starts at index 2, so for "\"Ann\" <sip:a@b>" start=0 and end=4, giving "Ann". A
-            // quote at index 1 would be skipped as the end quote.
+            // starts just after the first quote, so for "\"Ann\" <sip:a@b>" start=0 and end=4,
+            // giving "Ann".
             int startIndex = newACI.remote_info.IndexOf("\"");
-            int endIndex = newACI.remote_info.IndexOf("\"", 2);
+            int endIndex = newACI.remote_info.IndexOf("\"", startIndex + 1);
 
             if ((startIndex < 0) || (endIndex < 0))
             {
@@ -256,6 +256,7 @@ namespace RennoZa.App.DataTypes
             newACI.local_info = local_info;
             newACI.local_contact = local_contact;
             newACI.remote_info = remote_info;
+            newACI.remote_display_name = remote_display_name;
             newACI.remote_contact = remote_contact;
             newACI.call_id = call_id;
             // The recording is copied into a RecordingDataItem owned by the target and is not
@@ -322,6 +323,8 @@ namespace RennoZa.App.DataTypes
 
             newACI.rem_offerer = this.rem_offerer;
             newACI.IsNew = this.IsNew;
+            newACI.IsOutgoingWithVideo = this.IsOutgoingWithVideo;
+            newACI.IsIncomingWithVideo = this.IsIncomingWithVideo;
             newACI.IsStartCaptured = this.IsStartCaptured;
             newACI.reqIncoming = this.reqIncoming;
             newACI.reqCallState = this.reqCallState;

@@ -90,6 +90,14 @@ namespace GarsaRo.Tests.App
         }
 
         [Fact]
+        public void DisplayNameIsReadWhenTheQuoteDoesNotOpenTheInfo()
+        {
+            AppCallInfo aci = new AppCallInfo();
+            Update(aci, p => p.remote_info = "Ann \"Lee\" <sip:100@pbx.example>");
+            Assert.Equal("Lee", aci.remote_display_name);
+        }
+
+        [Fact]
         public void CallStateFlagsFollowTheInviteState()
         {
             AppCallInfo incoming = new AppCallInfo();
