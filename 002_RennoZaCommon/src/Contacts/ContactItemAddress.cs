@@ -33,12 +33,18 @@ namespace RennoZa.Common.Contacts
         }
 
         /// <summary>
-        /// Copies through the public getters; every field is a string, so the copy shares no state
-        /// that can change.
+        /// Copies the base item state, then the address parts through the public getters; every address
+        /// field is a string, so the copy shares no state that can change.
         /// </summary>
         public ContactItemAddress(ContactItemAddress addr)
-            : this(addr.contactID, addr.name, addr.rank, addr.Country, addr.State, addr.City, addr.Street, addr.PostalCode)
-        { }
+            : base(addr)
+        {
+            this.country = addr.Country;
+            this.state = addr.State;
+            this.city = addr.City;
+            this.street = addr.Street;
+            this.postalCode = addr.PostalCode;
+        }
 
         public string Country
         {

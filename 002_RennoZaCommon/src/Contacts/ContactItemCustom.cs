@@ -27,11 +27,13 @@ namespace RennoZa.Common.Contacts
             this.customText = text;
         }
         /// <summary>
-        /// Copies the owner id, name, rank and text into a new item.
+        /// Copies the base item state, then the text, into a new item.
         /// </summary>
         public ContactItemCustom(ContactItemCustom cu)
-            : this(cu.contactID, cu.Name, cu.Rank, cu.CustomText)
-        { }
+            : base(cu)
+        {
+            this.customText = cu.CustomText;
+        }
 
         public string CustomText
         {
