@@ -115,18 +115,21 @@ namespace RennoZa.Common.Contacts
                         }
                         set
 				{
-					// The setter reads only the primary flag, and type is never changed. Reading
-					// value[3] throws if the string is shorter than four characters, so a label
-					// like "1:2" throws here. Null or strings shorter than two characters also
-					// throw.
-					if (value[1] == ':' && value[3] == ':')
+					// The setter reads the primary flag and, when it is numeric, the type. Null or
+					// strings shorter than two characters throw.
+					int parsedType;
+					if (value.Length > 3 && value[1] == ':' && value[3] == ':')
 					{
 						primary = value.Substring(0, 1) == "1";
+						if (int.TryParse(value.Substring(2, 1), out parsedType))
+							type = parsedType;
 					}
 					else
 						if (value[1] == ':')
 						{
 							primary = value.Substring(0, 1) == "1";
+							if (int.TryParse(value.Substring(2), out parsedType))
+								type = parsedType;
 						}
 						else
 						{
