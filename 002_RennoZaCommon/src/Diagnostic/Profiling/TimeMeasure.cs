@@ -69,6 +69,7 @@ namespace RennoZa.Common.Diagnostic.Profiling
                     double msTotal= (measures[i] - measures[0]).TotalMilliseconds;
                     sb.AppendLine(string.Format("{0} ms \t {1} ms", msSpan.ToString(), msTotal.ToString()));
                 }
+                Console.Write(sb.ToString());
             }
         }
     }
