@@ -65,8 +65,8 @@ namespace RennoZa.Common.IO
                 builder.Append(sip);
             }
 
-            // Only a leftover of exactly one character is appended. So "ABCDE1" ends as "7037101".
-            if (1 == (hexStr.Length % packSize))
+            // Any leftover shorter than a full chunk is appended as well. So "ABCDE1" ends as "7037101".
+            if (0 != (hexStr.Length % packSize))
             {
                 int n = hexStr.Length % packSize;
                 string sub = hexStr.Substring(hexStr.Length - n, n);
