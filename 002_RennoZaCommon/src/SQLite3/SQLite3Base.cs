@@ -113,8 +113,11 @@ namespace RennoZa.Common.SQLite3
                 }
                 catch (Exception)
                 {
-                    dbConnection.Close();
-                    dbCommand.Transaction = dbTransaction = null;
+                    if (dbTransaction == null)
+                    {
+                        dbConnection.Close();
+                        dbCommand.Transaction = null;
+                    }
                 }
             }
         }
@@ -205,10 +208,20 @@ namespace RennoZa.Common.SQLite3
         public Boolean checkColumnExists(string tableName, string columnName)
         {
             SQLiteConnection m_dbConnection = dbConnection;
-            m_dbConnection.Open();
-            // Reads the whole column schema of the database and filters it in memory.
-            DataTable dt = m_dbConnection.GetSchema("Columns");
-            m_dbConnection.Close();
+            DataTable dt;
+            lock (thisLock)
+            {
+                if (dbTransaction == null)
+                {
+                    m_dbConnection.Open();
+                }
+                // Reads the whole column schema of the database and filters it in memory.
+                dt = m_dbConnection.GetSchema("Columns");
+                if (dbTransaction == null)
+                {
+                    m_dbConnection.Close();
+                }
+            }
             // Names are placed inside DataTable.Select filter quotes; a quote in either name
             // breaks the filter expression.
             DataRow[] rows = dt.Select("COLUMN_NAME='" + columnName + "' AND TABLE_NAME='" + tableName + "'");

@@ -169,6 +169,20 @@ namespace GarsaRo.Tests.Common
         }
 
         [Fact]
+        public void UserAppData_SecondBeginTransactionKeepsTheOpenOne()
+        {
+            SQLite3UserAppData db = SQLite3UserAppData.getInstance();
+            Open(db, db.initializeTables);
+
+            db.BeginTransaction();
+            db.UpdateAppDataField("LastCallAddress", "bob");
+            db.BeginTransaction();
+            db.Commit();
+
+            Assert.Equal("bob", db.getAppDataField("LastCallAddress"));
+        }
+
+        [Fact]
         public void Users_ProfileIsStoredUnderItsUserIdAndListed()
         {
             SQLite3Users db = SQLite3Users.getInstance();
