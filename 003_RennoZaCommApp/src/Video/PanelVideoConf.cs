@@ -323,7 +323,9 @@ namespace RennoZa.CommApp.Video
             if (vidList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addVid: Vid Key error - " + newCallID, null);
+                WinProcListenerRestoreOrig(vidList[newCallID]);
                 vidList[newCallID] = tmpVid;
+                WinProcListenerInject(tmpVid);
                 return;
             }
 
@@ -357,7 +359,9 @@ namespace RennoZa.CommApp.Video
             if (prevList.ContainsKey(newCallID))
             {
                 CommonLogger.Warn("PanelVideoConf, addPrev: Prev Key error - " + newCallID, null);
+                WinProcListenerRestoreOrig(prevList[newCallID]);
                 prevList[newCallID] = tmpVid;
+                WinProcListenerInject(tmpVid);
                 return;
             }
 
@@ -602,7 +606,7 @@ namespace RennoZa.CommApp.Video
                     stepX = finalResolutionBase.X /4;
                     stepLX = finalResolutionBase.X - 3 * stepX;
 
-                    stepY = finalResolutionBase.Y /3;
+                    stepY = finalResolutionBase.Y /4;
                     stepLY = finalResolutionBase.Y - 3 * stepY;
                     break;
                 
@@ -787,6 +791,7 @@ namespace RennoZa.CommApp.Video
 
                 foreach (String tmp in removePrevList)
                 {
+                    WinProcListenerRestoreOrig(prevList[tmp]);
                     prevList.Remove(tmp);
                 }
 
