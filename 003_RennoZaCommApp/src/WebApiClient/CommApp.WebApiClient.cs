@@ -157,14 +157,20 @@ namespace RennoZa.CommApp.WebApiClient
         public bool SuspendCallingOuterDelegate { get { return suspendCallingOuterDelegate; } set { suspendCallingOuterDelegate = value; } }
 
         /// <summary>
-        /// Runs on completion and decodes the reply as ASCII. e.Result throws if the upload failed
-        /// or was cancelled.
+        /// Runs on completion and decodes the reply as ASCII. A failed or cancelled upload is
+        /// reported as 500.
         /// </summary>
         private void UploadFileCompleted(object sender, UploadFileCompletedEventArgs e)
         {
             if (fileData != null)
             {
                 fileData.Close();
+            }
+            if (e.Error != null || e.Cancelled)
+            {
+                this.resCode = 500;
+                processResult();
+                return;
             }
             char[] chars = new char[Encoding.ASCII.GetCharCount(e.Result, 0, e.Result.Length)];
             Encoding.ASCII.GetChars(e.Result, 0, e.Result.Length, chars, 0);
@@ -506,6 +512,7 @@ namespace RennoZa.CommApp.WebApiClient
             // code.
             if (resContentType.Length == 0)
             {
+                wresp.Close();
                 return 0;
             }
             if (resContentType.Length == 3)
@@ -513,6 +520,7 @@ namespace RennoZa.CommApp.WebApiClient
                 try
                 {
                     int errorCode = Convert.ToInt32(resContentType);
+                    wresp.Close();
                     return errorCode;
                 }
                 catch
