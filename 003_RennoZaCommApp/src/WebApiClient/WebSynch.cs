@@ -12,6 +12,7 @@ namespace RennoZa.CommApp.WebApiClient
         protected static Queue<IWebRequest> queueI = new Queue<IWebRequest>();
         protected static bool threadStopFlag = false;
         protected static bool mainIsExecuting = false;
+        private static readonly object queueLock = new object();
 
         public WebSynch()
         {
@@ -33,20 +34,26 @@ namespace RennoZa.CommApp.WebApiClient
         }
 
         /// <summary>
-        /// Requests run one at a time in FIFO order on the shared worker. Queue&lt;T&gt; and the
-        /// flags are not synchronised across threads.
+        /// Requests run one at a time in FIFO order on the shared worker. Access to Queue&lt;T&gt;
+        /// and the running flag is guarded by a shared lock.
         /// </summary>
         public void addRequestThreaded(IWebRequest newWebData)
         {
-            queueI.Enqueue(newWebData);
+            lock (queueLock)
+            {
+                queueI.Enqueue(newWebData);
+            }
             executeMain();
         }
 
         public void executeMain()
         {
-            // Only one worker thread should drain the queue. The check and the set are not atomic.
-            if (mainIsExecuting) return;
-            mainIsExecuting = true;
+            // Only one worker thread should drain the queue. The check and the set run under the lock.
+            lock (queueLock)
+            {
+                if (mainIsExecuting) return;
+                mainIsExecuting = true;
+            }
             Thread t = new Thread(mainThread);
             t.Name = "THREAD_WEB_REQUEST_THREADED";
             t.Start();
@@ -63,15 +70,20 @@ namespace RennoZa.CommApp.WebApiClient
         {
             // The worker exits when the queue empties. An item enqueued just after that is still
             // picked up, because executeMain then starts a new worker.
-            while (!threadStopFlag && queueI.Count > 0)
+            while (true)
             {
-                if (queueI.Count > 0)
+                IWebRequest newWebData;
+                lock (queueLock)
                 {
-                    IWebRequest newWebData = queueI.Dequeue();
-                    newWebData.processRequest();
+                    if (threadStopFlag || queueI.Count == 0)
+                    {
+                        mainIsExecuting = false;
+                        break;
+                    }
+                    newWebData = queueI.Dequeue();
                 }
+                newWebData.processRequest();
             }
-            mainIsExecuting = false;
         }
 
     }
