@@ -84,6 +84,16 @@ namespace GarsaRo.Modules.Login
             Thread aThr = new System.Threading.Thread(() =>
             {
                 Console.WriteLine("SA1021");
+                // With no clients to ask, no report will arrive, so the run finishes here.
+                if (mThrList.Count == 0)
+                {
+                    mResetInProgress = false;
+                    if (mThrReport != null)
+                    {
+                        mThrReport(mThrSuccess);
+                    }
+                    return;
+                }
                 // Held while the clients are asked, so reports arriving during the loop wait until
                 // the list is no longer being enumerated.
                 mThrMutex.WaitOne();
