@@ -519,13 +519,11 @@ namespace GarsaRo.Modules.Chat
                 mess.AttID = res.ResData;
 
                 Console.WriteLine("File send success. ID:" + mess.AttID+", fn:"+fName+", ad:"+add);
-                Guid g;
                 string ypa;
                 string ext;
                 string ful;
-                g = Guid.NewGuid();
-                // The marker gets a freshly generated id.
-                ypa = g.ToString("N").Substring(3, 6);
+                // The marker carries the message's own id.
+                ypa = mess.MessID;
                 ext = System.IO.Path.GetExtension(fName);
                 // The extension is sent without its dot. processMessage adds the dot back on
                 // receipt.

@@ -184,6 +184,7 @@ namespace GarsaRo.Tests.Chat
             Match marker = Regex.Match(mPhone.Args<ChatMessage>("SendMessage").Single().MessageText,
                 @"^~\[ID:[0-9a-f]{6}\]~\[ATT RID:'([0-9a-f]+)' type:'2' ext:'mp3'\]$");
             Assert.True(marker.Success);
+            Assert.StartsWith("~[ID:" + Seen(m => true).MessID + "]", mPhone.Args<ChatMessage>("SendMessage").Single().MessageText);
 
             ChatMessage got = Incoming("");
             got.AttID = marker.Groups[1].Value;
