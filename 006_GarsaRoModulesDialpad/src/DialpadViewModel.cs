@@ -427,6 +427,7 @@ namespace GarsaRo.Modules.Dialpad
 
 				// Set after CurrentAddress, so the caret lands just after the inserted key.
 				SelectionStart = p + 1;
+				SelectionLength = 0;
 
 			}
 			else
@@ -598,6 +599,8 @@ namespace GarsaRo.Modules.Dialpad
 
 					CurrentAddress = IntString + lIso + mFlowPhone;
                 }
+
+				CheckActionEnabled();
 			}
 		}
 
