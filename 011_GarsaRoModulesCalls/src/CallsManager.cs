@@ -132,7 +132,7 @@ namespace GarsaRo.Modules.Calls
             {
                 RennoZa.App.DataTypes.AppCallInfo call = newCall as RennoZa.App.DataTypes.AppCallInfo;
                 removeCallFromTable(call.call_id);
-                foreach (ICallsClient client in Clients)
+                foreach (ICallsClient client in Clients.ToList())
                     client.onCallRemoved(call);
             }
         }
