@@ -318,9 +318,9 @@ namespace GarsaRo.Modules.Contacts
                 pro.ContactID = cnt.Id;
                 if (iCEIVM.ItemData.HasSip)
                 {
-                    // For SIP rows the login is taken from the item's DisplayName, not from
-                    // AddrSip.
-                    pro.Login = iCEIVM.ItemData.DisplayName;
+                    // A known contact's SIP row sends back the value the server stored
+                    // (DisplayName); an unknown contact's DisplayName is only the caller's name.
+                    pro.Login = cnt.Unknown ? iCEIVM.ItemData.AddrSip : iCEIVM.ItemData.DisplayName;
                 }
                 else
                 {
