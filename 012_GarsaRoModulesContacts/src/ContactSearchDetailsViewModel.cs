@@ -65,9 +65,9 @@ namespace GarsaRo.Modules.Contacts
 
         public void onContactUpdate(object cnt)
         {
-            // Only contact models are handled; the cast below yields null for a ContactDataModel
-            // that is not a ContactSearchDataModel.
-            if (!(cnt is ContactDataModel))
+            // Only search contact models are handled, so the cast below does not yield null
+            // for a ContactDataModel that is not a ContactSearchDataModel.
+            if (!(cnt is ContactSearchDataModel))
                 return;
 
             ContactSearchDataModel newUser = (cnt as ContactSearchDataModel);
@@ -90,6 +90,9 @@ namespace GarsaRo.Modules.Contacts
             // returns null when it is not there.
             ContactSearchDataModel foundCon =
                 mContSManager.requestContactOnFly(sipID) as ContactSearchDataModel;
+
+            if (foundCon == null)
+                return;
 
             updateContact(foundCon);
         }
