@@ -341,6 +341,17 @@ namespace GarsaRo.Modules.Contacts
                     cn.updateData(con);
                     addNew(cn);
                     cnt.updateData(con);
+                    if (cn.ContactData.MainItem.HasSip)
+                    {
+                        mPresenceMan.requestPresence(this, cn.ContactData.MainItem.AddrSip);
+                    }
+                    foreach (ContactItemDataModel cnItem in cn.ContactData.ContactItems)
+                    {
+                        if (cnItem.HasSip)
+                        {
+                            mPresenceMan.requestPresence(this, cnItem.AddrSip);
+                        }
+                    }
                 }
             }
             lastTaskFinished = true;
