@@ -89,9 +89,9 @@ namespace GarsaRo.Modules.Contacts
             string line = presenceLine;
             //獲得sip地址
             int indexStart = line.IndexOf("sip:");
-            // The address is the text between the first "sip:" and the first "@" anywhere in the
-            // block. For "sip:alice@host", that gives "alice".
-            int indexEnd = line.IndexOf("@");
+            // The address is the text between the first "sip:" and the first "@" after it.
+            // For "sip:alice@host", that gives "alice".
+            int indexEnd = indexStart < 0 ? -1 : line.IndexOf("@", indexStart);
             if (indexStart < 0 || indexEnd < 0)
             {
                 return null;

@@ -78,5 +78,14 @@ namespace GarsaRo.Tests.Contacts
             Assert.Single(res);
             Assert.Equal("frank", res[0].ContactID);
         }
+
+        [Fact]
+        public void AtSignBeforeSipScheme_StillGivesAddress()
+        {
+            List<ContactStatus> res = Decode(Block("pres:hank@example.com", "open", "<contact>sip:hank@example.com</contact>"));
+
+            Assert.Single(res);
+            Assert.Equal("hank", res[0].ContactID);
+        }
     }
 }
