@@ -31,14 +31,14 @@ namespace GarsaRo.Modules.Recents
                     );
 
             string flowDocument =
-                    @"<FlowDocument><Paragraph><Run>Paragraph 1</Run></Paragraph></FlowDocument>";
+                    @"<Section xmlns=""http://schemas.microsoft.com/winfx/2006/xaml/presentation""><Paragraph><Run>Paragraph 1</Run></Paragraph></Section>";
             byte[] xamlPackage = System.Text.Encoding.UTF8.GetBytes(flowDocument);
 
-            // This stream will encapsulate the XAML package data.
+            // This stream will encapsulate the XAML text data.
             MemoryStream xamlMemoryStream = new MemoryStream(xamlPackage);
 
-            // Load the XamlPackage from the memory stream.
-            textRange.Load(xamlMemoryStream, DataFormats.XamlPackage);
+            // Load the XAML from the memory stream.
+            textRange.Load(xamlMemoryStream, DataFormats.Xaml);
         }
 
         private void SaveXamlPackage(string _fileName)
