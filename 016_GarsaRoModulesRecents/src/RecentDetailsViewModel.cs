@@ -240,7 +240,7 @@ namespace GarsaRo.Modules.Recents
             // The paging cursor is the oldest real entry. Separators and sender headers are
             // excluded because their dates are shifted by a tick or two.
             if (mViewData.Items.Count > 0)
-                date = mViewData.Items.Where(a => a.ItemType != EnumRecentType.ChatSeparater && a.ItemType != EnumRecentType.DateSeparater && a.ItemType != EnumRecentType.RecentSource).Min(x => x.Date);
+                date = mViewData.Items.Where(a => a.ItemType != EnumRecentType.ChatSeparater && a.ItemType != EnumRecentType.DateSeparater && a.ItemType != EnumRecentType.RecentSource).Min(x => (DateTime?)x.Date) ?? DateTime.Now;
             else date = DateTime.Now;
         }
 
