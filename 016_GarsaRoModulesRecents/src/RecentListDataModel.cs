@@ -145,19 +145,18 @@ namespace GarsaRo.Modules.Recents
                                 }
 
                             }
-                            // If neither side matched, im is false, so Type becomes 1 and only the
-                            // IM item is created, even though the phone item is missing too.
+                            // If neither side matched, Type stays 3 and both items are created.
                             if (ph == true && im == true)
                             {
                                 contItemProfs.Remove(cip);
                             }
-                            else if (!im)
+                            else if (!im && ph)
                             {
                                 // Note this writes to the ContactItemProfile that belongs to the
                                 // contact, not to a copy held here.
                                 cip.Type = 1;
                             }
-                            else
+                            else if (im)
                             {
                                 cip.Type = 2;
                             }
@@ -423,9 +422,9 @@ namespace GarsaRo.Modules.Recents
         public DateTime EventTime
         {
             get { return mEventTime; }
-            // The "hh" format is a 12-hour clock with no AM/PM, so 14:05 shows as "02:05". The raw
+            // The "HH" format is a 24-hour clock, so 14:05 shows as "14:05". The raw
             // time itself raises no notification, only EventString does.
-            set { mEventTime = value; EventString = mEventTime.ToString("hh:mm"); }
+            set { mEventTime = value; EventString = mEventTime.ToString("HH:mm"); }
         }
 
         public String ContentText
