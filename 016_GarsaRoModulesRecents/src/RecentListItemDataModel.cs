@@ -175,7 +175,7 @@ namespace GarsaRo.Modules.Recents
         public DateTime EventTime
         {
             get { return mEventTime; }
-            set { mEventTime = value; EventString = mEventTime.ToString("hh:mm"); }
+            set { mEventTime = value; EventString = mEventTime.ToString("HH:mm"); }
         }
 
         public Boolean IsNew
@@ -193,10 +193,8 @@ namespace GarsaRo.Modules.Recents
             get { return mContentText; }
             set
             {
-                // A random number is appended on every set, so the stored text never equals the
-                // value assigned and differs even for identical input.
-                Random rnd = new Random();
-                mContentText = value + rnd.Next().ToString();
+                // The value is stored as given and a change notification is raised on every set.
+                mContentText = value;
                 RaisePropertyChanged(() => ContentText);
             }
         }
