@@ -33,7 +33,7 @@ namespace GarsaRo.Modules.Calls
         }
         private void notifyHistoryUpdate(RennoZa.Common.History.HistoryDataItem newHdi)
         {
-            foreach (IHistoryClient mClient in mClients)
+            foreach (IHistoryClient mClient in mClients.ToList())
                 mClient.onHistoryUpdate(newHdi);
         }
         /// <summary>
@@ -41,7 +41,7 @@ namespace GarsaRo.Modules.Calls
         /// </summary>
         private void notifyMessageDelete(string hdiId)
         {
-            foreach (IHistoryClient mClient in mClients)
+            foreach (IHistoryClient mClient in mClients.ToList())
                 mClient.onHistoryRemoved(hdiId);
         }
 

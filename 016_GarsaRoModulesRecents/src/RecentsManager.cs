@@ -725,9 +725,10 @@ namespace GarsaRo.Modules.Recents
 
         private void saveSyncDateFrom(DateTime syncDateFrom)
         {
-            // Only moves the stored sync-from date earlier, never later.
+            // Only moves the stored sync-from date earlier, unless it holds the 1900 mark of a
+            // finished download.
             DateTime syncDateNow = mRecentsDB.getDateSyncedFrom();
-            if (syncDateFrom < syncDateNow)
+            if (syncDateFrom < syncDateNow || syncDateNow <= new DateTime(1900, 1, 1, 1, 1, 1))
             {
                 appCe.AppConf.SaveDateSyncedFrom(syncDateFrom);
             }
@@ -1015,7 +1016,7 @@ namespace GarsaRo.Modules.Recents
                     removeRecentThreaded(addrs, isInts);
                     // The removal is reported to every client after the store is cleared, through
                     // the UI dispatcher.
-                    foreach (IRecentsClient rc in clients)
+                    foreach (IRecentsClient rc in clients.Select(v => v).ToList())
                     {
                         mWindModel.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, new Action<string>(rc.onRecentWholeRemoved), contactID);
                     }
