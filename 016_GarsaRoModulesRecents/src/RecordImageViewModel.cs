@@ -280,6 +280,7 @@ namespace GarsaRo.Modules.Recents
         public void UnregisterManagers()
         {
             mCallsMan.unregisterClient(this);
+            mRennoZa.StopVideoPreview();
         }
 
         /// <summary>

@@ -261,6 +261,8 @@ namespace GarsaRo.Modules.Recents
             // Otherwise the preview started in RegisterManagers keeps running.
             if(!String.IsNullOrEmpty(fileName))
             {
+                if (StopVis)
+                    mRennoZa.StopNoCallRecording();
                 mRennoZa.StopVideoPreview();
                 mRennoZa.removeSipClient(this);
             }
@@ -286,14 +288,15 @@ namespace GarsaRo.Modules.Recents
         {
 
             mCallsMan.registerClient(this);
-            // Preview starts on every navigation to the view. UnregisterManagers does not stop it;
-            // Send and Cancel do.
+            // Preview starts on every navigation to the view. UnregisterManagers, Send and Cancel
+            // stop it.
             mRennoZa.StartVideoPreview();
         }
         public void UnregisterManagers()
         {
 
             mCallsMan.unregisterClient(this);
+            mRennoZa.StopVideoPreview();
         }
 
         public void ClearState()
