@@ -117,17 +117,23 @@ namespace GarsaRo.Modules.User
 
         public void registerUserClient(IUserClient client)
         {
-            if (!clients.Contains(client))
+            lock (clients)
             {
-                clients.Add(client);
+                if (!clients.Contains(client))
+                {
+                    clients.Add(client);
+                }
             }
         }
 
         public void unregisterUserClient(IUserClient client)
         {
-            if (clients.Contains(client))
+            lock (clients)
             {
-                clients.Remove(client);
+                if (clients.Contains(client))
+                {
+                    clients.Remove(client);
+                }
             }
         }
 
@@ -229,9 +235,14 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                // This loops over the live list on another thread; registering or unregistering at
-                // the same time can throw.
-                foreach (var c in clients)
+                // This loops over a copy of the list taken under the lock, so registering or
+                // unregistering at the same time does not disturb it.
+                IUserClient[] snapshot;
+                lock (clients)
+                {
+                    snapshot = clients.ToArray();
+                }
+                foreach (var c in snapshot)
                 {
                     c.onUserDefUpdate(currentUser);
                 }
@@ -367,7 +378,12 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                foreach (var c in clients)
+                IUserClient[] snapshot;
+                lock (clients)
+                {
+                    snapshot = clients.ToArray();
+                }
+                foreach (var c in snapshot)
                 {
                     c.onAvatarUpdate(newAvatar);
                 }
@@ -382,7 +398,12 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                foreach (var c in clients)
+                IUserClient[] snapshot;
+                lock (clients)
+                {
+                    snapshot = clients.ToArray();
+                }
+                foreach (var c in snapshot)
                 {
                     c.onStatusUpdate(newStatus);
                 }
@@ -414,7 +435,12 @@ namespace GarsaRo.Modules.User
 
                     // Unlike the other broadcasts, this one calls clients on the callback's own
                     // thread.
-                    foreach (var c in clients)
+                    IUserClient[] snapshot;
+                    lock (clients)
+                    {
+                        snapshot = clients.ToArray();
+                    }
+                    foreach (var c in snapshot)
                     {
                         c.onUserProfileUpdate(userData);
                     }
@@ -464,7 +490,7 @@ namespace GarsaRo.Modules.User
                         if (attves.TryGetValue("NEWPASS", out newpass))
                         {
                             // Update user-def.
-                            if (!String.IsNullOrEmpty(newpass))
+                            if (resData.ResCode == 200 && !String.IsNullOrEmpty(newpass))
                             {
                                 appCe.getUserDataFromConfig(0);
                                 appCe.userData.AppPassword = newpass;
