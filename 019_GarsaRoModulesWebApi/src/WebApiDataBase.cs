@@ -34,8 +34,8 @@ namespace GarsaRo.Modules.WebApi
         }
 
         /// <summary>
-        /// Joins pairs as key=value separated by '&amp;' in dictionary enumeration order, with no
-        /// URL encoding of keys or values. An empty dictionary gives an empty string; {l=a, p=b}
+        /// Joins pairs as key=value separated by '&amp;' in dictionary enumeration order, with
+        /// keys and values URL encoded. An empty dictionary gives an empty string; {l=a, p=b}
         /// gives "l=a&amp;p=b".
         /// </summary>
         public string CreateGeneric(Dictionary<string, string> reqList)
@@ -43,11 +43,10 @@ namespace GarsaRo.Modules.WebApi
             string data = "";
             foreach (KeyValuePair<string, string> val in reqList)
             {
-                data += val.Key + "=" + val.Value + "&";
+                data += System.Uri.EscapeDataString(val.Key) + "=" + System.Uri.EscapeDataString(val.Value ?? "") + "&";
             }
 
-            // Drops the trailing '&' left by the loop; TrimEnd also removes any '&' that ended the
-            // last value itself.
+            // Drops the trailing '&' left by the loop; encoded values contain no '&' of their own.
             data = data.TrimEnd(new char[] { '&' });
             return data;
         }

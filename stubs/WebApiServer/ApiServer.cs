@@ -204,6 +204,8 @@ namespace WebApiServer
             string query = req.RawUrl.Contains("?") ? req.RawUrl.Substring(req.RawUrl.IndexOf('?') + 1) : "";
             Dictionary<string, string> f = Form(Encoding.UTF8.GetString(body));
             Dictionary<string, string> q = Form(query);
+            foreach (string k in f.Keys.ToList())
+                f[k] = Uri.UnescapeDataString(f[k]);
             foreach (string k in q.Keys.ToList())
                 q[k] = Uri.UnescapeDataString(q[k]);
 
@@ -660,9 +662,8 @@ namespace WebApiServer
         }
 
         /// <summary>
-        /// The client's bodies are k=v&amp;… and not URL-encoded, so a value may hold '&amp;' or '=':
-        /// contacts' params runs to the final "&amp;method=", and a piece that doesn't start with a
-        /// plain key continues the previous value.
+        /// The client's bodies are URL-encoded k=v&amp;… pairs; contacts' params runs to the final
+        /// "&amp;method=", and a piece that doesn't start with a plain key continues the previous value.
         /// </summary>
         static Dictionary<string, string> Form(string s)
         {

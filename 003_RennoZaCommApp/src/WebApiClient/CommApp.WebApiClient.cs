@@ -45,15 +45,15 @@ namespace RennoZa.CommApp.WebApiClient
         }
 
         /// <summary>
-        /// Values are joined without URL encoding, so a '&amp;' or '=' inside a value splits the
-        /// field. An empty dictionary gives "".
+        /// Keys and values are URL encoded, so a '&amp;' or '=' inside a value stays in its field. An
+        /// empty dictionary gives "".
         /// </summary>
         public string CreateGeneric(Dictionary<string, string> reqList)
         {
             string str = "";
             foreach (KeyValuePair<string, string> req in reqList)
             {
-                str = str + req.Key + "=" + req.Value + "&";
+                str = str + Uri.EscapeDataString(req.Key) + "=" + Uri.EscapeDataString(req.Value ?? "") + "&";
             }
             str = str.TrimEnd(new char[] { '&' });
             return str;

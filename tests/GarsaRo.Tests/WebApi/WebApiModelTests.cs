@@ -248,6 +248,18 @@ namespace GarsaRo.Tests.WebApi
         }
 
         [Fact]
+        public void Profile_ValuesWithFormCharacters_ComeBackWhole()
+        {
+            mFx.SignUp(Unique("tom"));
+            CTpresonalData data = new CTpresonalData { fn = "Tom&Jerry=1", ln = "a+b 100%", em = "tom@example.com" };
+
+            WebApiFixture.Wait<string>(cb => Api.WebApiPersonalData(cb, data));
+            WebApiResWrapper<CTpresonalData> got = WebApiFixture.Wait<CTpresonalData>(cb => Api.WebApiProfile(cb));
+
+            Assert.Equal(new[] { "Tom&Jerry=1", "a+b 100%" }, new[] { got.ResData.fn, got.ResData.ln });
+        }
+
+        [Fact]
         public void ChangePassword_OldPasswordNoLongerSignsIn()
         {
             string name = Unique("eve");
