@@ -71,9 +71,9 @@ namespace GarsaRo.Modules.WebApi
                 fileData.Close();
             }
 
-            // A failed upload has no Result to read; it is reported as 500, as the other calls
-            // report a failed send.
-            if (e.Error != null)
+            // A failed or cancelled upload has no Result to read; it is reported as 500, as the
+            // other calls report a failed send.
+            if (e.Error != null || e.Cancelled)
             {
                 WebApiResWrapper<U> failed = new WebApiResWrapper<U>();
                 failed.ReqID = reqID;
