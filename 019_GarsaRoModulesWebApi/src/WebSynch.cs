@@ -42,19 +42,24 @@ namespace GarsaRo.Modules.WebApi
 
         public void addRequestThreaded(IWebRequest newWebData)
         {
-            queueI.Enqueue(newWebData);
+            lock (queueI)
+            {
+                queueI.Enqueue(newWebData);
+            }
             executeThread();
              
         }
 
         public void executeThread()
         {
-            // The check and the set are not under a lock, so it only prevents a second worker when
-            // calls do not overlap.
-            if (mainIsExecuting == true)
-                return;
+            // Only one worker drains the queue; the check and the set run under the queue's lock.
+            lock (queueI)
+            {
+                if (mainIsExecuting == true)
+                    return;
 
-            mainIsExecuting = true;
+                mainIsExecuting = true;
+            }
 
             Thread newThread = new Thread(mainThread);
             newThread.Name = "THREAD_WEB_REQUEST_THREADED";
@@ -68,17 +73,22 @@ namespace GarsaRo.Modules.WebApi
 
         public void mainThread()
         {
-            while (threadStopFlag == false && queueI.Count > 0)
+            while (true)
             {
-                if (queueI.Count > 0)
+                IWebRequest newData = null;
+                lock (queueI)
                 {
-                    IWebRequest newData = queueI.Dequeue();
-                    newData.processRequest();
+                    // Cleared under the lock together with the empty check, so the next
+                    // addRequestThreaded starts a fresh worker.
+                    if (threadStopFlag == true || queueI.Count == 0)
+                    {
+                        mainIsExecuting = false;
+                        break;
+                    }
+                    newData = queueI.Dequeue();
                 }
+                newData.processRequest();
             }
-            // Cleared after the queue drains, so the next addRequestThreaded starts a fresh
-            // worker.
-            mainIsExecuting = false;
         }
 
         // ****************** ASYNCRONO PRIDOBIVANJE SLIK (1 aktiven thread, ko se komunikacija s streznikom sfuzla, ustavimo trenutni thread in kreiramo nova na novih slikah)
