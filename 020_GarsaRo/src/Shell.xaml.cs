@@ -236,6 +236,8 @@ namespace GarsaRo
                     // These limits are applied only after the animation. A MinWidth of 530 applied
                     // earlier would snap the window wider at once instead of animating. The left
                     // column then goes back to a resizable 200 to 300 range.
+                    this.BeginAnimation(Window.WidthProperty, null);
+                    this.Width = endWidth;
                     this.MinWidth = 530;
 
                     MainGrid.ColumnDefinitions[0].Width = new GridLength(300, GridUnitType.Pixel);
@@ -255,6 +257,8 @@ namespace GarsaRo
                 this.MinWidth = 200;
                 storyboard.Completed += (sender, e) =>
                 {
+                    this.BeginAnimation(Window.WidthProperty, null);
+                    this.Width = endWidth;
                     mWindModel.ClearCurrentView();
                     CurrentViewContent.Visibility = Visibility.Hidden;
                     ContentGridSplitter.Visibility = Visibility.Hidden;
