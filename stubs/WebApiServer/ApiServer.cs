@@ -1,5 +1,5 @@
 // Stands in for the product's web API server, which can't be had. Written from the calls of the
-// web API client (019 WebApiData*.cs): every *.ashx endpoint it posts to, with the state kept in
+// web API client (GarsaRo.Modules.WebApi WebApiData*.cs): every *.ashx endpoint it posts to, with the state kept in
 // memory (accounts, SIP credentials, contacts, history, avatars, files, profile, voicemail), and
 // answers in the forms the client parses: HTTP 200 with a 3-digit code as the body, or compact
 // JSON; downloads carry a 3-digit Content-Type as their code. Balance and plans answer unpaid.
@@ -19,7 +19,7 @@ namespace WebApiServer
 {
     public class ApiServer
     {
-        /// <summary>The application account of the client (010 resources WEBAPI_USER / WEBAPI_PASSWORD).</summary>
+        /// <summary>The application account of the client (GarsaRo.Infrastructure resources WEBAPI_USER / WEBAPI_PASSWORD).</summary>
         public const string AppUser = "app";
         public const string AppPassword = "app-secret";
         /// <summary>SIP registrar named by balancing.ashx: this machine.</summary>
@@ -220,7 +220,7 @@ namespace WebApiServer
                     return HistoryCall(sip, f, req);
                 return ChangePassword(sip, f);
             }
-            // The pages the LINK_* addresses of 010 open in the browser.
+            // The pages the LINK_* addresses of GarsaRo.Infrastructure open in the browser.
             if (req.HttpMethod == "GET" && Pages.Contains(name))
                 return new Reply { Type = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body><h1>" + name + "</h1></body></html>") };
             if (!shared)

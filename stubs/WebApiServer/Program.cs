@@ -1,5 +1,5 @@
 // Stands in for the product's web API server (the *.ashx endpoints called by the web API client in
-// 019_GarsaRoModulesWebApi), which can't be had. See ApiServer.cs for what it answers.
+// GarsaRo.Modules.WebApi), which can't be had. See ApiServer.cs for what it answers.
 // Start: mono stubs/WebApiServer/bin/Debug/net48/WebApiServer.exe [port]   (default 8080)
 using System;
 using System.Threading;

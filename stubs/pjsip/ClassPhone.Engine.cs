@@ -1,5 +1,5 @@
 // Stand-in for the engine half of SipEngine.ClassPhone (the other half is
-// 008_SipEngine/src/ClassPhone.cs): the members RennoZa.App calls, written over the pjsip
+// SipEngine/ClassPhone.cs): the members RennoZa.App calls, written over the pjsip
 // stand-in (NativeMethods.cs). Calls, registrations and sent requests behave as described there;
 // events the network brings in the real engine (MESSAGE, NOTIFY, message waiting, DTMF) come only
 // through the delegate fields and queues (mesQueue, notifyQueue, mwiDelegate,

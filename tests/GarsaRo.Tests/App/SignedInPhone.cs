@@ -25,8 +25,8 @@ namespace GarsaRo.Tests.App
 
     /// <summary>
     /// AppCenter started with its data in a temp folder and signed in the way RennoZaModel does it
-    /// (017 RennoZaModel.cs:310-336, 397-562), with one listener for the short interfaces that
-    /// stores history and chat the way the Recents store does (016 SQLite3Recent.cs:57-68).
+    /// (RennoZaModel's sign-in), with one listener for the short interfaces that
+    /// stores history and chat the way the Recents store does (SQLite3Recent).
     /// </summary>
     public sealed class SignedInPhone : IViewAppStatusShort, IViewCallStateShort, IViewChatMessageShort,
         IViewHistoryShort, IViewPresenceShort, IDisposable

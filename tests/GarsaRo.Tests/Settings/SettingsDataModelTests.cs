@@ -4,7 +4,7 @@ using Xunit;
 namespace GarsaRo.Tests.Settings
 {
     /// <summary>
-    /// The device selection the settings screen restores from the phone's IDs (007
+    /// The device selection the settings screen restores from the phone's IDs (Settings'
     /// SettingsDataModel, filled by SettingsViewModel.getDevs/getCurrentData).
     /// </summary>
     public class SettingsDataModelTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace GarsaRo.Tests.User
 {
     /// <summary>
-    /// The balance text the dial pad shows (018 BalanceManager hands each answer to the formatter
+    /// The balance text the dial pad shows (the User module's BalanceManager hands each answer to the formatter
     /// before its clients).
     /// </summary>
     public class CurrencyFormatterTests

@@ -7,8 +7,8 @@ using Xunit;
 namespace GarsaRo.Tests.User
 {
     /// <summary>
-    /// The users the login form offers, kept in AppCenter's users.db (018 UsersManager over 001
-    /// AppCenter), on the signed-in phone's AppCenter.
+    /// The users the login form offers, kept in AppCenter's users.db (the User module's UsersManager
+    /// over AppCenter), on the signed-in phone's AppCenter.
     /// </summary>
     [Collection("AppCenter")]
     public class UsersManagerTests

@@ -34,7 +34,7 @@ namespace GarsaRo.Tests.WebApi
 
             // As MEF builds the shared export: the importing constructor (its region manager is unused).
             Api = new WebApiModel(null);
-            // WEBAPI_SERVER (010) names the default port; the static the model filled is pointed at this one.
+            // WEBAPI_SERVER (GarsaRo.Infrastructure) names the default port; the static the model filled is pointed at this one.
             WebApiDataBase.SERVER = "http://localhost:" + port + "/";
         }
 
