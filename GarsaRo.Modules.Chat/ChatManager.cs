@@ -108,86 +108,86 @@ namespace GarsaRo.Modules.Chat
 
             ChatMessage msg = new ChatMessage(newMessage);
             string thPath = "";
-            ChatFunction lCfOur = ChatFunction.getFunction(msg.MessageText);
-            ChatFunction lCfOur2 = null;
-            if (lCfOur.function != EChatFunction.ecfNONE)
+            ChatFunction firstMarker = ChatFunction.getFunction(msg.MessageText);
+            ChatFunction innerMarker = null;
+            if (firstMarker.function != EChatFunction.ecfNONE)
             {
-                if (lCfOur.Rest.Length > 1)
+                if (firstMarker.Rest.Length > 1)
                 {
                     // sendMessage doubles a leading "~" in user text. If the rest is "~~hi", one
                     // "~" is dropped here, leaving "~hi".
-                    if ((lCfOur.Rest.Substring(0, 1) == "~") && (lCfOur.Rest.Substring(1, 1) == "~"))
+                    if ((firstMarker.Rest.Substring(0, 1) == "~") && (firstMarker.Rest.Substring(1, 1) == "~"))
                     {
-                        lCfOur.Rest = lCfOur.Rest.Substring(1);
+                        firstMarker.Rest = firstMarker.Rest.Substring(1);
                     }
                 }
 
-                msg.MessageText = lCfOur.Rest;
-                lCfOur2 = ChatFunction.getFunction(msg.MessageText);
+                msg.MessageText = firstMarker.Rest;
+                innerMarker = ChatFunction.getFunction(msg.MessageText);
             }
-            if (lCfOur2 != null)
+            if (innerMarker != null)
             {
-                if (lCfOur2.function != EChatFunction.ecfNONE)
+                if (innerMarker.function != EChatFunction.ecfNONE)
                 {
                     // Content with an unsupported second marker is replaced by fixed text.
-                    if (lCfOur2.function == EChatFunction.ecfUNS)
+                    if (innerMarker.function == EChatFunction.ecfUNS)
                     {
                         msg.MessageText = "Unsupported content";
                     }
                     else
                     {
-                        if (lCfOur2.Rest.Length > 0)
+                        if (innerMarker.Rest.Length > 0)
                         {
-                            if (lCfOur2.Rest.Substring(0, 1) == "~")
+                            if (innerMarker.Rest.Substring(0, 1) == "~")
                             {
-                                lCfOur2.Rest = lCfOur2.Rest.Substring(1);
+                                innerMarker.Rest = innerMarker.Rest.Substring(1);
                             }
                         }
 
-                        msg.MessageText = lCfOur2.Rest;
+                        msg.MessageText = innerMarker.Rest;
                     }
                 }
             }
             // Our own outgoing confirmations are neither shown nor passed to listeners.
-            if ((lCfOur.function == EChatFunction.ecfCONF) && (!msg.Incoming))
+            if ((firstMarker.function == EChatFunction.ecfCONF) && (!msg.Incoming))
             {
                 return;
             }
             // Our own outgoing read receipt marks the referenced stored message as "Displayed" and
             // stops here, so listeners are not notified.
-            if ((lCfOur.function == EChatFunction.ecfREAD) && (!msg.Incoming))
+            if ((firstMarker.function == EChatFunction.ecfREAD) && (!msg.Incoming))
             {
                 SQLite3Chat.getInstance().changeStatusForMessID(msg.MessID, "Displayed");
                 return;
             }
             // For outgoing messages, the id always comes from the first marker's code. The
             // attachment fields come from whichever marker is ATT.
-            if (lCfOur.function == EChatFunction.ecfID || (lCfOur2 != null && lCfOur2.function == EChatFunction.ecfID))
+            if (firstMarker.function == EChatFunction.ecfID || (innerMarker != null && innerMarker.function == EChatFunction.ecfID))
             {
                 if (!msg.Incoming)
                 {
-                    msg.MessID = lCfOur.Code;
-                    if(lCfOur.function == EChatFunction.ecfATT || (lCfOur2 != null && lCfOur2.function == EChatFunction.ecfATT))
+                    msg.MessID = firstMarker.Code;
+                    if(firstMarker.function == EChatFunction.ecfATT || (innerMarker != null && innerMarker.function == EChatFunction.ecfATT))
                     {
-                        ChatFunction lCf = lCfOur.function == EChatFunction.ecfATT ? lCfOur : lCfOur2;
-                        msg.AttID = lCf.attRID;
-                        msg.AttType = lCf.attType + ":" + lCf.attExt;
+                        ChatFunction attMarker = firstMarker.function == EChatFunction.ecfATT ? firstMarker : innerMarker;
+                        msg.AttID = attMarker.attRID;
+                        msg.AttType = attMarker.attType + ":" + attMarker.attExt;
                     }
                 }
             }
             // An incoming message with an id is confirmed at once with "~[CONF:<code>]" back to
             // the sender.
-            if (lCfOur.function == EChatFunction.ecfID || (lCfOur2 != null && lCfOur2.function == EChatFunction.ecfID))
+            if (firstMarker.function == EChatFunction.ecfID || (innerMarker != null && innerMarker.function == EChatFunction.ecfID))
             {
                 if (msg.Incoming)
                 {
-                    msg.MessID = lCfOur.Code;
+                    msg.MessID = firstMarker.Code;
                     ChatMessage lCm = new ChatMessage();
                     lCm.Incoming = false;
                     lCm.Address = msg.Address;
                     lCm.AddressInt = false;
                     
-                    lCm.MessageText = "~[CONF:" + lCfOur.Code +"]";
+                    lCm.MessageText = "~[CONF:" + firstMarker.Code +"]";
                     mRennoZa.SendMessage(lCm);
                 }
             }
@@ -201,24 +201,24 @@ namespace GarsaRo.Modules.Chat
                 lCm.MessageText = "~[CONF:" + msg.MessID + "]";
                 mRennoZa.SendMessage(lCm);
             }
-            if (lCfOur.function == EChatFunction.ecfATT || (lCfOur2 != null && lCfOur2.function == EChatFunction.ecfATT))
+            if (firstMarker.function == EChatFunction.ecfATT || (innerMarker != null && innerMarker.function == EChatFunction.ecfATT))
             {
-                ChatFunction lCf = lCfOur.function == EChatFunction.ecfATT ? lCfOur : lCfOur2;
-                msg.AttID = lCf.attRID;
+                ChatFunction attMarker = firstMarker.function == EChatFunction.ecfATT ? firstMarker : innerMarker;
+                msg.AttID = attMarker.attRID;
                 // Normalises the extension. A dot is added, then anything from the first space is
                 // cut. Example: "jpg x" becomes ".jpg x", then ".jpg".
-                if (lCf.attExt.IndexOf(".") != 0)
+                if (attMarker.attExt.IndexOf(".") != 0)
                 {
-                    lCf.attExt = "." + lCf.attExt;
+                    attMarker.attExt = "." + attMarker.attExt;
                 }
-                if (lCf.attExt.IndexOf(' ') > 0)
+                if (attMarker.attExt.IndexOf(' ') > 0)
                 {
-                    lCf.attExt = lCf.attExt.Substring(0, lCf.attExt.IndexOf(' '));
+                    attMarker.attExt = attMarker.attExt.Substring(0, attMarker.attExt.IndexOf(' '));
                 }
-                msg.AttType = lCf.attType + ":" + lCf.attExt;
+                msg.AttType = attMarker.attType + ":" + attMarker.attExt;
                 // Type "0" is the type sendFile treats as an image. Only this type gets a 40x40
                 // thumbnail, fetched after listeners are notified.
-                if (lCf.attType == "0")
+                if (attMarker.attType == "0")
                 {
                     // The file name is six hex characters taken from a new GUID, for example
                     // "3f9a1c.jpg".
@@ -228,25 +228,25 @@ namespace GarsaRo.Modules.Chat
 
             // A confirmation replaces msg with the stored message marked "Confirmed". A message
             // already "Displayed" is left as it is, so its status never moves back.
-            if (lCfOur.function == EChatFunction.ecfCONF && msg.Incoming)
+            if (firstMarker.function == EChatFunction.ecfCONF && msg.Incoming)
             {
-                ChatMessage chm2 = SQLite3Chat.getInstance().getMessageForConfirmation(lCfOur.Code);
-                if (chm2 != null && chm2.Status != "Displayed")
+                ChatMessage storedMessage = SQLite3Chat.getInstance().getMessageForConfirmation(firstMarker.Code);
+                if (storedMessage != null && storedMessage.Status != "Displayed")
                 {
-                    chm2.Contact = msg.Contact;
-                    msg = chm2;
+                    storedMessage.Contact = msg.Contact;
+                    msg = storedMessage;
                     msg.Status = "Confirmed";
                 }
             }
 
             // A read receipt always marks the stored message "Displayed".
-            if (lCfOur.function == EChatFunction.ecfREAD && msg.Incoming)
+            if (firstMarker.function == EChatFunction.ecfREAD && msg.Incoming)
             {
-                ChatMessage chm2 = SQLite3Chat.getInstance().getMessageForConfirmation(lCfOur.Code);
-                if (chm2 != null)
+                ChatMessage storedMessage = SQLite3Chat.getInstance().getMessageForConfirmation(firstMarker.Code);
+                if (storedMessage != null)
                 {
-                    chm2.Contact = msg.Contact;
-                    msg = chm2;
+                    storedMessage.Contact = msg.Contact;
+                    msg = storedMessage;
                     msg.Status = "Displayed";
                 }
             }
@@ -271,13 +271,13 @@ namespace GarsaRo.Modules.Chat
                 return;
             }
             ChatMessage lCm = null;
-            if ((result.ReqAtt as Dictionary<string, Object>).ContainsKey("mess"))
+            if (result.ReqAtt.ContainsKey("mess"))
             {
-                lCm = (ChatMessage)(result.ReqAtt as Dictionary<string, Object>)["mess"];
+                lCm = (ChatMessage)result.ReqAtt["mess"];
             }
             if (lCm == null)
             {
-                string lMessId = (string)(result.ReqAtt as Dictionary<string, Object>)["messid"];
+                string lMessId = (string)result.ReqAtt["messid"];
                 lCm = SQLite3Chat.getInstance().getMessageWithID(lMessId);
             }
             if (lCm == null) return;
@@ -297,13 +297,13 @@ namespace GarsaRo.Modules.Chat
                 return;
             }
             ChatMessage lCm = null;
-            if ((result.ReqAtt as Dictionary<string, Object>).ContainsKey("mess"))
+            if (result.ReqAtt.ContainsKey("mess"))
             {
-                lCm = (ChatMessage)(result.ReqAtt as Dictionary<string, Object>)["mess"];
+                lCm = (ChatMessage)result.ReqAtt["mess"];
             }
             if (lCm == null)
             {
-                string lMessId = (string)(result.ReqAtt as Dictionary<string, Object>)["messid"];
+                string lMessId = (string)result.ReqAtt["messid"];
                 lCm = SQLite3Chat.getInstance().getMessageWithID(lMessId);
             }
             if (lCm == null) return;
@@ -511,19 +511,19 @@ namespace GarsaRo.Modules.Chat
             }
             if (res.ResCode == 200)
             {
-                string fName = (string)(res.ReqAtt as Dictionary<string, Object>)["FileName"];
+                string fName = (string)res.ReqAtt["FileName"];
                 fName = System.IO.Path.GetFileName(fName);
-                string add = (string)(res.ReqAtt as Dictionary<string, Object>)["Address"];
-                string attType = (string)(res.ReqAtt as Dictionary<string, Object>)["AttType"];
-                ChatMessage mess = (ChatMessage)(res.ReqAtt as Dictionary<string, Object>)["Message"];
+                string address = (string)res.ReqAtt["Address"];
+                string attType = (string)res.ReqAtt["AttType"];
+                ChatMessage mess = (ChatMessage)res.ReqAtt["Message"];
                 mess.AttID = res.ResData;
 
-                Console.WriteLine("File send success. ID:" + mess.AttID+", fn:"+fName+", ad:"+add);
-                string ypa;
+                Console.WriteLine("File send success. ID:" + mess.AttID+", fn:"+fName+", ad:"+address);
+                string messId;
                 string ext;
-                string ful;
+                string markerText;
                 // The marker carries the message's own id.
-                ypa = mess.MessID;
+                messId = mess.MessID;
                 ext = System.IO.Path.GetExtension(fName);
                 // The extension is sent without its dot. processMessage adds the dot back on
                 // receipt.
@@ -531,8 +531,8 @@ namespace GarsaRo.Modules.Chat
                 {
                     ext = ext.Substring(1);
                 }
-                ful = "~[ID:" + ypa + "]~[ATT RID:'" + mess.AttID + "' type:'" + attType + "' ext:'" + ext + "']";
-                mess.MessageText = ful;
+                markerText = "~[ID:" + messId + "]~[ATT RID:'" + mess.AttID + "' type:'" + attType + "' ext:'" + ext + "']";
+                mess.MessageText = markerText;
                 mRennoZa.SendMessage(mess);
             }
             else

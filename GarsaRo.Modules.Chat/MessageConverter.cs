@@ -26,9 +26,9 @@ namespace GarsaRo.Modules.Chat
         /// </summary>
         public List<Inline> getInlines(string line)
         {
-            var elib = mCompositionContainer.GetExportedValue<EmotLib>();
+            var emotLib = mCompositionContainer.GetExportedValue<EmotLib>();
             MessageDivider md = new MessageDivider();
-            md.Divide(elib, line, 0);
+            md.Divide(emotLib, line, 0);
             List<MessageDivider> mdList = new List<MessageDivider>();
             md.Linearize(mdList);
             List<Inline> res = new List<Inline>();
@@ -36,13 +36,12 @@ namespace GarsaRo.Modules.Chat
             {
                 if (mdList[i].HasEmot)
                 {
-                    System.Windows.Controls.Image iMage = new System.Windows.Controls.Image();
-                    iMage.Source = mdList[i].Emot;
+                    System.Windows.Controls.Image emotImage = new System.Windows.Controls.Image();
+                    emotImage.Source = mdList[i].Emot;
                     // Always 20 by 20 device-independent units, whatever the bitmap size.
-                    iMage.Width = 20;
-                    iMage.Height = 20;
-                    InlineUIContainer img1 = new InlineUIContainer(iMage);
-                    res.Add(img1);
+                    emotImage.Width = 20;
+                    emotImage.Height = 20;
+                    res.Add(new InlineUIContainer(emotImage));
                 }
                 else if (mdList[i].HasText)
                 {
@@ -67,31 +66,31 @@ namespace GarsaRo.Modules.Chat
         private MessageDivider left;
         private MessageDivider right;
 
-        public void Divide(EmotLib libr, string line, int startIndex)
+        public void Divide(EmotLib emotLib, string line, int startIndex)
         {
             this.line = line;
             // Starts at startIndex because entries before it were not found in the parent text and
             // so cannot occur in any part of it.
-            for (int i = startIndex; i < libr.emotList.Count; i++)
+            for (int i = startIndex; i < emotLib.emotList.Count; i++)
             {
-                if (line.Contains(libr.getEmot(i).EmotText))
+                if (line.Contains(emotLib.getEmot(i).EmotText))
                 {
                     // Only the first occurrence is split here; later ones end up in the right
                     // part.
-                    int index = line.IndexOf(libr.getEmot(i).EmotText);
+                    int index = line.IndexOf(emotLib.getEmot(i).EmotText);
                     if (index > 0)
                     {
                         hasLeft = true;
                         left = new MessageDivider();
-                        left.Divide(libr, line.Substring(0, index), i);
+                        left.Divide(emotLib, line.Substring(0, index), i);
                     }
                     hasEmot = true;
-                    this.emot = libr.getEmot(i);
+                    this.emot = emotLib.getEmot(i);
                     if ((index + this.emot.EmotText.Length) < line.Length)
                     {
                         hasRigth = true;
                         right = new MessageDivider();
-                        right.Divide(libr, line.Substring(index + this.emot.EmotText.Length), i);
+                        right.Divide(emotLib, line.Substring(index + this.emot.EmotText.Length), i);
                     }
                     return;
                 }
