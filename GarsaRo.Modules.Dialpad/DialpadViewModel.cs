@@ -432,8 +432,7 @@ namespace GarsaRo.Modules.Dialpad
 			}
 			else
 			{
-				Object lst = mCallsMan.getCallsIDs();
-				List<String> callsIDs = lst as List<String>;
+				List<String> callsIDs = mCallsMan.getCallsIDs();
 
 				// Tones go only to confirmed calls that neither side has on hold. Held or
 				// unanswered calls receive nothing.
@@ -461,27 +460,27 @@ namespace GarsaRo.Modules.Dialpad
 			{
 				mCountMan = value;
 
-				List<String> li = mCountMan.getIsos();
-				foreach (String isoppp in li)
+				List<String> isos = mCountMan.getIsos();
+				foreach (String iso in isos)
 				{
-					ImageSource fl = mCountMan.getFlagIso(isoppp);
-					String name = mCountMan.getNameIso(isoppp);
-					String cc = mCountMan.getCCIso(isoppp);
+					ImageSource flag = mCountMan.getFlagIso(iso);
+					String name = mCountMan.getNameIso(iso);
+					String cc = mCountMan.getCCIso(iso);
 
 					CountryViewModel ctry = new CountryViewModel();
 					ctry.Name = name + " (+" + cc + ")";
-					ctry.Flag = fl;
-					ctry.Iso = isoppp;
+					ctry.Flag = flag;
+					ctry.Iso = iso;
 					ctry.SelectClicked = new Action<CountryViewModel>(this.SelectCountryClicked);
 					Countries.Add(ctry);
 				}
 
 				String currISO = mCountMan.CurrISO;
 
-                List<CountryViewModel> cvm = Countries.Where((CountryViewModel vv) => (vv.Iso == currISO)).ToList();
-				if (cvm.Count > 0)
+                List<CountryViewModel> currentCountries = Countries.Where((CountryViewModel vv) => (vv.Iso == currISO)).ToList();
+				if (currentCountries.Count > 0)
 				{
-					String cCode = mCountMan.getCCIso(cvm[0].Iso);
+					String cCode = mCountMan.getCCIso(currentCountries[0].Iso);
 
 					// The "+code" of the current country becomes the value Clear restores. Without
 					// a code, the country is selected directly.
@@ -490,7 +489,7 @@ namespace GarsaRo.Modules.Dialpad
 						AddressReset = "+" + cCode;
 						CurrentAddress = AddressReset;
 					}
-					else SelectCountryClicked(cvm[0]);
+					else SelectCountryClicked(currentCountries[0]);
 				}
 
 			}
