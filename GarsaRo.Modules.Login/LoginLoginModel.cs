@@ -624,8 +624,7 @@ namespace GarsaRo.Modules.Login
             // Nothing is opened when no recovery link is configured; otherwise the link goes to
             // the shell to open with its default handler.
             if (string.IsNullOrEmpty(ConfigurationData.LINK_FORGOT_PASSWORD)) { return; }
-            string lf = ConfigurationData.LINK_FORGOT_PASSWORD;
-            Process.Start(lf);
+            Process.Start(ConfigurationData.LINK_FORGOT_PASSWORD);
         }
 
         #endregion

@@ -454,19 +454,19 @@ namespace GarsaRo.Modules.Login
                         Object reqdata = wpd.ReqAtt["data"];
                         if (reqdata is Dictionary<String, String>)
                         {
-                            Dictionary<String, String> uriDpicts = reqdata as Dictionary<String, String>;
-                            if (uriDpicts.ContainsKey("COUNTRYCODE") && uriDpicts.ContainsKey("PHONENUMBER"))
+                            Dictionary<String, String> requestData = reqdata as Dictionary<String, String>;
+                            if (requestData.ContainsKey("COUNTRYCODE") && requestData.ContainsKey("PHONENUMBER"))
                             {
                                 String newCC = "";
                                 String newPhoneNumber = "";
 
-                                    newPhoneNumber = uriDpicts["PHONENUMBER"];
+                                    newPhoneNumber = requestData["PHONENUMBER"];
 
-                                        newCC = uriDpicts["COUNTRYCODE"];
+                                        newCC = requestData["COUNTRYCODE"];
 
                                         newPhoneNumber = getPhoneFormattedDisplayname(newPhoneNumber, newCC);
 
-                                    uriQuery.Add("COUNTRYCODE", uriDpicts["COUNTRYCODE"]);
+                                    uriQuery.Add("COUNTRYCODE", requestData["COUNTRYCODE"]);
                                     uriQuery.Add("PHONENUMBER", newPhoneNumber);
                             }
                         }
@@ -497,18 +497,18 @@ namespace GarsaRo.Modules.Login
                             Object reqdata = wpd.ReqAtt["data"];
                             if (reqdata is Dictionary<String, String>)
                             {
-                                Dictionary<String, String> uriDpicts = reqdata as Dictionary<String, String>;
-                                if (uriDpicts.ContainsKey("COUNTRYCODE"))
+                                Dictionary<String, String> requestData = reqdata as Dictionary<String, String>;
+                                if (requestData.ContainsKey("COUNTRYCODE"))
                                 {
-                                    uriQuery.Add("COUNTRYCODE", uriDpicts["COUNTRYCODE"]);
+                                    uriQuery.Add("COUNTRYCODE", requestData["COUNTRYCODE"]);
                                 }
-                                if (uriDpicts.ContainsKey("PHONENUMBER"))
+                                if (requestData.ContainsKey("PHONENUMBER"))
                                 {
-                                    uriQuery.Add("PHONENUMBER", uriDpicts["PHONENUMBER"]);
+                                    uriQuery.Add("PHONENUMBER", requestData["PHONENUMBER"]);
                                 }
-                                if (uriDpicts.ContainsKey("EMAIL"))
+                                if (requestData.ContainsKey("EMAIL"))
                                 {
-                                    uriQuery.Add("EMAIL", uriDpicts["EMAIL"]);
+                                    uriQuery.Add("EMAIL", requestData["EMAIL"]);
                                 }
                             }
                         }
@@ -612,14 +612,14 @@ namespace GarsaRo.Modules.Login
                         Object reqdata = wpd.ReqAtt["data"];
                         if (reqdata is Dictionary<String, String>)
                         {
-                            Dictionary<String, String> uriDpicts = reqdata as Dictionary<String, String>;
-                            if (uriDpicts.ContainsKey("COUNTRYCODE"))
+                            Dictionary<String, String> requestData = reqdata as Dictionary<String, String>;
+                            if (requestData.ContainsKey("COUNTRYCODE"))
                             {
-                                uriQuery.Add("COUNTRYCODE", uriDpicts["COUNTRYCODE"]);
+                                uriQuery.Add("COUNTRYCODE", requestData["COUNTRYCODE"]);
                             }
-                            if (uriDpicts.ContainsKey("PHONENUMBER"))
+                            if (requestData.ContainsKey("PHONENUMBER"))
                             {
-                                uriQuery.Add("PHONENUMBER", uriDpicts["PHONENUMBER"]);
+                                uriQuery.Add("PHONENUMBER", requestData["PHONENUMBER"]);
                             }
                         }
                         mRegMan.RequestNavigate("RegionLoginFormBaseView", new Uri("LoginLoginViewBasic" + uriQuery, UriKind.Relative));
@@ -807,14 +807,14 @@ namespace GarsaRo.Modules.Login
                         Object reqdata = wpd.ReqAtt["data"];
                         if (reqdata is Dictionary<String, String>)
                         {
-                            Dictionary<String, String> uriDpicts = reqdata as Dictionary<String, String>;
-                            if (uriDpicts.ContainsKey("LOGIN"))
+                            Dictionary<String, String> requestData = reqdata as Dictionary<String, String>;
+                            if (requestData.ContainsKey("LOGIN"))
                             {
-                                uriQuery.Add("LOGIN", uriDpicts["LOGIN"]);
+                                uriQuery.Add("LOGIN", requestData["LOGIN"]);
                             }
-                            if (uriDpicts.ContainsKey("PASSWORD"))
+                            if (requestData.ContainsKey("PASSWORD"))
                             {
-                                uriQuery.Add("PASSWORD", uriDpicts["PASSWORD"]);
+                                uriQuery.Add("PASSWORD", requestData["PASSWORD"]);
                             }
                         }
 
