@@ -38,8 +38,6 @@ namespace GarsaRo.Modules.User
             mCompositionContainer = container;
             mWindModel = windModel;
             mCurrencyFormatter = currFormatter;
-
-            AppNameConverter t = new AppNameConverter();
         }
 
         [Import]

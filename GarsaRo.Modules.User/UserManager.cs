@@ -285,10 +285,10 @@ namespace GarsaRo.Modules.User
 
                 // A success without the file name shows the success message but leaves the stored
                 // path and picture as they were.
-                if (!((Dictionary<string, object>)resData.ReqAtt).ContainsKey("fileName"))
+                if (!resData.ReqAtt.ContainsKey("fileName"))
                     return;
 
-                string newPath = (string)((Dictionary<string, object>)resData.ReqAtt)["fileName"];
+                string newPath = (string)resData.ReqAtt["fileName"];
 
                 // Avoid all sorts of strange synchronous events which may occur when user goes through profile-page rapidly.
                 if (string.Compare(newPath, lastAvatarPath) != 0)
@@ -429,9 +429,9 @@ namespace GarsaRo.Modules.User
                 
                 // The cached profile is replaced with the data that was sent, not data read back
                 // from the server, so other clients see the change without a new request.
-                if( ((Dictionary<string, object>)resData.ReqAtt).ContainsKey("data") )
+                if( resData.ReqAtt.ContainsKey("data") )
                 {
-                    userData = (CTpresonalData) ((Dictionary<string, object>)resData.ReqAtt)["data"];
+                    userData = (CTpresonalData) resData.ReqAtt["data"];
 
                     // Unlike the other broadcasts, this one calls clients on the callback's own
                     // thread.
@@ -480,7 +480,7 @@ namespace GarsaRo.Modules.User
             {
 
                 // Throws if the request attributes lack "data".
-                object d = ((Dictionary<string, object>)resData.ReqAtt)["data"];
+                object d = resData.ReqAtt["data"];
                 if (d is Dictionary<string, string>)
                 {
                     Dictionary<string, string> attves = d as Dictionary<string, string>;

@@ -86,12 +86,12 @@ namespace GarsaRo.Modules.User
 					var name = mCountMan.getNameIso(iso);
 					var cc = mCountMan.getCCIso(iso);
 					
-					var coc = new CountryData();
-					coc.Name = name;
-					coc.Flag = flag;
-					coc.Cc = cc;
-					coc.Iso = iso;
-					Countries.Add(coc);
+					var country = new CountryData();
+					country.Name = name;
+					country.Flag = flag;
+					country.Cc = cc;
+					country.Iso = iso;
+					Countries.Add(country);
 				}
 			}
 		}
@@ -138,70 +138,70 @@ namespace GarsaRo.Modules.User
 		/// UserProfileUpdate reads a "NULL" birthday back as no birthday.
 		/// </summary>
 		private void ClickEditProfileSaveExecute(object obj){
-			CTpresonalData hdi = new CTpresonalData ();
+			CTpresonalData personalData = new CTpresonalData ();
 			
 			if (string.IsNullOrEmpty (EditData.FirstName)) {
-				hdi.fn="NULL";
+				personalData.fn="NULL";
 			} else {
-				hdi.fn = EditData.FirstName;
+				personalData.fn = EditData.FirstName;
 			}
 			
 			if (string.IsNullOrEmpty (EditData.LastName)) {
-				hdi.ln="NULL";
+				personalData.ln="NULL";
 			} else {
-				hdi.ln = EditData.LastName;
+				personalData.ln = EditData.LastName;
 			}
 			
 			if (string.IsNullOrEmpty (EditData.CountryIso)) {
-				hdi.co="NULL";
+				personalData.co="NULL";
 			} else {
-				hdi.co = EditData.CountryIso;
+				personalData.co = EditData.CountryIso;
 			}
 			
 			if (string.IsNullOrEmpty (EditData.CountryCode)) {
-				hdi.cc="NULL";
+				personalData.cc="NULL";
 			} else {
-				hdi.cc = EditData.CountryCode;
+				personalData.cc = EditData.CountryCode;
 			}
 						
 			if (string.IsNullOrEmpty (EditData.City)) {
-				hdi.ci="NULL";
+				personalData.ci="NULL";
 			} else {
-				hdi.ci = EditData.City;
+				personalData.ci = EditData.City;
 			}
 			
 			if (string.IsNullOrEmpty (EditData.Email)) {
-				hdi.em="NULL";
+				personalData.em="NULL";
 			} else {
-				hdi.em = EditData.Email;
+				personalData.em = EditData.Email;
 			}
 			
 			
 			// A null Birthday compares false here, so it is sent as "NULL", as is any date before
 			// 1900-01-01. Example: 7 March 1985 is sent as "1985-03-07".
 			if (EditData.Birthday >= new DateTime (1900, 01, 01)) {
-				hdi.bd = EditData.Birthday.Value.ToString ("yyyy-MM-dd");
+				personalData.bd = EditData.Birthday.Value.ToString ("yyyy-MM-dd");
 			} else {
-				hdi.bd = "NULL";
+				personalData.bd = "NULL";
 			}
 
 			// 1 maps to "m", 2 to "f" and anything else to "NULL"; UserProfileUpdate uses the same
 			// indexes when reading the profile.
 			switch (EditData.GenderIndex) {
 				case 1:{
-					hdi.sx = "m";
+					personalData.sx = "m";
 					break;
 				}
 				case 2:{
-					hdi.sx = "f";
+					personalData.sx = "f";
 					break;
 				}
 				default:{
-					hdi.sx = "NULL";
+					personalData.sx = "NULL";
 					break;
 				}
 			}			
-			mUserMan.setUserProfile(hdi);						
+			mUserMan.setUserProfile(personalData);						
 			// Navigates back right after handing over the profile; the result of the save is not
 			// awaited here.
 			mRegMan.RequestNavigate("RegionBaseView",new Uri("UserProfileViewBasic", UriKind.Relative));

@@ -84,12 +84,12 @@ namespace GarsaRo.Modules.User
 					var name = mCountMan.getNameIso(iso);
 					var cc = mCountMan.getCCIso(iso);
 					
-					var coc = new CountryData();
-					coc.Name = name;
-					coc.Flag = flag;
-					coc.Cc = cc;
-					coc.Iso = iso;
-					Countries.Add(coc);
+					var country = new CountryData();
+					country.Name = name;
+					country.Flag = flag;
+					country.Cc = cc;
+					country.Iso = iso;
+					Countries.Add(country);
 				}
 			}
 		}

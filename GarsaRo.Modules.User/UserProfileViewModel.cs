@@ -123,16 +123,16 @@ namespace GarsaRo.Modules.User
             set
             {
                 mCountMan = value;
-                List<string> iso = mCountMan.getIsos();
-                foreach (string ii in iso)
+                List<string> isos = mCountMan.getIsos();
+                foreach (string iso in isos)
                 {
-                    ImageSource flag = mCountMan.getFlagIso(ii);
-                    string name = mCountMan.getNameIso(ii);
-                    CountryData i = new CountryData();
-                    i.Name = name;
-                    i.Flag = flag;
-                    i.Iso = ii;
-                    Countries.Add(i);
+                    ImageSource flag = mCountMan.getFlagIso(iso);
+                    string name = mCountMan.getNameIso(iso);
+                    CountryData country = new CountryData();
+                    country.Name = name;
+                    country.Flag = flag;
+                    country.Iso = iso;
+                    Countries.Add(country);
                 }
             }
         }
@@ -564,12 +564,12 @@ namespace GarsaRo.Modules.User
         private string TakePicture()
         {
             string sPath = System.IO.Path.Combine(mAppData.AppPathRec, (Guid.NewGuid().ToString("N").Substring(3, 6) + ".jpg"));
-            var padfrmScreen = pnlVideo.RectangleToScreen(pnlVideo.ClientRectangle);
+            var panelScreenRect = pnlVideo.RectangleToScreen(pnlVideo.ClientRectangle);
 
-            Bitmap bitmap = new Bitmap(padfrmScreen.Width, padfrmScreen.Height);
+            Bitmap bitmap = new Bitmap(panelScreenRect.Width, panelScreenRect.Height);
             Graphics g = Graphics.FromImage(bitmap);
-            g.CopyFromScreen(padfrmScreen.Location,
-                                       new System.Drawing.Point(0, 0), padfrmScreen.Size);
+            g.CopyFromScreen(panelScreenRect.Location,
+                                       new System.Drawing.Point(0, 0), panelScreenRect.Size);
             g.Flush();
             // Centre crop to a square. For example, 640x480 gives diff 80 and keeps columns 80 to
             // 559, a 480x480 image.
