@@ -31,7 +31,7 @@ namespace GarsaRo.Modules.Calls
 
         /// <summary>
         /// Ordinary non-thread-safe collection, so UI bindings see changes; the lock below guards
-        /// only getActis and getActisCount.
+        /// only getActiveCalls and getActiveCallsCount.
         /// </summary>
         private ObservableCollection<CallDataModel> mActiCalls = new ObservableCollection<CallDataModel>();
         private ReaderWriterLock actiLock = new ReaderWriterLock();
@@ -47,7 +47,7 @@ namespace GarsaRo.Modules.Calls
         /// <summary>
         /// Returns a snapshot list, so callers can enumerate it while the live collection changes.
         /// </summary>
-        public List<CallDataModel> getActis()
+        public List<CallDataModel> getActiveCalls()
         {
             // -1 waits without timeout; ReleaseLock frees the lock however many times this thread
             // holds it.
@@ -56,7 +56,7 @@ namespace GarsaRo.Modules.Calls
             actiLock.ReleaseLock();
             return out1;
         }
-        public int getActisCount()
+        public int getActiveCallsCount()
         {
             actiLock.AcquireReaderLock(-1);
             int out1 = ActiCalls.Count;
@@ -138,18 +138,18 @@ namespace GarsaRo.Modules.Calls
         private CallDataModel findCall(string callId)
         {
             CallDataModel ret = null;
-            foreach (CallDataModel uM in mActiCalls)
-                if (uM.CallID == callId)
+            foreach (CallDataModel call in mActiCalls)
+                if (call.CallID == callId)
                 {
-                    ret = uM;
+                    ret = call;
                     break;
                 }
             if (ret == null)
             {
-                foreach (CallDataModel uM in mSuspCalls)
-                    if (uM.CallID == callId)
+                foreach (CallDataModel call in mSuspCalls)
+                    if (call.CallID == callId)
                     {
-                        ret = uM;
+                        ret = call;
                         break;
                     }
             }
@@ -201,28 +201,28 @@ namespace GarsaRo.Modules.Calls
             // Matches are collected first because removing while enumerating an
             // ObservableCollection throws.
             List<CallDataModel> removeList = new List<CallDataModel>();
-			foreach (CallDataModel uM in mActiCalls)
+			foreach (CallDataModel call in mActiCalls)
 			{
-				if (uM.CallID == callID)
+				if (call.CallID == callID)
 				{
-                    removeList.Add(uM);
+                    removeList.Add(call);
 				}
 			}
-            foreach (CallDataModel uM in removeList)
+            foreach (CallDataModel call in removeList)
             {
-                mActiCalls.Remove(uM);
-                if (mRecordings.Contains(uM.CallID))
-                    Recordings.Remove(uM.CallID);
+                mActiCalls.Remove(call);
+                if (mRecordings.Contains(call.CallID))
+                    Recordings.Remove(call.CallID);
             }
             List<CallDataModel> suspRemList = new List<CallDataModel>();
-            foreach (CallDataModel uM in mSuspCalls)
+            foreach (CallDataModel call in mSuspCalls)
             {
-                if (uM.CallID == callID)
-                    suspRemList.Add(uM);
+                if (call.CallID == callID)
+                    suspRemList.Add(call);
             }
-            foreach (CallDataModel uM in suspRemList)
+            foreach (CallDataModel call in suspRemList)
             {
-                SuspCalls.Remove(uM);
+                SuspCalls.Remove(call);
             }
             // Only when the last call ends and it was active (not held) is it kept as the single
             // LastCalls entry, so it stays on show after hang-up.
