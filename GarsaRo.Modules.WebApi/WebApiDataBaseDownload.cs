@@ -88,7 +88,7 @@ namespace GarsaRo.Modules.WebApi
             string textAgent = string.Format("{0};{1};{2}", USER_AGENT, USER_PLATFORM, WebApiDataBase.cDv);
             request.UserAgent = textAgent;
             HttpWebResponse response = null;
-            string sct = "";
+            string contentType = "";
             MemoryStream body = new MemoryStream();
             try
             {
@@ -98,7 +98,7 @@ namespace GarsaRo.Modules.WebApi
                     byte[] byte1 = encoding.GetBytes(reqData);
                     dataStream.Write(byte1, 0, byte1.Length);
                     response = (HttpWebResponse)request.GetResponse();
-                    sct = response.ContentType;
+                    contentType = response.ContentType;
                     // The body is copied and the response closed, so its connection is free for
                     // the next request.
                     using (response)
@@ -133,17 +133,17 @@ namespace GarsaRo.Modules.WebApi
 
             // The server's result code is read from the Content-Type header here, not from the
             // body: an empty header means code 0 and no body.
-            if (sct.Length == 0)
+            if (contentType.Length == 0)
             {
                 return 0;
             }
             // A three-character content type is taken as a numeric result code; if it does not
             // parse it is treated as a normal response.
-            if (sct.Length == 3)
+            if (contentType.Length == 3)
             {
                 try
                 {
-                    int resCode = Convert.ToInt32(sct);
+                    int resCode = Convert.ToInt32(contentType);
                     return resCode;
                 }
                 catch { }

@@ -136,27 +136,27 @@ namespace GarsaRo.Modules.WebApi
 
             // Response and reader are closed once read, so the connection is free for the next
             // request.
-            string sct;
+            string responseText;
             using (response)
             using (StreamReader reader = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
             {
-                sct = reader.ReadToEnd();
+                responseText = reader.ReadToEnd();
             }
 
             // Unlike the download variant, the result code here comes from the body: an empty body
             // means code 0.
-            if (sct.Length == 0)
+            if (responseText.Length == 0)
             {
                 resultBody = "";
                 return 0;
             }
             // A three-character body that parses as an integer is a result code, and resultBody is
             // cleared; "407" gives 407, while "abc" is passed on as data.
-            if (sct.Length == 3)
+            if (responseText.Length == 3)
             {
                 try
                 {
-                    int resCode = Convert.ToInt32(sct);
+                    int resCode = Convert.ToInt32(responseText);
                     resultBody = "";
                     return resCode;
                 }
@@ -164,7 +164,7 @@ namespace GarsaRo.Modules.WebApi
                 {
                 }
             }
-            resultBody = sct;
+            resultBody = responseText;
             return 200;
         }
 

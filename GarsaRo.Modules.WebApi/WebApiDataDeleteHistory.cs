@@ -50,8 +50,8 @@ namespace GarsaRo.Modules.WebApi
             histDel.id = new List<int>();
             histDel.id.Add(id);
             // Sent as JSON holding a one-element id list, for example {"id":[42]}.
-            string jASON = JsonConvert.SerializeObject(histDel);
-            reqList.Add("pm", jASON);
+            string pmJson = JsonConvert.SerializeObject(histDel);
+            reqList.Add("pm", pmJson);
 
             return CreateGeneric(reqList);
         }
