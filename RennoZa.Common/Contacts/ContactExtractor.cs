@@ -25,16 +25,16 @@ namespace RennoZa.Common.Contacts
                         defLine = newDefLine;
                         // The display name is the text between the first two double quotes.
                         // Without a closing quote, username becomes "".
-                        int vn = defLine.IndexOf("\"");
-                        int vk = -1;
+                        int start = defLine.IndexOf("\"");
+                        int end = -1;
 
-                        if (vn >= 0)
-                                vk = defLine.IndexOf("\"", vn + 1);
-                        // vk > 1 requires the closing quote to be past position 1. The pair "" at
+                        if (start >= 0)
+                                end = defLine.IndexOf("\"", start + 1);
+                        // end > 1 requires the closing quote to be past position 1. The pair "" at
                         // the start of the line therefore gives an empty name.
-                        if (vk > 1)
+                        if (end > 1)
                         {
-                                username = defLine.Substring(vn + 1, (vk - 1) - vn);
+                                username = defLine.Substring(start + 1, (end - 1) - start);
 
                                 // Удивительный глюк от сервера, которой не всегда добавляет +
                                 if ((username.Length > 2) && Regex.IsMatch(username, "^([0-9]*)+$") && (username[0] != '+'))
@@ -43,19 +43,19 @@ namespace RennoZa.Common.Contacts
                         else
                                 username = "";
 
-                        vn = defLine.IndexOf("sip:");
-                        if (vn >= 0)
-                                vk = defLine.IndexOf(">", vn + 1);
+                        start = defLine.IndexOf("sip:");
+                        if (start >= 0)
+                                end = defLine.IndexOf(">", start + 1);
                         else
-                                vk = -1;
+                                end = -1;
 
                         // When ">" comes more than five characters after "sip:", take the text
                         // between them. Otherwise take everything after "sip:". With no "sip:" at
                         // all, the whole line is used.
-                        if (vk > vn + 5)
-                                uri = defLine.Substring(vn + 4, (vk - 4) - vn);
-                        else if (vn >= 0)
-                                uri = defLine.Substring(vn + 4);
+                        if (end > start + 5)
+                                uri = defLine.Substring(start + 4, (end - 4) - start);
+                        else if (start >= 0)
+                                uri = defLine.Substring(start + 4);
                         else
                                 uri = defLine;
 
@@ -63,22 +63,22 @@ namespace RennoZa.Common.Contacts
                         if (String.IsNullOrEmpty(uri)) return;
 
                         // Вырезать ;user=phone; // но не в /n !!!
-                        vk = uri.IndexOf(";");
+                        end = uri.IndexOf(";");
                         // Cutting at the first ";" drops ";user=phone" with any other parameter.
                         // For example, "123@host;user=phone" is cut to "123@host".
-                        if (vk > 0)
-                                uri = uri.Substring(0, vk);
+                        if (end > 0)
+                                uri = uri.Substring(0, end);
 
                         if (String.IsNullOrEmpty(uri)) return;
 
-                        vn = uri.IndexOf("@");
+                        start = uri.IndexOf("@");
                         // An "@" that is neither first nor last splits the text into ident and
                         // domain. Otherwise the whole text becomes ident, and Uri is cleared to
                         // "".
-                        if (vn > 0 && vn < uri.Length - 1)
+                        if (start > 0 && start < uri.Length - 1)
                         {
-                                ident = uri.Substring(0, vn);
-                                domain = uri.Substring(vn + 1);
+                                ident = uri.Substring(0, start);
+                                domain = uri.Substring(start + 1);
                         }
                         else
                         {

@@ -192,8 +192,8 @@ namespace RennoZa.Common.SQLite3
             String query;
             // The version is stored as TEXT through a parameter, and read back with
             // Convert.ToInt32.
-            Dictionary<string, string> q4ch = new Dictionary<string, string>();
-            q4ch.Add("@par_Ver", dbVer.ToString());
+            Dictionary<string, string> pars = new Dictionary<string, string>();
+            pars.Add("@par_Ver", dbVer.ToString());
             query = "create table dbver (" +
                 "Ind INTEGER PRIMARY KEY AUTOINCREMENT, " +
                 "ver TEXT)" +
@@ -202,7 +202,7 @@ namespace RennoZa.Common.SQLite3
             query = "insert INTO dbver (" +
                 "ver)" +
                 " values (@par_Ver);";
-            executeCommand(query, q4ch);
+            executeCommand(query, pars);
         }
 
         public Boolean checkColumnExists(string tableName, string columnName)
@@ -534,8 +534,7 @@ namespace RennoZa.Common.SQLite3
         {
             // Uses the current culture's default format, so the text depends on the machine's
             // regional settings.
-            String str = dt.ToString();
-            return str;
+            return dt.ToString();
         }
         public static String convertToDateTime(String inp)
         {
