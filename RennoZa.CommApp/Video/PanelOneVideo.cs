@@ -79,7 +79,7 @@ namespace RennoZa.CommApp.Video
 
             // This fits the window at 4:3 (32/24). A 400x200 client with margin 0 has ratio 2,
             // which gives 266x200 at left 67. A 160x200 client gives 160x120 at top 40.
-            if (((double)rWidth / (double)rHeight) >= (4 / 3.0))
+            if (((double)rWidth / rHeight) >= (4 / 3.0))
             {
                 finalHeight = rHeight;
                 finalWidth = Math.Truncate(rHeight * 32.0 / 24.0);
@@ -96,7 +96,7 @@ namespace RennoZa.CommApp.Video
 
             IntPtr tmpHandle = BeginDeferWindowPos(1);
             CommonLogger.Debug("resizeVid, DeferWindowPos with params: left:top: , width:height " + finalLeft + ":" + finalTop + " , " + finalWidth + ":" + finalHeight, null);
-            tmpHandle = DeferWindowPos(tmpHandle, this.vidHwnd, (IntPtr)0, (int)finalLeft, (int)finalTop, (int)finalWidth, (int)finalHeight, DeferWindowPosCommands.SWP_NOACTIVATE | DeferWindowPosCommands.SWP_NOZORDER | DeferWindowPosCommands.SWP_NOOWNERZORDER | DeferWindowPosCommands.SWP_NOCOPYBITS);
+            tmpHandle = DeferWindowPos(tmpHandle, this.vidHwnd, IntPtr.Zero, (int)finalLeft, (int)finalTop, (int)finalWidth, (int)finalHeight, DeferWindowPosCommands.SWP_NOACTIVATE | DeferWindowPosCommands.SWP_NOZORDER | DeferWindowPosCommands.SWP_NOOWNERZORDER | DeferWindowPosCommands.SWP_NOCOPYBITS);
             CommonLogger.Debug("resizeVid, DeferWindowPos result: " + tmpHandle, null);
 
             // A zero handle means DeferWindowPos failed and the batch is already dropped.

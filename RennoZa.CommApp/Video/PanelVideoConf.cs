@@ -619,10 +619,10 @@ namespace RennoZa.CommApp.Video
                 // The box is centred. The +2 keeps it at 0 when it is within a pixel of the panel
                 // size. Width 800 with stepX 640 gives x=80.
                 if (mainRect.Width >= (stepX) + 2)
-                    x = (int)((ClientSize.Width - stepX) / 2);
+                    x = (ClientSize.Width - stepX) / 2;
 
                 if (mainRect.Height >= (stepY) + 2)
-                    y = (int)((ClientSize.Height - stepY) / 2);
+                    y = (ClientSize.Height - stepY) / 2;
 
                 // Start resize win
 
@@ -681,11 +681,11 @@ namespace RennoZa.CommApp.Video
             // Grid width is (rows-1)*stepX + stepLX. For 2x2 in a 640 box that is 640, so an
             // 800-wide panel gives left=80.
             if (this.ClientSize.Width >= (stepX * (vidRowCount - 1) + stepLX + 2))
-                resizedLeft = (int)((this.ClientSize.Width - (stepX * (vidRowCount - 1) + stepLX)) / 2);
+                resizedLeft = (this.ClientSize.Width - (stepX * (vidRowCount - 1) + stepLX)) / 2;
 
 
             if (this.ClientSize.Height >= (stepY * (vidRowCount - 1) + stepLY + 2))
-                resizedTop = (int)((this.ClientSize.Height - (stepY * (vidRowCount - 1) + stepLY)) / 2);
+                resizedTop = (this.ClientSize.Height - (stepY * (vidRowCount - 1) + stepLY)) / 2;
 
             int nextX = 0, nextY = 0;
 
