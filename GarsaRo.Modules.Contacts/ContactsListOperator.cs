@@ -116,22 +116,22 @@ namespace GarsaRo.Modules.Contacts
             // Results are returned as copies, so callers can enumerate them outside the lock while
             // the list changes.
             _lock.AcquireReaderLock(System.Threading.Timeout.Infinite);
-            List<ContactListViewModel> rerr = (
+            List<ContactListViewModel> result = (
                 from c in mContacts
                 where c.ContactData.ContactID == ID
                 select c).ToList<ContactListViewModel>();
             _lock.ReleaseReaderLock();
-            return rerr;
+            return result;
         }
 
         public List<ContactListViewModel> getAll() 
         {
             _lock.AcquireReaderLock(Timeout.Infinite);
-            List<ContactListViewModel> rerr = (
+            List<ContactListViewModel> result = (
                 from c in mContacts                
                 select c).ToList<ContactListViewModel>();
             _lock.ReleaseReaderLock();
-            return rerr;
+            return result;
         }
 
         /// <param name="sipID">用MainItem sip addr和Items sip addr key搜尋到聯絡人資訊</param>
@@ -139,7 +139,7 @@ namespace GarsaRo.Modules.Contacts
         public List<ContactListViewModel> getForSip(string sipID)
         {
             _lock.AcquireReaderLock(System.Threading.Timeout.Infinite);
-            List<ContactListViewModel> rerr = (
+            List<ContactListViewModel> result = (
                 from c in mContacts
                 where (c.ContactData.MainItem.HasSip && c.ContactData.MainItem.AddrSip == sipID) ||
                     (from it in c.ContactData.ContactItems
@@ -147,13 +147,13 @@ namespace GarsaRo.Modules.Contacts
                     select it).Count() > 0
                 select c).ToList<ContactListViewModel>();
             _lock.ReleaseReaderLock();
-            return rerr;
+            return result;
         }
 
         public List<ContactListViewModel> getForInt(string offID)
         {
             _lock.AcquireReaderLock(System.Threading.Timeout.Infinite);
-            List<ContactListViewModel> rerr = (
+            List<ContactListViewModel> result = (
                 from c in mContacts
                 where (c.ContactData.MainItem.HasOff && c.ContactData.MainItem.AddrOff == offID) ||
                     (from it in c.ContactData.ContactItems
@@ -161,7 +161,7 @@ namespace GarsaRo.Modules.Contacts
                      select it).Count() > 0
                 select c).ToList<ContactListViewModel>();
             _lock.ReleaseReaderLock();
-            return rerr;
+            return result;
         }
 
         public void addNew(ContactListViewModel newItem) 
@@ -375,13 +375,12 @@ namespace GarsaRo.Modules.Contacts
 
         private void UpdateStatus(ContactStatus status) 
         {   
-            ContactStatus dataa = status;
             // The status ID is matched against the SIP address of each contact's main item and of
             // all its items, so one status can update several contacts.
-            List<ContactListViewModel> lst = getForSip(dataa.ContactID);
+            List<ContactListViewModel> lst = getForSip(status.ContactID);
             foreach (ContactListViewModel cnt in lst)
             {
-                cnt.ContactData.updatePresence(dataa);
+                cnt.ContactData.updatePresence(status);
             }
             lastTaskFinished = true;
         }

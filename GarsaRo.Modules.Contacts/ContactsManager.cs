@@ -190,7 +190,7 @@ namespace GarsaRo.Modules.Contacts
                 if (!string.IsNullOrEmpty(profile.Value))
                 {
                     var item = new CTitemShort();
-                    item.type = 1;
+                    item.type = (int)EnumPhoneType.PhoneInt;
                     item.label = "1:Mobile";
                     item.countryCode = profile.CountryCode;
                     item.value = profile.Value;
@@ -203,7 +203,7 @@ namespace GarsaRo.Modules.Contacts
 					var item = new CTitemShort();
 					item.countryCode = "";
 					item.label = "1:Sip";
-					item.type = 0;
+					item.type = (int)EnumPhoneType.Sip;
 					item.value = profile.Login;
 
                     change.items.Add(item);
@@ -233,7 +233,7 @@ namespace GarsaRo.Modules.Contacts
                 if (!string.IsNullOrEmpty(Profile.Value))
                 {
                     var item = new CTitemShort();
-                    item.type = 1;
+                    item.type = (int)EnumPhoneType.PhoneInt;
                     item.label = "1:Mobile";
                     item.countryCode = Profile.CountryCode;
                     item.value = Profile.Value;
@@ -245,7 +245,7 @@ namespace GarsaRo.Modules.Contacts
                     var item = new CTitemShort();
                     item.countryCode = "";
                     item.label = "1:Sip";
-                    item.type = 0;
+                    item.type = (int)EnumPhoneType.Sip;
                     item.value = Profile.Login;
 
                     change.items.Add(item);
@@ -356,14 +356,14 @@ namespace GarsaRo.Modules.Contacts
 					item.Value = address;
 
 				item.Login = "";
-				item.Type = 2;
+				item.Type = ProfileTypes.PHONEURI;
 			}
 			else
 			{
 				item.Login = address;
 				item.Value = "";
 
-                item.Type = 1;
+                item.Type = ProfileTypes.SIPURI;
                 // For a SIP caller whose name starts with a digit and differs from the address,
                 // the name is kept as the phone value and the type becomes 3. The IsNullOrEmpty
                 // test guarantees that index 0 exists.
@@ -408,7 +408,7 @@ namespace GarsaRo.Modules.Contacts
 							{
 								profile.DisplayName = cm.DisplayName;
 
-								if (profile.Type == 2)
+								if (profile.Type == ProfileTypes.PHONEURI)
 								{
 									profile.Login = "";
 									profile.Value = cm.Address;
@@ -460,7 +460,7 @@ namespace GarsaRo.Modules.Contacts
 							{
 								profile.DisplayName = hdi.DisplayName;
 
-								if (profile.Type == 2)
+								if (profile.Type == ProfileTypes.PHONEURI)
 								{
 									profile.Login = "";
 									profile.Value = hdi.Address;
@@ -529,7 +529,7 @@ namespace GarsaRo.Modules.Contacts
                 {
                     profile.Login = "";
                     profile.Value = item.value.TrimStart(new char[] { ' ' });
-                    profile.Type = 2;//phone
+                    profile.Type = ProfileTypes.PHONEURI;//phone
                 
                     profile.DisplayName = item.value.TrimStart(new char[] { ' ' });;
                 }
@@ -544,7 +544,7 @@ namespace GarsaRo.Modules.Contacts
             }
             else
             {
-                profile.Type = 1;
+                profile.Type = ProfileTypes.SIPURI;
                 profile.Login = item.login.TrimStart(new char[] { ' ' });
                 profile.Value = "";
 

@@ -460,7 +460,7 @@ namespace GarsaRo.Modules.Contacts
             if (!String.IsNullOrEmpty(foundItem.pn) && !String.IsNullOrEmpty(foundItem.un))
             {
                 CTitemShort it = new CTitemShort();
-                it.type = 1;
+                it.type = (int)EnumPhoneType.PhoneInt;
                 it.label = "1:Mobile";
                 String isoNo = mCountMan.getIsoNo(foundItem.pn);
                 it.countryCode = mCountMan.getCCIso(isoNo);
@@ -472,14 +472,14 @@ namespace GarsaRo.Modules.Contacts
                 CTitemShort it = new CTitemShort();
                 it.countryCode = "";
                 it.label = "1:Sip";
-                it.type = 0;
+                it.type = (int)EnumPhoneType.Sip;
                 it.value = foundItem.un;
                 atc.items.Add(it);
             }
             else if (!String.IsNullOrEmpty(foundItem.pn))
             {
                 CTitemShort it = new CTitemShort();
-                it.type = 1;
+                it.type = (int)EnumPhoneType.PhoneInt;
                 it.label = "1:Mobile";
                 String isoNo = mCountMan.getIsoNo(foundItem.pn);
                 it.countryCode = mCountMan.getCCIso(isoNo);
@@ -505,7 +505,7 @@ namespace GarsaRo.Modules.Contacts
         void removeConFromAddingList(CTcontact con) {
             foreach (CTitem item in con.items) {
                 String sipID = "";
-                if (item.type == 1)
+                if (item.type == (int)EnumPhoneType.PhoneInt)
                     sipID = item.value;
                 else
                     sipID = item.login;
