@@ -87,7 +87,7 @@ namespace GarsaRo.Modules.Recents
                 ContactItemProfile cip = contItemProfs[i];
                 switch (cip.Type)
                 {
-                    case 1/*IM*/:
+                    case ProfileTypes.SIPURI/*IM*/:
                         {
                             for (int j = lastContactProfiles.Count - 1; j >= 0; j--)
                             {
@@ -104,7 +104,7 @@ namespace GarsaRo.Modules.Recents
                             }
                         }
                         break;
-                    case 2/*Phone*/:
+                    case ProfileTypes.PHONEURI/*Phone*/:
                         {
                             for (int j = lastContactProfiles.Count - 1; j >= 0; j--)
                             {
@@ -154,11 +154,11 @@ namespace GarsaRo.Modules.Recents
                             {
                                 // Note this writes to the ContactItemProfile that belongs to the
                                 // contact, not to a copy held here.
-                                cip.Type = 1;
+                                cip.Type = ProfileTypes.SIPURI;
                             }
                             else if (im)
                             {
-                                cip.Type = 2;
+                                cip.Type = ProfileTypes.PHONEURI;
                             }
                             break;
                         }
@@ -175,13 +175,13 @@ namespace GarsaRo.Modules.Recents
             // item, and 3 adds both.
             foreach (ContactItemProfile cip in contItemProfs)
             {
-                if ((cip.Type & 1/*IM*/) > 0)
+                if ((cip.Type & ProfileTypes.SIPURI/*IM*/) > 0)
                 {
                     RecentListItemDataModel li = new RecentListItemDataModel();
                     li.updateItem(cip.DisplayName, cip.ContactID, cip.Login, false);
                     mContactItems.Add(li);
                 }
-                if ((cip.Type & 2/*Phone*/) > 0)
+                if ((cip.Type & ProfileTypes.PHONEURI/*Phone*/) > 0)
                 {
                     RecentListItemDataModel li = new RecentListItemDataModel();
                     li.updateItem(cip.DisplayName, cip.ContactID, cip.Value, true);

@@ -96,14 +96,14 @@ namespace GarsaRo.Modules.Recents
                     List<Inline> inlines = inlConv.getInlines(xamlContent);
 
                     FlowDocument flowdoc = new FlowDocument();
-                    Paragraph rtbx = new Paragraph();
+                    Paragraph paragraph = new Paragraph();
 
                     for (int i = 0; i < inlines.Count; i++)
                     {
-                        rtbx.Inlines.Add(inlines[i]);
+                        paragraph.Inlines.Add(inlines[i]);
                     }
 
-                    richTextBox.Document.Blocks.Add(rtbx);
+                    richTextBox.Document.Blocks.Add(paragraph);
                 }
             }
 

@@ -181,9 +181,9 @@ namespace GarsaRo.Modules.Recents
             RecentsActionData data = new RecentsActionData(RecentsActionEnum.UpdateRecent, stat, forceEarliers);
             tasksQueue.Enqueue(data);
         }
-        public void reqUpdateNewRecentCount(Dictionary<string, int> li)
+        public void reqUpdateNewRecentCount(Dictionary<string, int> newCounts)
         {
-            RecentsActionData data = new RecentsActionData(RecentsActionEnum.UpdateNewRecentCount, li, false);
+            RecentsActionData data = new RecentsActionData(RecentsActionEnum.UpdateNewRecentCount, newCounts, false);
             tasksQueue.Enqueue(data);
         }
         public void reqDeleteRecent(string conID)
@@ -250,8 +250,8 @@ namespace GarsaRo.Modules.Recents
                 {
                     case RecentsActionEnum.UpdateNewRecentCount:
                         lastTaskFinished = false;
-                        Dictionary<string, int> li = it.Data as Dictionary<string, int>;
-                        mWindModel.MainWindow.Dispatcher.Invoke(new Action<Dictionary<string, int>>(NewRecentCountUpdate), li);
+                        Dictionary<string, int> newCounts = it.Data as Dictionary<string, int>;
+                        mWindModel.MainWindow.Dispatcher.Invoke(new Action<Dictionary<string, int>>(NewRecentCountUpdate), newCounts);
                         break;
                     case RecentsActionEnum.UpdateRecent:
                         // Entries whose data has the wrong type are skipped without touching
@@ -328,21 +328,21 @@ namespace GarsaRo.Modules.Recents
             lastTaskFinished = true;
         }
         /// <summary>
-        /// Rows with a count whose address is absent from li are reset to zero and hidden; then
-        /// every row matching a key in li by SIP address gets that count shown.
+        /// Rows with a count whose address is absent from newCounts are reset to zero and hidden; then
+        /// every row matching a key in newCounts by SIP address gets that count shown.
         /// </summary>
-        private void NewRecentCountUpdate(Dictionary<string, int> li)
+        private void NewRecentCountUpdate(Dictionary<string, int> newCounts)
         {
-            List<RecentListViewModel> reso = getWithNew();
-            for (int i = 0; i < reso.Count; i++)
+            List<RecentListViewModel> rowsWithNew = getWithNew();
+            for (int i = 0; i < rowsWithNew.Count; i++)
             {
-                if (!li.ContainsKey(reso[i].RecentData.CurrentAddress))
+                if (!newCounts.ContainsKey(rowsWithNew[i].RecentData.CurrentAddress))
                 {
-                    reso[i].RecentData.NewRecentsCount = "0";
-                    reso[i].RecentData.NewRecentsVis = false;
+                    rowsWithNew[i].RecentData.NewRecentsCount = "0";
+                    rowsWithNew[i].RecentData.NewRecentsVis = false;
                 }
             }
-            foreach (KeyValuePair<string, int> it in li)
+            foreach (KeyValuePair<string, int> it in newCounts)
             {
                 var res = getForSip(it.Key);
                 foreach (var item in res)
@@ -477,16 +477,16 @@ namespace GarsaRo.Modules.Recents
             if (cntList is List<RecentItem>)
             {
                 List<RecentListViewModel> itemsToRemove = new List<RecentListViewModel>();
-                List<RecentItem> resoI = cntList as List<RecentItem>;
-                foreach (RecentItem it in resoI)
+                List<RecentItem> recents = cntList as List<RecentItem>;
+                foreach (RecentItem it in recents)
                     reqUpdateRecent(it, true);
                 // Enumerates mRecents without the lock, on the caller's thread.
-                foreach (RecentListViewModel reso in mRecents)
+                foreach (RecentListViewModel row in mRecents)
                 {
-                    if (resoI.Where(rec => reso.RecentData.CurrentAddress == rec.Address
-                        && reso.RecentData.CurrentAddressInt == rec.AddressInt).Count() == 0)
+                    if (recents.Where(rec => row.RecentData.CurrentAddress == rec.Address
+                        && row.RecentData.CurrentAddressInt == rec.AddressInt).Count() == 0)
                     {
-                        itemsToRemove.Add(reso);
+                        itemsToRemove.Add(row);
                     }
                 }
                 foreach (RecentListViewModel it in itemsToRemove)
@@ -497,16 +497,16 @@ namespace GarsaRo.Modules.Recents
         {
             if (cnt is RecentItem)
             {
-                RecentItem reso = cnt as RecentItem;
-                reqUpdateRecent(reso, false);
+                RecentItem item = cnt as RecentItem;
+                reqUpdateRecent(item, false);
             }
         }
         public bool onRecentUpdate(object cnt)
         {
             if (cnt is RecentItem)
             {
-                RecentItem reso = cnt as RecentItem;
-                reqUpdateRecent(reso, false);
+                RecentItem item = cnt as RecentItem;
+                reqUpdateRecent(item, false);
             }
             // Always reports false to the recents manager.
             return false;
@@ -519,8 +519,8 @@ namespace GarsaRo.Modules.Recents
         {
             if (cntList is List<Contact>)
             {
-                List<Contact> resoI = cntList as List<Contact>;
-                foreach (Contact it in resoI)
+                List<Contact> contacts = cntList as List<Contact>;
+                foreach (Contact it in contacts)
                     reqUpdateContact(it);
             }
         }
@@ -577,7 +577,7 @@ namespace GarsaRo.Modules.Recents
         /// </summary>
         public void RequestResetThreaded(bool aReportFinish)
         {
-            Thread ctRes = new Thread(() =>
+            Thread resetThread = new Thread(() =>
             {
                 bool resoReset = RequestReset();
                 if (aReportFinish)
@@ -586,7 +586,7 @@ namespace GarsaRo.Modules.Recents
                     mResetMan.TakeReport(this, resoReset);
                 }
             });
-            ctRes.Start();
+            resetThread.Start();
         }
     }
 

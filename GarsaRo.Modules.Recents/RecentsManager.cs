@@ -237,7 +237,7 @@ namespace GarsaRo.Modules.Recents
         }
 
         /// <summary>
-        /// Starts one sync cycle. The first request only asks for the record count, and resTemp
+        /// Starts one sync cycle. The first request only asks for the record count, and resHistoryCount
         /// follows it with the paged download.
         /// </summary>
         public void SyncOnce()
@@ -279,17 +279,17 @@ namespace GarsaRo.Modules.Recents
                 DateTime fromDateTime = maxRecoverDateTime;
                 DateTime toDateTime = DateTime.Now;
                 string toDateString = global::RennoZa.Common.SQLite3.SQLite3Base.convertDateTimeToSort(toDateTime);
-                // Snapshot of local items up to now. resTemp uses it to drop calls and voicemails
+                // Snapshot of local items up to now. resHistoryCount uses it to drop calls and voicemails
                 // that never got a server entry id.
                 tempList = mRecentsDB.getItemsByDate(toDateString);
 
                 // from 0 and size 0 only fetch the record count (RecSize), which sets the paging
-                // in resTemp.
-                mWebApi.WebApiGetHistory(resDelegate: resTemp, from: 0, size: 0, lastModSince: fromDateTime);
+                // in resHistoryCount.
+                mWebApi.WebApiGetHistory(resDelegate: resHistoryCount, from: 0, size: 0, lastModSince: fromDateTime);
             }
         }
 
-        private void resTemp(WebApiResWrapper<HistoryFullData> result)
+        private void resHistoryCount(WebApiResWrapper<HistoryFullData> result)
         {
             // On a server error code, the voicemail state is refreshed through the SIP side;
             // processing still goes on if data came back.
@@ -309,11 +309,11 @@ namespace GarsaRo.Modules.Recents
             var temp = result.ReqAtt["data"];
             if (temp is Dictionary<string, object>)
             {
-                Dictionary<string, object> less = temp as Dictionary<string, object>;
-                if (less.ContainsKey("MODSINCEDATE"))
+                Dictionary<string, object> requestData = temp as Dictionary<string, object>;
+                if (requestData.ContainsKey("MODSINCEDATE"))
                 {
                     object o;
-                    if (less.TryGetValue("MODSINCEDATE", out o))
+                    if (requestData.TryGetValue("MODSINCEDATE", out o))
                     {
                         fromDateTime = (DateTime)o;
                     }
@@ -576,21 +576,21 @@ namespace GarsaRo.Modules.Recents
             var temp = result.ReqAtt["data"];
             if (temp is Dictionary<string, object>)
             {
-                Dictionary<string, object> less = temp as Dictionary<string, object>;
-                if (less.ContainsKey("MODSINCEDATE"))
+                Dictionary<string, object> requestData = temp as Dictionary<string, object>;
+                if (requestData.ContainsKey("MODSINCEDATE"))
                 {
                     object o;
-                    if (less.TryGetValue("MODSINCEDATE", out o))
+                    if (requestData.TryGetValue("MODSINCEDATE", out o))
                     {
                         modDate = (DateTime)o;
                     }
                     object f;
-                    if (less.TryGetValue("FROM", out f))
+                    if (requestData.TryGetValue("FROM", out f))
                     {
                         from = (int)f;
                     }
                     object t;
-                    if (less.TryGetValue("TO", out t))
+                    if (requestData.TryGetValue("TO", out t))
                     {
                         to = (int)t;
                     }

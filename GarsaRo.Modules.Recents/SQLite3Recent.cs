@@ -121,9 +121,9 @@ namespace GarsaRo.Modules.Recents
             int rowCount = table.Rows.Count;
             for (int i = 0; i < rowCount; i++)
             {
-                RecentItem k = getItemAt(table, i);
-                if (k != null)
-                    result.Add(k);
+                RecentItem item = getItemAt(table, i);
+                if (item != null)
+                    result.Add(item);
             }
             return result;
         }
@@ -455,15 +455,15 @@ namespace GarsaRo.Modules.Recents
         /// </summary>
         private RecentItem getItemAt(DataTable currTable, int ind)
         {
-            RecentItem k = new RecentItem();
+            RecentItem item = new RecentItem();
             try
             {
-                k.ID = currTable.Rows[ind][currTable.Columns["id"]].ToString();
-                k.DateAdded = decodeToDateTime(currTable.Rows[ind][currTable.Columns["dateAdded"]].ToString());
-                k.DisplayName = currTable.Rows[ind][currTable.Columns["displayName"]].ToString();
-                k.Address = currTable.Rows[ind][currTable.Columns["address"]].ToString();
-                k.AddressInt = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["addressInt"]].ToString());
-                k.EntryId = currTable.Rows[ind][currTable.Columns["EntryId"]].ToString();
+                item.ID = currTable.Rows[ind][currTable.Columns["id"]].ToString();
+                item.DateAdded = decodeToDateTime(currTable.Rows[ind][currTable.Columns["dateAdded"]].ToString());
+                item.DisplayName = currTable.Rows[ind][currTable.Columns["displayName"]].ToString();
+                item.Address = currTable.Rows[ind][currTable.Columns["address"]].ToString();
+                item.AddressInt = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["addressInt"]].ToString());
+                item.EntryId = currTable.Rows[ind][currTable.Columns["EntryId"]].ToString();
             }
             catch
             {
@@ -476,21 +476,21 @@ namespace GarsaRo.Modules.Recents
                 // message.
                 if (!string.IsNullOrEmpty(currTable.Rows[ind][currTable.Columns["callType"]].ToString()))
                 {
-                    k.CallType = (CallTypeE)Enum.Parse(typeof(CallTypeE), currTable.Rows[ind][currTable.Columns["callType"]].ToString());
-                    k.decodeTypeFromCall(k.CallType);
-                    k.Duration = TimeSpanFromString(currTable.Rows[ind][currTable.Columns["duration"]].ToString());
-                    k.RecordingFileName = currTable.Rows[ind][currTable.Columns["rec_filename"]].ToString();
-                    k.RecordingIsVideo = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["rec_is_video"]].ToString());
+                    item.CallType = (CallTypeE)Enum.Parse(typeof(CallTypeE), currTable.Rows[ind][currTable.Columns["callType"]].ToString());
+                    item.decodeTypeFromCall(item.CallType);
+                    item.Duration = TimeSpanFromString(currTable.Rows[ind][currTable.Columns["duration"]].ToString());
+                    item.RecordingFileName = currTable.Rows[ind][currTable.Columns["rec_filename"]].ToString();
+                    item.RecordingIsVideo = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["rec_is_video"]].ToString());
                 }
                 else
                 {
-                    k.Message = currTable.Rows[ind][currTable.Columns["message"]].ToString();
-                    k.MessID = currTable.Rows[ind][currTable.Columns["messid"]].ToString();
-                    k.MessStatus = currTable.Rows[ind][currTable.Columns["status"]].ToString();
-                    k.PathFull = currTable.Rows[ind][currTable.Columns["pathFull"]].ToString();
-                    k.PathThumb = currTable.Rows[ind][currTable.Columns["pathThumb"]].ToString();
-                    k.Incomming = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["incoming"]].ToString());
-                    k.AttID = currTable.Rows[ind][currTable.Columns["attID"]].ToString();
+                    item.Message = currTable.Rows[ind][currTable.Columns["message"]].ToString();
+                    item.MessID = currTable.Rows[ind][currTable.Columns["messid"]].ToString();
+                    item.MessStatus = currTable.Rows[ind][currTable.Columns["status"]].ToString();
+                    item.PathFull = currTable.Rows[ind][currTable.Columns["pathFull"]].ToString();
+                    item.PathThumb = currTable.Rows[ind][currTable.Columns["pathThumb"]].ToString();
+                    item.Incomming = Convert.ToBoolean(currTable.Rows[ind][currTable.Columns["incoming"]].ToString());
+                    item.AttID = currTable.Rows[ind][currTable.Columns["attID"]].ToString();
                     attTypeStr = currTable.Rows[ind][currTable.Columns["attType"]].ToString();
                     // Only the first character of attType is parsed. A digit marks the item as an
                     // image; anything else makes it a plain message with AttType -1.
@@ -499,19 +499,19 @@ namespace GarsaRo.Modules.Recents
                         attTypeStr = attTypeStr.Substring(0, 1);
                         try
                         {
-                            k.AttType = Convert.ToInt32(attTypeStr);
-                            k.ItemType = EnumRecentType.IMAGE;
+                            item.AttType = Convert.ToInt32(attTypeStr);
+                            item.ItemType = EnumRecentType.IMAGE;
                         }
                         catch
                         {
-                            k.AttType = -1;
-                            k.ItemType = EnumRecentType.MESSAGG;
+                            item.AttType = -1;
+                            item.ItemType = EnumRecentType.MESSAGG;
                         }
                     }
                     else
                     {
-                        k.AttType = -1;
-                        k.ItemType = EnumRecentType.MESSAGG;
+                        item.AttType = -1;
+                        item.ItemType = EnumRecentType.MESSAGG;
                     }
                     
                 }
@@ -519,7 +519,7 @@ namespace GarsaRo.Modules.Recents
             catch
             {
             }
-            return k;
+            return item;
         }
         /// <summary>
         /// Groups by address alone, so a call and a chat to the same address fall into one row.
