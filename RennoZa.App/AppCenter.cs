@@ -503,17 +503,14 @@ namespace RennoZa.App
 
     public int GetAverageNetworkBandwidth()
         {
-        int kbps = phone.getVidBandwidthInKbps();
-        return kbps;
+        return phone.getVidBandwidthInKbps();
         }
 
 	/// <summary>
 	/// Returns group id for the contact bearing given name.
 	/// </summary>
 	public int getGroupIdForContactName( string name ) {
-			int retv = 0 ; 
-			retv = contactsDB.getGroupIdForContact( name ) ;
-			return retv ;
+			return contactsDB.getGroupIdForContact( name ) ;
 		}
 
 
@@ -3104,7 +3101,7 @@ namespace RennoZa.App
 
         putUserData(ref account);
         setAccConfig(ref account);
-        if (Phone.InitStack() != 0)
+        if (Phone.InitStack() != PJ_SUCCESS)
             {
             for (int i = 0; i < PJSUA_MAX_ACC; i++)
                 {
@@ -3727,7 +3724,7 @@ public void SendDeleteVoicemail(string mess_id)
             return;
             }
 
-        if (phone.SetNewCallVolLevel(ciTable[call_id].id, muted ? 0 : 100) == 0)
+        if (phone.SetNewCallVolLevel(ciTable[call_id].id, muted ? 0 : 100) == PJ_SUCCESS)
             {
             AppCallInfo tempAci = ciTable[call_id];
             tempAci.currState.IsMute = muted;
@@ -3752,7 +3749,7 @@ public void SendDeleteVoicemail(string mess_id)
             tempAci = pair.Value;
             if (tempAci.currState.IsMute != muted)
                 {
-                if (phone.SetNewCallVolLevel(tempAci.id, muted ? 0 : 100) == 0)
+                if (phone.SetNewCallVolLevel(tempAci.id, muted ? 0 : 100) == PJ_SUCCESS)
                     {
                     tempAci.currState.IsMute = muted;
                     if (!IsTMeeting)
@@ -3785,7 +3782,7 @@ public void SendDeleteVoicemail(string mess_id)
         for (int i = 0; i < newACI.media_cnt; i++)
             {
 
-            if (newACI.media[i].type == 1 && newACI.media[i].dir == 3)
+            if (newACI.media[i].type == (int)pjmedia_type.PJMEDIA_TYPE_AUDIO && newACI.media[i].dir == (int)pjmedia_dir.PJMEDIA_DIR_ENCODING_DECODING)
                 {
                 return (true);
                 }
@@ -3819,7 +3816,7 @@ public void SendDeleteVoicemail(string mess_id)
             return;
             }
 
-        if (phone.SetNewCallVolLevel(ciTable[call_id].id, newVol) == 0)
+        if (phone.SetNewCallVolLevel(ciTable[call_id].id, newVol) == PJ_SUCCESS)
             {
             AppCallInfo tempAci = ciTable[call_id];
             tempAci.currState.Volume = newVol;
@@ -3843,7 +3840,7 @@ public void SendDeleteVoicemail(string mess_id)
         foreach (var pair in ciTable)
             {
             tempAci = pair.Value;
-            if (phone.SetNewCallVolLevel(tempAci.id, newVol) == 0)
+            if (phone.SetNewCallVolLevel(tempAci.id, newVol) == PJ_SUCCESS)
                 {
                 tempAci.currState.Volume = newVol;
                 }
@@ -3859,7 +3856,7 @@ public void SendDeleteVoicemail(string mess_id)
             return;
             }
 
-        if (phone.SetNewCallMicLevel(ciTable[call_id].id, newVol) == 0)
+        if (phone.SetNewCallMicLevel(ciTable[call_id].id, newVol) == PJ_SUCCESS)
             {
             ciTable[call_id].currState.MicVolume = newVol;
             AppCallInfo tempAci = ciTable[call_id];
@@ -4011,7 +4008,7 @@ public void SendDeleteVoicemail(string mess_id)
             try
                 {
                 //recieving
-                String serverSendMessage = (String)serverStreamReader.ReadLine();
+                String serverSendMessage = serverStreamReader.ReadLine();
 
                 if (serverSendMessage != null && serverSendMessage != "")
                     {
@@ -5278,9 +5275,9 @@ public void SendDeleteVoicemail(string mess_id)
             } // foreach
 
         // Notify all short IViewConnectVideoShort implementations.
-        foreach (IViewConnectVideoShort pcsa in videoShortListener)
+        foreach (IViewConnectVideoShort videoListener in videoShortListener)
             {
-            pcsa.LocalCameraConnectVideo(prevHandle);
+            videoListener.LocalCameraConnectVideo(prevHandle);
             }
 
         CommonLogger.Debug("AppCente.ConnectVideo, LocalCameraPreviewConfigChanged(System.IntPtr prevHandle): finished");
@@ -5731,8 +5728,7 @@ public void SendDeleteVoicemail(string mess_id)
             var recDir = System.IO.Directory.EnumerateFiles(GetWelcomeRecFolder(),"*.avi");
             // Keyed by file name without extension. Two files that differ only in extension cannot
             // both be in the "*.avi" list.
-            Dictionary<string, string> retv = recDir.ToDictionary(path => System.IO.Path.GetFileNameWithoutExtension(path));
-            return retv;
+            return recDir.ToDictionary(path => System.IO.Path.GetFileNameWithoutExtension(path));
             }
         catch (Exception ex)
             {
@@ -6746,8 +6742,8 @@ public void SendDeleteVoicemail(string mess_id)
             {
             co = mContactFinder.getContactBySip(caller_ani, true, display_name);
             }
-        String abc = joinPartsIntoUri(display_name, caller_ani, "");
-        ContactExtractor contExt = new ContactExtractor(abc);
+        String callerUri = joinPartsIntoUri(display_name, caller_ani, "");
+        ContactExtractor contExt = new ContactExtractor(callerUri);
         if (co == null)
             {
             co = getVoicemailInitiationContact(contExt);

@@ -188,14 +188,14 @@ namespace RennoZa.App.DataTypes
                 // status 1 and dir 3.
                 if (newACI.rem_aud_cnt == 0)
                 {
-                    if ((oldPCI.media[i].type == 1) && (oldPCI.media[i].status == 1) && (oldPCI.media[i].dir == 3))
+                    if ((oldPCI.media[i].type == (int)pjmedia_type.PJMEDIA_TYPE_AUDIO) && (oldPCI.media[i].status == (int)pjsua_call_media_status.PJSUA_CALL_MEDIA_ACTIVE) && (oldPCI.media[i].dir == (int)pjmedia_dir.PJMEDIA_DIR_ENCODING_DECODING))
                     {
                         newACI.rem_aud_cnt++;
                     }
                 }
                 if (newACI.rem_vid_cnt == 0)
                 {
-                    if ((oldPCI.media[i].type == 2) && (oldPCI.media[i].status == 1) && (oldPCI.media[i].dir == 3))
+                    if ((oldPCI.media[i].type == (int)pjmedia_type.PJMEDIA_TYPE_VIDEO) && (oldPCI.media[i].status == (int)pjsua_call_media_status.PJSUA_CALL_MEDIA_ACTIVE) && (oldPCI.media[i].dir == (int)pjmedia_dir.PJMEDIA_DIR_ENCODING_DECODING))
                     {
                         newACI.rem_vid_cnt++;
                     }
@@ -307,14 +307,14 @@ namespace RennoZa.App.DataTypes
 
                 if (newACI.rem_aud_cnt == 0)
                 {
-                    if ((media[i].type == 1) && (media[i].status == 1) && (media[i].dir == 3))
+                    if ((media[i].type == (int)pjmedia_type.PJMEDIA_TYPE_AUDIO) && (media[i].status == (int)pjsua_call_media_status.PJSUA_CALL_MEDIA_ACTIVE) && (media[i].dir == (int)pjmedia_dir.PJMEDIA_DIR_ENCODING_DECODING))
                     {
                         newACI.rem_aud_cnt++;
                     }
                 }
                 if (newACI.rem_vid_cnt == 0)
                 {
-                    if ((media[i].type == 2) && (media[i].status == 1) && (media[i].dir == 3))
+                    if ((media[i].type == (int)pjmedia_type.PJMEDIA_TYPE_VIDEO) && (media[i].status == (int)pjsua_call_media_status.PJSUA_CALL_MEDIA_ACTIVE) && (media[i].dir == (int)pjmedia_dir.PJMEDIA_DIR_ENCODING_DECODING))
                     {
                         newACI.rem_vid_cnt++;
                     }
