@@ -168,8 +168,7 @@ namespace SipEngine {
 			    return theInstance;
 			}
 			public int InitTunnel(PjsuaAccConfig account) {
-			    int ret = 0;
-			    return ret;
+			    return 0;
 			}
 			public void DeinitTunnel(int acc_id) {
 			    try
@@ -241,10 +240,8 @@ namespace SipEngine {
 			    return soundConfig.generate_ringtone;
 			}
 			unsafe public int TransferCallReplaces(int call_id, int destination_call_id) {
-			    int status;
 			    InternalLog(6, "Transfer xfer call " + call_id + " with call " + destination_call_id);
-			    status = NativeMethods.pjsua_call_xfer_replaces(call_id, destination_call_id, 1, 0);
-			    return status;
+			    return NativeMethods.pjsua_call_xfer_replaces(call_id, destination_call_id, 1, 0);
 			}
 			
 			public string JoinWholeAddress(string newAddress, PjsuaTransportType type)
@@ -335,12 +332,12 @@ namespace SipEngine {
 			**/
 			public void RecordStartNoCall(string fileName, bool is_video)
 			{
-			    Thread Crun = null;
+			    Thread recordThread = null;
 			    recordNoCallFileName = fileName;
 			    recordWithVideo = is_video;
-			    Crun = new Thread(RecordStartNoCallThread);
-			    Crun.Name = "RecordStartNoCall thread";
-			    Crun.Start();
+			    recordThread = new Thread(RecordStartNoCallThread);
+			    recordThread.Name = "RecordStartNoCall thread";
+			    recordThread.Start();
 			}
 			/**
 			 * This function is called to stop the thread that records audio and video
@@ -387,16 +384,13 @@ namespace SipEngine {
 			
 			public string noteString()
 			{
-				string buffer, sTM, aTX;
-				string retstr = null;
+				string statusText, statusTime, avatarTime;
 				
-				aTX = CurrentALC.ToString("yyyy-MM-dd HH:mm:ss");
-				buffer = CurrentStatus;
-				sTM = CurrentStatusTime.ToString("yyyy-MM-dd HH:mm:ss");
+				avatarTime = CurrentALC.ToString("yyyy-MM-dd HH:mm:ss");
+				statusText = CurrentStatus;
+				statusTime = CurrentStatusTime.ToString("yyyy-MM-dd HH:mm:ss");
 				
-				retstr = "<alc>" + aTX + "</alc>" + "<text>" + buffer + "</text>" + "<timestamp>" + sTM + "</timestamp>";
-				
-				return retstr;
+				return "<alc>" + avatarTime + "</alc>" + "<text>" + statusText + "</text>" + "<timestamp>" + statusTime + "</timestamp>";
 			}
 			
 			unsafe public void rlmi_pres_timer_callback(pj_timer_heap_t* timer_heap, pj_timer_entry* entry)
@@ -406,13 +400,13 @@ namespace SipEngine {
 			}
 			
 			public void on_reg_state(int acc_id) {
-				Thread Crun = null;
-			    Crun = new Thread(onRegStateDelegateCaller);
-			    Crun.Name = "on_reg_state Thread";
-			    Crun.Start(acc_id);
+				Thread regStateThread = null;
+			    regStateThread = new Thread(onRegStateDelegateCaller);
+			    regStateThread.Name = "on_reg_state Thread";
+			    regStateThread.Start(acc_id);
 			}
 			private bool extractXmlTag(string line, string tag, ref string inner_line, ref string suffix, bool escape){
-				string tg1 = null, tg2 = null;
+				string openTag = null, closeTag = null;
 				int start, finish;
 				
 				if(String.IsNullOrEmpty(line)){
@@ -420,17 +414,17 @@ namespace SipEngine {
 				}
 
 				
-				tg1 = "<" + tag + ">";
-				tg2 = "</" + tag + ">";
+				openTag = "<" + tag + ">";
+				closeTag = "</" + tag + ">";
 				
-				start = line.IndexOf(tg1);
-				finish = line.IndexOf(tg2);
+				start = line.IndexOf(openTag);
+				finish = line.IndexOf(closeTag);
 				
 				if(start<0 || finish<=start || finish>=line.Length){
 					return false;
 				}
 				
-				inner_line = line.Substring(start+tg1.Length, finish-start-tg1.Length);
+				inner_line = line.Substring(start+openTag.Length, finish-start-openTag.Length);
 				
 				if(escape && inner_line.Length>3){
 					inner_line = inner_line.Replace("&quot;", "\"");
@@ -440,8 +434,8 @@ namespace SipEngine {
 					inner_line = inner_line.Replace("&gt;", ">");
 				}
 				
-				if(finish+tg2.Length<line.Length){
-					suffix = line.Substring(finish+tg2.Length);
+				if(finish+closeTag.Length<line.Length){
+					suffix = line.Substring(finish+closeTag.Length);
 				}else{
 					suffix = "";
 				}
@@ -621,8 +615,7 @@ namespace SipEngine {
 			    }
 			}
 			unsafe public int on_tx_request(pjsip_tx_data* tdata) {
-			    int status = 0;
-			    return status;
+			    return 0;
 			}
 			unsafe public void pres_evsub_on_rx_notify(pjsip_evsub* sub, pjsip_rx_data* rdata, int* p_st_code, pj_str_t** p_st_text, pjsip_hdr* res_hdr, pjsip_msg_body** p_body) {
 			
@@ -692,8 +685,8 @@ namespace SipEngine {
 			        {
 			
 			            // duplicate strings
-			            dup_from = (string)(mes.from.Clone());
-			            dup_to = (string)(mes.to.Clone());
+			            dup_from = mes.from;
+			            dup_to = mes.to;
 			
 			            // incoming chat message event
 			            if (newChatMessage != null)
@@ -885,9 +878,9 @@ namespace SipEngine {
 			
 			
 			public void HoldSoundStart(int call_id) {
-			    if (soundConfig.wav_id[(int)soundConfig.hold_ind] != -1)
+			    if (soundConfig.wav_id[soundConfig.hold_ind] != -1)
 			    {
-			        int slot = NativeMethods.pjsua_player_get_conf_port(soundConfig.wav_id[(int)soundConfig.hold_ind]);
+			        int slot = NativeMethods.pjsua_player_get_conf_port(soundConfig.wav_id[soundConfig.hold_ind]);
 			        NativeMethods.pjsua_conf_connect(slot, 0);
 			    }
 			}
@@ -895,12 +888,12 @@ namespace SipEngine {
 			
 			
 			public void HoldSoundStop(int call_id) {
-			    if (soundConfig.wav_id[(int)soundConfig.hold_ind] != -1)
+			    if (soundConfig.wav_id[soundConfig.hold_ind] != -1)
 			    {
-			        int rx_id = soundConfig.wav_id[(int)soundConfig.hold_ind];
+			        int rx_id = soundConfig.wav_id[soundConfig.hold_ind];
 			        int slot = NativeMethods.pjsua_player_get_conf_port(rx_id);
 			        NativeMethods.pjsua_conf_disconnect(slot, 0);
-			        NativeMethods.pjsua_player_set_pos(soundConfig.wav_id[(int)soundConfig.hold_ind], 0);
+			        NativeMethods.pjsua_player_set_pos(soundConfig.wav_id[soundConfig.hold_ind], 0);
 			    }
 			}
 			
