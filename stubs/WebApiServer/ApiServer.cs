@@ -204,10 +204,6 @@ namespace WebApiServer
             string query = req.RawUrl.Contains("?") ? req.RawUrl.Substring(req.RawUrl.IndexOf('?') + 1) : "";
             Dictionary<string, string> f = Form(Encoding.UTF8.GetString(body));
             Dictionary<string, string> q = Form(query);
-            foreach (string k in f.Keys.ToList())
-                f[k] = Uri.UnescapeDataString(f[k]);
-            foreach (string k in q.Keys.ToList())
-                q[k] = Uri.UnescapeDataString(q[k]);
 
             // Calls signed with the user's SIP login: plans, history, change password.
             if (name == "pl.ashx" || name == "ch.ashx" || name == "scp.ashx")
@@ -662,32 +658,16 @@ namespace WebApiServer
         }
 
         /// <summary>
-        /// The client's bodies are URL-encoded k=v&amp;… pairs; contacts' params runs to the final
-        /// "&amp;method=", and a piece that doesn't start with a plain key continues the previous value.
+        /// The client's bodies and queries are URL-encoded k=v&amp;… pairs; the first of a key counts.
         /// </summary>
         static Dictionary<string, string> Form(string s)
         {
             Dictionary<string, string> d = new Dictionary<string, string>();
-            int p = s.IndexOf("&params="), m = s.LastIndexOf("&method=");
-            if (p >= 0 && m > p)
-            {
-                d["params"] = s.Substring(p + 8, m - p - 8);
-                s = s.Substring(0, p + 1) + s.Substring(m + 1);
-            }
-            string last = null;
             foreach (string piece in s.Split('&'))
             {
                 int eq = piece.IndexOf('=');
-                string key = eq > 0 ? piece.Substring(0, eq) : null;
-                if (key != null && key.All(char.IsLetter) && !d.ContainsKey(key))
-                {
-                    d[key] = piece.Substring(eq + 1);
-                    last = key;
-                }
-                else if (last != null)
-                {
-                    d[last] += "&" + piece;
-                }
+                if (eq > 0 && !d.ContainsKey(piece.Substring(0, eq)))
+                    d[piece.Substring(0, eq)] = Uri.UnescapeDataString(piece.Substring(eq + 1));
             }
             return d;
         }
