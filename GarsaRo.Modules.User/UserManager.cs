@@ -137,6 +137,18 @@ namespace GarsaRo.Modules.User
             }
         }
 
+        /// <summary>
+        /// A copy of the clients taken under the lock, for the broadcasts that run on other threads
+        /// while clients register or unregister.
+        /// </summary>
+        private IUserClient[] ClientsSnapshot()
+        {
+            lock (clients)
+            {
+                return clients.ToArray();
+            }
+        }
+
         public void InitializeManager()
         {
         }
@@ -235,14 +247,7 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                // This loops over a copy of the list taken under the lock, so registering or
-                // unregistering at the same time does not disturb it.
-                IUserClient[] snapshot;
-                lock (clients)
-                {
-                    snapshot = clients.ToArray();
-                }
-                foreach (var c in snapshot)
+                foreach (var c in ClientsSnapshot())
                 {
                     c.onUserDefUpdate(currentUser);
                 }
@@ -378,12 +383,7 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                IUserClient[] snapshot;
-                lock (clients)
-                {
-                    snapshot = clients.ToArray();
-                }
-                foreach (var c in snapshot)
+                foreach (var c in ClientsSnapshot())
                 {
                     c.onAvatarUpdate(newAvatar);
                 }
@@ -398,12 +398,7 @@ namespace GarsaRo.Modules.User
 
             Thread t = new Thread(new ThreadStart(() =>
             {
-                IUserClient[] snapshot;
-                lock (clients)
-                {
-                    snapshot = clients.ToArray();
-                }
-                foreach (var c in snapshot)
+                foreach (var c in ClientsSnapshot())
                 {
                     c.onStatusUpdate(newStatus);
                 }
@@ -435,12 +430,7 @@ namespace GarsaRo.Modules.User
 
                     // Unlike the other broadcasts, this one calls clients on the callback's own
                     // thread.
-                    IUserClient[] snapshot;
-                    lock (clients)
-                    {
-                        snapshot = clients.ToArray();
-                    }
-                    foreach (var c in snapshot)
+                    foreach (var c in ClientsSnapshot())
                     {
                         c.onUserProfileUpdate(userData);
                     }
