@@ -252,10 +252,16 @@ namespace GarsaRo.Modules.Recents
         private string fileName = "";
 
         /// <summary>
-        /// Resets the buttons to the start state; PlayVis and fileName are left unchanged.
+        /// Stops a recording still running (Stop shown) and releases the phone, then resets the
+        /// buttons to the start state; PlayVis and fileName are left unchanged.
         /// </summary>
         public void ClearState()
         {
+            if (StopVis)
+            {
+                mRennoZa.StopNoCallRecording();
+                mRennoZa.removeSipClient(this);
+            }
             StartVis = true;
             RestartVis = false;
             SendVis = false;

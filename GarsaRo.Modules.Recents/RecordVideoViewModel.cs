@@ -301,7 +301,13 @@ namespace GarsaRo.Modules.Recents
 
         public void ClearState()
         {
-            // PlayVis is not reset here.
+            // A recording still running (Stop shown) is stopped and the phone released. PlayVis
+            // is not reset here.
+            if (StopVis)
+            {
+                mRennoZa.StopNoCallRecording();
+                mRennoZa.removeSipClient(this);
+            }
             StartVis = true;
             RestartVis = false;
             SendVis = false;
