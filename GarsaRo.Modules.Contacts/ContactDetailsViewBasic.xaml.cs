@@ -127,13 +127,11 @@ namespace GarsaRo.Modules.Contacts
             // "false" in any case; any other string throws FormatException.
             bool IsInt = Convert.ToBoolean(navigationContext.Parameters["ISINT"]);
 
-            // Same id means no reconnect and no reload; the view keeps what it already shows.
+            // OnNavigatedFrom disconnected the managers, so they are connected again on every
+            // visit; the same id means no reload, and the view keeps what it already shows.
+            mViewModel.ConnectManagers();
             if (mViewModel.ContactID != id)
             {
-                /// so que n'on se reconnecte pas si c'est pour le meme ...
-                /// si on revient vers le detail du meme, il y aura une perte de connction possible si il vient d'ailleur
-                /// donc ok.
-                mViewModel.ConnectManagers();
                 mViewModel.SetContactAndAddress(id, address, IsInt);
             }
         }
