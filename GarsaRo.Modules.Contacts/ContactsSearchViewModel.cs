@@ -217,37 +217,38 @@ namespace GarsaRo.Modules.Contacts
 
         /// <summary>
         /// Runs off the UI thread, so changes to mContacts are marshalled to the main window
-        /// dispatcher while the writer lock is held.
+        /// dispatcher and take the writer lock there; holding it while waiting for the dispatcher
+        /// would deadlock with a UI-thread reader such as requestContactOnFly.
         /// </summary>
         public void updateContactsThreaded(List<CTsearch> newItems)
         {
             mSearchItems = newItems;
-            _lock.AcquireWriterLock(-1);
 
             mWindModel.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                                                     delegate
                                                     {
+                                                        _lock.AcquireWriterLock(-1);
                                                         mContacts.Clear();
+                                                        _lock.ReleaseWriterLock();
                                                     }
                 ));
 
-            _lock.ReleaseWriterLock();
             foreach (CTsearch item in newItems)
             {
                 ContactSearchDataModel ContactData = mContainer.GetExportedValue<ContactSearchDataModel>();
                 ContactData.updateData(item);
                 var sl = mContainer.GetExportedValue<ContactSearchListViewModel>();
                 sl.ContactData = ContactData;
-                _lock.AcquireWriterLock(-1);
 
                 mWindModel.MainWindow.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                                                         delegate
                                                         {
+                                                            _lock.AcquireWriterLock(-1);
                                                             mContacts.Add(sl);
+                                                            _lock.ReleaseWriterLock();
                                                         }
                     ));
 
-                _lock.ReleaseWriterLock();
             }
             List<String> sipAddrs = new List<String>();
             List<DateTime> sipTimes = new List<DateTime>();
