@@ -151,9 +151,18 @@ namespace GarsaRo.Modules.Contacts
                 }
                 else
                 {
-                    // The DB read runs inside the lock. An exception here would leave the lock
-                    // held and block every later caller.
-                    ContactStatus status = this.contactsDB.getContactStatus(contactID);
+                    // The DB read runs inside the lock; if it throws, the lock is released before
+                    // the exception goes on, so later callers are not blocked.
+                    ContactStatus status;
+                    try
+                    {
+                        status = this.contactsDB.getContactStatus(contactID);
+                    }
+                    catch
+                    {
+                        _lock.ReleaseWriterLock();
+                        throw;
+                    }
                     if (status == null)
                     {
                         // A contact unknown to the DB gets a blank status with an empty avatar
