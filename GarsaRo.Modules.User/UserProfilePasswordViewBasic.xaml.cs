@@ -69,8 +69,12 @@ namespace GarsaRo.Modules.User
 
         public void OnNavigatedTo(NavigationContext navigationContext)
         {
-            // Registration comes before RequestData so the requested answers reach this client.
-            // This runs again on every visit.
+            // The boxes show what the shared view model holds, which Cancel and a changed
+            // password clear. Registration comes before RequestData so the requested answers
+            // reach this client. This runs again on every visit.
+            PassBoxOld.Password = mViewModel.Password;
+            PassBoxNew.Password = mViewModel.PasswordNew;
+            PassBoxNew2.Password = mViewModel.PasswordNew2;
             mViewModel.RegisterToManagers();
             mViewModel.RequestData();
         }
