@@ -6840,11 +6840,13 @@ public void SendDeleteVoicemail(string mess_id)
 
 
     /// <summary>
-    /// Idempotent. The queue and list are created before the thread starts, because the loop reads
+    /// Idempotent. A stop asked by DisableConditions is withdrawn first, so a new loop keeps
+    /// running. The queue and list are created before the thread starts, because the loop reads
     /// them right away.
     /// </summary>
     public void EnableConditions()
         {
+        conditionsRequestStop = false;
         if (conditionsEnabled)
             return;
 
@@ -6872,16 +6874,19 @@ public void SendDeleteVoicemail(string mess_id)
     /// <summary>
     /// Condition worker loop. Every 50 ms it moves queued conditions into the working list, tries
     /// each one and drops those that completed. condWaitQueue is only read here and written by the
-    /// addCondition methods, so a Queue that is not thread-safe is shared between threads. On stop
-    /// it clears both lists and allows EnableConditions again.
+    /// addCondition methods on other threads, so both sides lock it. On stop it clears both lists
+    /// and allows EnableConditions again.
     /// </summary>
     public void startCondThread()
         {
         while (!conditionsRequestStop)
             {
-            while (condWaitQueue.Count > 0)
+            lock (condWaitQueue)
                 {
-                condList.Add(condWaitQueue.Dequeue());
+                while (condWaitQueue.Count > 0)
+                    {
+                    condList.Add(condWaitQueue.Dequeue());
+                    }
                 }
 
             foreach (CallConditionDef currCnd in condList)
@@ -6901,7 +6906,8 @@ public void SendDeleteVoicemail(string mess_id)
             }
         conditionsEnabled = false;
         condList.Clear();
-        condWaitQueue.Clear();
+        lock (condWaitQueue)
+            condWaitQueue.Clear();
         } // startCondThread()
         
     /// <summary>
@@ -7007,7 +7013,8 @@ public void SendDeleteVoicemail(string mess_id)
         ccd.par1s = call_id;
         ccd.par2b = withVideo;
 
-        condWaitQueue.Enqueue(ccd);
+        lock (condWaitQueue)
+            condWaitQueue.Enqueue(ccd);
         } // public void addCondition_AnswerCallWhenAllAreOnHold
 
     public void addCondition_ConnectAudioWhenAllAreOnHold(String call_id, int _id, int conf_slot)
@@ -7020,7 +7027,8 @@ public void SendDeleteVoicemail(string mess_id)
         ccd.par1i = _id;
         ccd.par2i = conf_slot;
 
-        condWaitQueue.Enqueue(ccd);
+        lock (condWaitQueue)
+            condWaitQueue.Enqueue(ccd);
         } // public void addCondition_ConnectAudioWhenAllAreOnHold
 
 
@@ -7034,7 +7042,8 @@ public void SendDeleteVoicemail(string mess_id)
         ccd.call_id = call_id;
         ccd.par1i = _id;
 
-        condWaitQueue.Enqueue(ccd);
+        lock (condWaitQueue)
+            condWaitQueue.Enqueue(ccd);
         } // public void addCondition_ConnectVideoWhenAllAreOnHold
 
     #endregion conditional
