@@ -582,7 +582,8 @@ namespace SipEngine {
 									smes.time = msg.delivery_time;
 								}
 
-								mesQueue.Enqueue(smes);
+								lock (mesQueue)
+									mesQueue.Enqueue(smes);
 
 							}
 							
@@ -658,7 +659,8 @@ namespace SipEngine {
 			                    notifyThread.Name = "notifyThread thread";
 			                    notifyThread.Start();
 			                }
-			                notifyQueue.Enqueue(pBody);
+			                lock (notifyQueue)
+			                    notifyQueue.Enqueue(pBody);
 			            }
 			        }
 			 
@@ -784,7 +786,8 @@ namespace SipEngine {
 				sendMe.myToken = myToken;
 				sendMe.acc_id = acc_id;
 				
-				messSendQueue.Enqueue(sendMe);
+				lock (messSendQueue)
+					messSendQueue.Enqueue(sendMe);
 				
 			}
 			public void sendMessageT140(int call_id, string message){

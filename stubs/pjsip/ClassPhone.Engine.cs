@@ -952,7 +952,8 @@ namespace SipEngine {
 			}
 
 			private void ThreadNotifyStart() {
-			    while (true)
+			    Thread.CurrentThread.IsBackground = true;
+			    while (!destroyed)
 			    {
 			        string line = null;
 			        lock (notifyQueue)
@@ -964,7 +965,8 @@ namespace SipEngine {
 			        }
 			        if (line == null)
 			        {
-			            return;
+			            Thread.Sleep(QUEUE_POLL_MS);
+			            continue;
 			        }
 			        ThreadNotifyProcess(line);
 			    }
