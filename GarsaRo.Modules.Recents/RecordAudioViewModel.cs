@@ -252,16 +252,13 @@ namespace GarsaRo.Modules.Recents
         private string fileName = "";
 
         /// <summary>
-        /// Stops a recording still running (Stop shown) and releases the phone, then resets the
+        /// Stops a recording still running (Stop shown) as the Stop button does, then resets the
         /// buttons to the start state; PlayVis and fileName are left unchanged.
         /// </summary>
         public void ClearState()
         {
             if (StopVis)
-            {
-                mRennoZa.StopNoCallRecording();
-                mRennoZa.removeSipClient(this);
-            }
+                StopClickExecute(null);
             StartVis = true;
             RestartVis = false;
             SendVis = false;

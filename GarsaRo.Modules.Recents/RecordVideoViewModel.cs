@@ -301,13 +301,10 @@ namespace GarsaRo.Modules.Recents
 
         public void ClearState()
         {
-            // A recording still running (Stop shown) is stopped and the phone released. PlayVis
+            // A recording still running (Stop shown) is stopped as the Stop button does. PlayVis
             // is not reset here.
             if (StopVis)
-            {
-                mRennoZa.StopNoCallRecording();
-                mRennoZa.removeSipClient(this);
-            }
+                StopClickExecute(null);
             StartVis = true;
             RestartVis = false;
             SendVis = false;
